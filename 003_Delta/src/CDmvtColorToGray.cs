@@ -1,0 +1,359 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Delta
+{
+    /// <summary>
+    /// Color-to-gray filter; native handles are not serialized, so settings travel as a byte blob
+    /// under "ParameterLen" and "Parameters".
+    /// </summary>
+    [Serializable]
+    public class CDmvtColorToGray : CDmvtFilterBase
+    {
+        #region --- Handle ---
+
+
+
+        /// <summary>
+        /// Native handles belong to this instance and are released in finalize; after that they are
+        /// null.
+        /// </summary>
+        [NonSerialized()] private unsafe void* mBbox;
+        [NonSerialized()] private CDmvtImage mOutputImage;
+        [NonSerialized()] private unsafe void* mParam;
+
+        
+
+        #endregion --- Property Handle ---
+
+        #region --- FunctionSerializeMember Methods ---
+
+
+        [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
+        private unsafe bool ParamSerializing(byte[] output)
+        {
+            var mallocResult = new IntPtr();
+
+            var parameterSerializingLen = this.GetParamSerializingLen();
+
+            sbyte* base64Str = null;
+
+            var funcResult = false;
+
+            mallocResult = IntPtr.Zero;
+
+            // Output must hold at least GetParamSerializingLen() bytes, since exactly that many
+            // are copied into it.
+            if (output != null && parameterSerializingLen > 0)
+            {
+                var mallocHandle = Delta.Module1.wi((uint)parameterSerializingLen);
+
+                mallocResult = mallocHandle;
+
+                if (mallocHandle != IntPtr.Zero)
+                {
+                    base64Str = (sbyte*)mallocResult.ToPointer();
+
+                    if (base64Str != null && 1 == Delta.Module1.dmvtColorToGrayParamSerializing(mParam, base64Str))
+                    {
+                        funcResult = true;
+
+                        var IntPtrTmp = new IntPtr((void*)base64Str);
+
+                        System.Runtime.InteropServices.Marshal.Copy(IntPtrTmp, output, 0, parameterSerializingLen);
+                    }
+                }
+                
+            }
+
+            // Freed whether or not serializing succeeded, so the native buffer never outlives this
+            // call.
+            if (mallocResult != IntPtr.Zero)
+            {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(mallocResult);
+            }
+
+            return funcResult;
+        }
+
+        [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
+        private unsafe bool SetExtractChannelType(DMVT_EXTRACT_CHANNEL_TYPE type)
+        {
+
+
+            var funcResult = false;
+
+            if (1 == Delta.Module1.dmvtColorToGrayParamSetChannelType(mParam, (Delta.en_DMVT_EXTRACT_CHANNEL_TYPE)type))
+            {
+                funcResult = true;
+            }
+
+
+            return funcResult;
+        }
+        #endregion --- FunctionSerializeMember Methods ---
+
+        #region --- constructor, destructor methods ---
+
+        public CDmvtColorToGray()
+        {
+            // If Initialize throws, the finally block disposes the base so partially created
+            // native state is released.
+            var firstBaseFinishInitialize = false;
+
+            try
+            {
+                
+
+
+                this.Initialize();
+
+                firstBaseFinishInitialize = true;
+            }
+            finally
+            {
+                if (false == firstBaseFinishInitialize)
+                {
+                        base.Dispose(true);
+                }
+            }        
+
+        }
+
+
+
+        protected CDmvtColorToGray(SerializationInfo info, StreamingContext context)
+        {
+            var firstBaseFinishInitialize = false;
+            try
+            {
+                // Keys are looked up before reading because GetValue throws on a missing entry.
+                var keyValueList = CloneSerializeInfo(info);
+
+                var encryptedData = new Byte[0];
+
+                var encryptedObj = null as object;
+
+                // Must run before ParamDeSerializing so mParam exists to receive the restored
+                // settings.
+                this.Initialize();
+
+                
+
+                if (null != encryptedData)
+                {
+                    if (null != keyValueList && -1 < keyValueList.IndexOf("ParameterLen"))
+                    {
+                        var tmpObj = new Int32();
+
+                        int receivedParameterLen = (int)info.GetValue("ParameterLen", tmpObj.GetType());
+
+                        // A zero length means no "Parameters" entry was written, matching
+                        // GetObjectData's else branch.
+                        if (0 < receivedParameterLen)
+                        {
+                            if (-1 < keyValueList.IndexOf("Parameters"))
+                            {
+                                encryptedObj = info.GetValue("Parameters", encryptedData.GetType()) as object;                                
+                            }
+                                                         
+                            if (null != encryptedObj)
+                            {
+                                this.ParamDeSerializing(receivedParameterLen, (byte[])encryptedObj);
+                            } 
+                                
+                        }
+                                   
+                    }                
+             
+                }
+
+                // The key list is disposed only if its type implements IDisposable.
+                if (null != keyValueList)
+                {
+                    var disposable = keyValueList as System.IDisposable;
+
+                    if (null != disposable)
+                    {
+                        disposable.Dispose();
+                    }
+                }
+
+                firstBaseFinishInitialize = true;
+            }
+            finally
+            {
+                if (false == firstBaseFinishInitialize)
+                {
+                        base.Dispose(true);
+                }
+            }           
+        }
+
+        #endregion --- constructor, destructor methods ---
+
+        #region --- GetObjectData Methods ---
+
+        /// <summary>
+        /// Writes "ParameterLen" always; "Parameters" only when the length is positive, e.g. 0
+        /// writes just ParameterLen = 0.
+        /// </summary>
+        public unsafe override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+
+            if (null != info)
+            {
+             
+                var encryptedObject = null as byte[];
+
+                int parameterLen = this.GetParamSerializingLen();
+                if (0 < parameterLen)
+                {
+                    info.AddValue("ParameterLen", parameterLen);
+       
+                    encryptedObject = new byte[parameterLen];
+
+                    if (null != encryptedObject)
+                    {
+                        // The return value is ignored, so a failed native serialization stores an
+                        // all-zero array of the stated length.
+                        this.ParamSerializing(encryptedObject);
+
+                        info.AddValue("Parameters", encryptedObject, encryptedObject.GetType());
+                    }
+                }
+                else
+                {
+                    info.AddValue("ParameterLen", 0);
+                }
+
+            }
+
+        }
+        #endregion --- GetObjectData Methods ---
+
+        #region --- property methods ---
+
+        public DMVT_EXTRACT_CHANNEL_TYPE Channel
+        {
+            get
+            {
+
+                return (DMVT_EXTRACT_CHANNEL_TYPE)this.GetExtractChannelType();
+            }
+            set
+            {
+                // A rejected channel leaves the old value and raises no notification.
+                if (SetExtractChannelType(value))
+                {
+                    this.OnPropertyChanged("Channel");
+                }
+
+            }
+        }
+        #endregion --- property methods ---
+
+        #region --- Public FunctionMember Methods ---
+
+        [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public unsafe bool CloneOutput(Delta.CDmvtImage img)
+        {
+
+            CDmvtImage imgTmp = null;
+
+            var funcResult = false;
+
+            if (null != img)
+            {
+                imgTmp = this.mOutputImage;
+
+                if (null != imgTmp)
+                {
+                    funcResult = img.CopyFrom(imgTmp.GetHandle());
+                }
+            }
+
+            return funcResult;
+        }
+
+
+        public CDmvtImage CloneOutput()
+        {
+            CDmvtImage funcResult = null;
+            var tmpImg = this.mOutputImage;
+
+            // Returns null instead of cloning an empty image with zero pitch or height.
+            if (null != tmpImg && 0 < tmpImg.Pitch && 0 < mOutputImage.Height)
+            {
+                funcResult = tmpImg.Clone();
+            }
+
+            return funcResult;
+        }
+
+
+        #endregion --- Public FunctionMember Methods ---
+
+        #region --- FunctionNonPublicMember Methods ---
+
+        //---------------------------------------------------------------------------
+        private unsafe void finalize()
+        {
+            // Each handle is freed once and nulled, so a second call does nothing.
+            var tmpHandle0 = this.mBbox;
+
+            CDmvtImage tmpOutImage = null;
+
+            if (null != tmpHandle0)
+            {
+                Delta.Module1.dmvtBBoxFree(tmpHandle0);
+                this.mBbox = null;
+            }
+
+            tmpHandle0 = mParam;
+            if (null != tmpHandle0)
+            {
+                Delta.Module1.dmvtColorToGrayParamFree(tmpHandle0);
+                this.mParam = null;
+            }
+
+            tmpOutImage = this.mOutputImage;
+            if (null != tmpOutImage)
+            {
+                ((System.IDisposable)tmpOutImage).Dispose();
+                this.mOutputImage = null;
+            }
+
+
+        }
+
+        /// <summary>
+        /// Managed disposal frees own native resources first, then the base in finally so it runs
+        /// even if a free throws.
+        /// </summary>
+        [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+        protected override void Dispose(
+            [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+        {
+            if (A_0)
+            {
+                try
+                {
+                    this.finalize();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+            {
+                base.Dispose(false);
+            }
+        }
+
+        
+
+        #endregion --- private method ---
+    }
+}

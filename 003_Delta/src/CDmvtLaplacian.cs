@@ -1,0 +1,233 @@
+namespace Delta
+{
+	using System;
+	using System.Data;
+	using System.Xml.Serialization;
+	using System.Collections.Generic;
+	using System.Runtime.Serialization;
+	using System.Runtime.ExceptionServices;
+	using System.Security.Permissions;
+	using System.Runtime.InteropServices;
+
+	using Microsoft.VisualC.StlClr;
+
+
+	[Serializable]
+	public partial class CDmvtLaplacian : CDmvtFilterRoi
+	{
+		[NonSerialized]
+		unsafe void* mParam;
+
+		/// <summary>
+		/// The public enum is cast directly to the native mask type, so both enums must keep
+		/// matching numeric values.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		unsafe bool SetMaskSize(DMVT_LAPLACIAN_MASK_SIZE type)
+		{
+			return (NativeMethods.dmvtLaplacianParamSetMaskType(mParam, (en_DMVT_FILTER_MASK_TYPE)type) == 1);
+		}
+
+		/// <summary>
+		/// Same buffer contract as the other tools: false on a null output, a non-positive length
+		/// or a native failure.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		unsafe bool ParamSerializing(byte[] output)
+		{
+			bool ret = false;
+			IntPtr ptr = IntPtr.Zero;
+			int buf_len = GetParamSerializingLen();
+
+			if ((output != null) &&
+				(buf_len > 0))
+			{
+				sbyte* buf;
+
+				ptr = Marshal.AllocHGlobal(buf_len);
+				if (ptr != IntPtr.Zero)
+				{
+					buf = (sbyte*)ptr.ToPointer();
+					if ((buf != null) &&
+						(NativeMethods.dmvtLaplacianParamSerializing(mParam, buf) == 1))
+					{
+						ret = true;
+						IntPtr ptr_tmp = new IntPtr(buf);
+						Marshal.Copy(ptr_tmp, output, 0, buf_len);
+					}
+				}
+			}
+			if (ptr != IntPtr.Zero) { Marshal.FreeHGlobal(ptr); }
+			return ret;
+		}
+
+
+
+		public CDmvtLaplacian() : base()
+		{
+			bool success = false;
+			try
+			{
+				Initialize();
+				success = true;
+			}
+			finally
+			{
+				if (!success)
+				{
+					base.Dispose(true);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Deserialization constructor; a missing or empty parameter entry leaves the mask size
+		/// from Initialize.
+		/// </summary>
+		protected CDmvtLaplacian(SerializationInfo info,
+			StreamingContext context) : base()
+		{
+			bool success = false;
+			try
+			{
+				List<string> entryset;
+				byte[] t = new byte[0];
+				byte[] p = null;
+
+				entryset = CloneSerializeInfo(info);
+
+				Initialize();
+				if (t != null)
+				{
+					if (entryset == null)
+					{
+						success = true;
+						return;
+					}
+					if (entryset.IndexOf("ParameterLen") > -1)
+					{
+						int len_value = 0;
+						int tlen = (int)info.GetValue("ParameterLen", len_value.GetType());
+						if (tlen > 0)
+						{
+							if (entryset.IndexOf("Parameters") > -1)
+							{
+								p = info.GetValue("Parameters", t.GetType()) as byte[];
+							}
+							if (p != null)
+							{
+								ParamDeSerializing(tlen, p);
+							}
+						}
+					}
+					DeSerializeAlgoBaseData(info, context);
+				}
+				if (entryset == null)
+				{
+					success = true;
+					return;
+				}
+				IDisposable entryset_handle = entryset as IDisposable;
+				if (entryset_handle == null)
+				{
+					success = true;
+					return;
+				}
+				entryset_handle.Dispose();
+				success = true;
+			}
+			finally
+			{
+				if (!success)
+				{
+					base.Dispose(true);
+				}
+			}
+		}
+
+		public DMVT_LAPLACIAN_MASK_SIZE MaskSize
+		{
+			get
+			{
+				return (DMVT_LAPLACIAN_MASK_SIZE)GetMaskSize();
+			}
+
+			// A value the native side rejects leaves the mask unchanged and raises no
+			// notification.
+			set
+			{
+				if (SetMaskSize(value)) { OnPropertyChanged("MaskSize"); }
+			}
+		}
+
+
+
+		/// <summary>
+		/// Writes ParameterLen, and Parameters when the length is positive, for the deserialization
+		/// constructor to read back.
+		/// </summary>
+		public override void GetObjectData(SerializationInfo info, StreamingContext context)
+		{
+			if (info != null)
+			{
+				byte[] p;
+				int tlen = GetParamSerializingLen();
+				if (tlen > 0)
+				{
+					info.AddValue("ParameterLen", tlen);
+					p = new byte[tlen];
+					if (p != null)
+					{
+						ParamSerializing(p);
+						info.AddValue("Parameters", p, p.GetType());
+					}
+				}
+				else
+				{
+					info.AddValue("ParameterLen", 0);
+				}
+				SerializeAlgoBaseData(info, context);
+			}
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool Execute(CDmvtImage img)
+		{
+			return FilterProcess(img, GetLocateSource(), mParam);
+		}
+
+		/// <summary>
+		/// mParam is nulled after freeing so that a repeated call does nothing.
+		/// </summary>
+		unsafe void FreeNativeResources()
+		{
+			void* mem;
+			mem = mParam;
+			if (mem != null)
+			{
+				NativeMethods.dmvtLaplacianParamFree(mem);
+			}
+			mParam = null;
+		}
+
+		[HandleProcessCorruptedStateExceptions]
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		{
+			if (disposing)
+			{
+				try
+				{
+					this.FreeNativeResources();
+				}
+				finally
+				{
+					base.Dispose(true);
+				}
+			}
+			else
+			{
+				base.Dispose(false);
+			}
+		}
+	};
+}

@@ -1,0 +1,8 @@
+namespace Delta {
+    public class CDmvtPeakDetection
+    {
+        public CDmvtPeakDetection()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Delta
+{
+    public class CDmvtSorting
+    {
+        public CDmvtSorting()
+        { 
+        
+        }
+    }
+}
