@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace DaldaRel
 {
-    public class JalmebexGenBoolean : ParameterBase, IParameter
+    public partial class JalmebexGenBoolean : ParameterBase, IParameter
     {
         unsafe private Jalmebex.GenICam.JalmebexGenBoolean* ptr;
 
@@ -16,10 +16,11 @@ namespace DaldaRel
             // Each read goes to the native node, so the value is never cached and can change
             // between reads.
             get { return GenCollection.JalmebexGenBoolean_ValueGet(ptr); }
+            set { GenCollection.JalmebexGenBoolean_ValueSet(ptr, value); }
         }
     }
 
-    public class JalmebexGenCommand : ParameterBase, IParameter
+    public partial class JalmebexGenCommand : ParameterBase, IParameter
     {
         unsafe private Jalmebex.GenICam.JalmebexGenCommand* ptr;
 
@@ -42,7 +43,7 @@ namespace DaldaRel
         }
     }
 
-    public class JalmebexGenEnumEntry : ParameterBase, IParameter
+    public partial class JalmebexGenEnumEntry : ParameterBase, IParameter
     {
         unsafe private Jalmebex.GenICam.JalmebexGenEnumEntry* ptr;
 
@@ -88,7 +89,7 @@ namespace DaldaRel
         }
     }
 
-    public class JalmebexGenEnum : ParameterBase, IParameter
+    public partial class JalmebexGenEnum : ParameterBase, IParameter
     {
         private List<JalmebexGenEnumEntry> entries;
 
@@ -220,7 +221,7 @@ namespace DaldaRel
         }
     }
 
-    public class JalmebexGenFloat : ParameterBase, IParameter
+    public partial class JalmebexGenFloat : ParameterBase, IParameter
     {
         unsafe private Jalmebex.GenICam.JalmebexGenFloat* ptr;
 
@@ -303,7 +304,7 @@ namespace DaldaRel
         }
     }
 
-    public class JalmebexGenInteger : ParameterBase, IParameter
+    public partial class JalmebexGenInteger : ParameterBase, IParameter
     {
         unsafe private Jalmebex.GenICam.JalmebexGenInteger* ptr;
 
@@ -391,7 +392,7 @@ namespace DaldaRel
         }
     }
 
-    public class JalmebexGenString : ParameterBase, IParameter
+    public partial class JalmebexGenString : ParameterBase, IParameter
     {
         unsafe private Jalmebex.GenICam.JalmebexGenString* ptr;
 
@@ -405,7 +406,7 @@ namespace DaldaRel
         }
     }
 
-    public sealed class JalmebexGenCollection : IGenCollection
+    public sealed partial class JalmebexGenCollection : IGenCollection
     {
         private Dictionary<string, IParameter> parameters;
         private Dictionary<string, IGenCategory> categories;

@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 
 namespace DaldaRel
 {
-	public class ParameterBase :
+	public partial class ParameterBase :
 		IParameter, IDisposable
 	{
 		/// <summary>
@@ -26,7 +26,10 @@ namespace DaldaRel
 		IGenCollection collection;
 		void initialize()
 		{
-
+			unsafe
+			{
+				parameterUpdatedDelegate = new ParameterUpdatedDelegate(RaiseParameterUpdated);
+			}
 		}
 
 		public virtual event EventHandler<ParameterUpdatedEventArgs> OnParameterUpdated
@@ -59,6 +62,10 @@ namespace DaldaRel
 
 		void initializeUnmanagedObject()
 		{
+			unsafe
+			{
+				GenCollection.IGenParameter_UpdateCallbackRegister(ptr, (void*)Marshal.GetFunctionPointerForDelegate(parameterUpdatedDelegate));
+			}
 		}
 
 		unsafe void RaiseParameterUpdated(
@@ -72,6 +79,15 @@ namespace DaldaRel
 		[HandleProcessCorruptedStateExceptions]
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
+			// The callback is released once; the delegate is kept until the native node lets go.
+			if (parameterUpdatedDelegate != null)
+			{
+				unsafe
+				{
+					GenCollection.IGenParameter_UpdateCallbackUnregister(ptr, (void*)Marshal.GetFunctionPointerForDelegate(parameterUpdatedDelegate));
+				}
+				parameterUpdatedDelegate = null;
+			}
 		}
 
 		public void Dispose()

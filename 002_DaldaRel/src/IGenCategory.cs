@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace DaldaRel
+{
+    public interface IGenCategory : IParameter
+    {
+        IReadOnlyDictionary<string, IGenCategory> Categories { get; }
+        IReadOnlyDictionary<string, IParameter> Parameters { get; }
+    }
+}
