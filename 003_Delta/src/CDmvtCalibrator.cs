@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Runtime.CompilerServices;
+using NativeMethods = Delta.Module1;
 namespace Delta
 {
     [Serializable]

@@ -4,6 +4,7 @@ namespace Delta
     using System.ComponentModel;
     using System.Runtime.InteropServices;
     using System.Runtime.Serialization;
+    using static Delta.Module1;
 
     [Serializable]
     public partial class CDmvtCheckerboardMapper : Exception, ISerializable, INotifyPropertyChanged, IDisposable

@@ -10,6 +10,7 @@ namespace Delta
 	using System.Runtime.InteropServices;
 
 	using Microsoft.VisualC.StlClr;
+	using NativeMethods = Delta.Module1;
 
 
 	[Serializable]

@@ -17,16 +17,16 @@ namespace Delta
         private int mInner_radius = new int();
         private int mOuter_radius = new int();
         /// <summary>
-        /// Write-only. PropertyChanged is raised only after SetRoi returns normally.
+        /// PropertyChanged is raised only after SetRoi returns normally.
         /// </summary>
-        public int X { set {; this.SetRoi(value, mCy, mInner_radius, mOuter_radius); OnPropertyChanged("X"); } }
-        public int Y { set { this.SetRoi(mCx, value, mInner_radius, mOuter_radius); OnPropertyChanged("Y"); } }
+        public int X { get { return mCx; } set {; this.SetRoi(value, mCy, mInner_radius, mOuter_radius); OnPropertyChanged("X"); } }
+        public int Y { get { return mCy; } set { this.SetRoi(mCx, value, mInner_radius, mOuter_radius); OnPropertyChanged("Y"); } }
         /// <summary>
         /// The inner and outer radii are set independently, so a single set can pass SetRoi an
         /// inner radius larger than the current outer one.
         /// </summary>
-        public int InnerRadius { set { this.SetRoi(mCx, mCy, value, mOuter_radius); OnPropertyChanged("InnerRadius"); } }
-        public int OuterRadius { set { this.SetRoi(mCx, mCy, mInner_radius, value); OnPropertyChanged("OuterRadius"); } }
+        public int InnerRadius { get { return mInner_radius; } set { this.SetRoi(mCx, mCy, value, mOuter_radius); OnPropertyChanged("InnerRadius"); } }
+        public int OuterRadius { get { return mOuter_radius; } set { this.SetRoi(mCx, mCy, mInner_radius, value); OnPropertyChanged("OuterRadius"); } }
         #endregion
         /// <summary>
         /// If SetRoi throws, the base is released and the exception is rethrown.

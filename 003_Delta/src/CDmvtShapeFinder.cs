@@ -1087,7 +1087,7 @@ RET_CLEAN:
 				return (this.GetRotateCenter(ref enable, ref x, ref y)) ? enable : false;
 			}
 		}
-		unsafe public DMVT_SHAPE_SORTING_CRITERIA SortType
+		unsafe public CDMVT_SHAPE_SORTING_CRITERIA SortType
 		{
 			set
 			{

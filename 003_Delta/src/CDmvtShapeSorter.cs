@@ -7,6 +7,7 @@ using System.Xml.Serialization;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using MainDmvt = Delta.Module1;
 
 namespace Delta
 {

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
+using MainDmvt = Delta.Module1;
 
 namespace Delta
 {

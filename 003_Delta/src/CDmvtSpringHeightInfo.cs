@@ -47,7 +47,7 @@ namespace Delta
             mCoefficientA = a;
             mCoefficientB = b;
             // Any type value other than the two line forms is stored as 2, so Type then reports
-            // LINE_INVALID_EQUATION.
+            // FAILURE.
             if (type == (int)CDMVT_LINE_EQUATION.X_EQUAL_AY_ADD_B)
             {
                 mType = 0;
@@ -74,7 +74,7 @@ namespace Delta
 
         /// <summary>
         /// Reverses the constructor's mapping; any stored value other than 0 or 1, including the
-        /// default, reads as LINE_INVALID_EQUATION.
+        /// default, reads as FAILURE.
         /// </summary>
         public CDMVT_LINE_EQUATION Type
         {
@@ -87,7 +87,7 @@ namespace Delta
                     case (int)1:
                         return CDMVT_LINE_EQUATION.Y_EQUAL_AX_ADD_B;
                     default:
-                        return CDMVT_LINE_EQUATION.LINE_INVALID_EQUATION;
+                        return CDMVT_LINE_EQUATION.FAILURE;
                 }
             }
         }

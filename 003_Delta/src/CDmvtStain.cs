@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Runtime.ExceptionServices;
+using static Delta.Module1;
 
 namespace Delta
 {

@@ -1,4 +1,4 @@
-namespace Obledex
+namespace Delta
 {
     using System;
     using System.Runtime.InteropServices;

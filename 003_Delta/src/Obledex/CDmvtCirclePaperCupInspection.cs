@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Runtime.ExceptionServices;
 
-namespace Obledex
+namespace Delta
 {
 	[Serializable]
 	public partial class CDmvtCirclePaperCupInspection : CDmvtAlgoBase

@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-namespace Obledex
+namespace Delta
 {
 	public partial class CDmvtColorDistance
 	{

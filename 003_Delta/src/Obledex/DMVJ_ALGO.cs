@@ -1,7 +1,6 @@
 using System;
-using Obledex;
 using System.Runtime;
-namespace Obledex
+namespace Delta
 {
     #region Enum Data Types
     [Serializable]
