@@ -1,0 +1,19 @@
+// Stand-in for the native vision library beneath 003_Delta (namespace Delta). The one native API,
+// called there as Module1, NativeMethods, DmvtNative, MainDmvt or bare, is this class; each area
+// of it lives in its own Module1.<Area>.cs. Handles are GCHandles of the stand-in objects in
+// Toolkit.cs; results are 1 for success and 0 for failure.
+using System;
+using System.Runtime.InteropServices;
+
+namespace Delta
+{
+    public static unsafe partial class Module1
+    {
+        /// <summary>
+        /// Buffers the caller frees with Marshal.FreeHGlobal.
+        /// </summary>
+        public static IntPtr wi(uint size) => Marshal.AllocHGlobal((int)size);
+
+        public static IntPtr AllocateBuffer(uint size) => Marshal.AllocHGlobal((int)size);
+    }
+}
