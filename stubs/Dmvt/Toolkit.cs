@@ -77,7 +77,7 @@ namespace Delta
         internal static int DeSerializing(void* handle, int len, sbyte* buf)
         {
             ParamBlock block = Handle.Get<ParamBlock>(handle);
-            if (block == null || (buf == null && len > 0) || len < 0)
+            if (block == null || buf == null || len < 0)
                 return 0;
             try
             {
