@@ -1,7 +1,7 @@
 // Stand-in for the native vision library beneath 003_Delta (namespace Delta). The one native API,
 // called there as Module1, NativeMethods, DmvtNative, MainDmvt or bare, is this class; each area
-// of it lives in its own Module1.<Area>.cs. Handles are GCHandles of the stand-in objects in
-// Toolkit.cs; results are 1 for success and 0 for failure.
+// of it lives in its own Module1.<Area>.cs. Handles are GCHandles (Toolkit.cs) of the stand-in
+// objects: NativeImage, NativeBox and the ParamBlock classes. Results are 1 for success, 0 for failure.
 using System;
 using System.Runtime.InteropServices;
 
