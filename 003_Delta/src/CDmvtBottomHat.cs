@@ -11,7 +11,7 @@ namespace Delta
     /// as ParameterLen/Parameters.
     /// </summary>
     [Serializable]
-    public class CDmvtBottomHat : CDmvtFilterRoi
+    public partial class CDmvtBottomHat : CDmvtFilterRoi
     {
         [NonSerialized]
         private unsafe void* mParam;

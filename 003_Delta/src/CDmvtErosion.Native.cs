@@ -1,0 +1,49 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Delta
+{
+    public partial class CDmvtErosion
+    {
+        /// <summary>
+        /// Creates the native param block; throws when it cannot, so that the constructors release
+        /// what the base holds.
+        /// </summary>
+        unsafe void Initialize()
+        {
+            mParam = Module1.dmvtErosionParamCreate();
+            if (mParam == null)
+            {
+                throw new OutOfMemoryException();
+            }
+        }
+
+        unsafe en_DMVT_FILTER_SCAN_DIR GetScanDir()
+        {
+            return Module1.dmvtErosionParamGetScanDir(mParam);
+        }
+
+        unsafe en_DMVT_FILTER_MASK_TYPE GetMaskSize()
+        {
+            return Module1.dmvtErosionParamGetMaskType(mParam);
+        }
+
+        unsafe int GetParamSerializingLen()
+        {
+            return Module1.dmvtErosionParamGetSerializingLen(mParam);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        unsafe bool ParamDeSerializing(int len, byte[] input)
+        {
+            if ((input == null) || (len < 0) || (input.Length < len))
+            {
+                return false;
+            }
+            fixed (byte* buf = input)
+            {
+                return Module1.dmvtErosionParamDeSerializing(mParam, len, (sbyte*)buf) == 1;
+            }
+        }
+    }
+}
