@@ -11,7 +11,7 @@ namespace Delta
     /// as ParameterLen/Parameters.
     /// </summary>
     [Serializable]
-    public class CDmvtBrightness : CDmvtFilterRoi
+    public partial class CDmvtBrightness : CDmvtFilterRoi
     {
         [NonSerialized]
         private unsafe void* mParam;

@@ -8,7 +8,7 @@ namespace Delta
     /// under "ParameterLen" and "Parameters".
     /// </summary>
     [Serializable]
-    public class CDmvtColorToGray : CDmvtFilterBase
+    public partial class CDmvtColorToGray : CDmvtFilterBase
     {
         #region --- Handle ---
 

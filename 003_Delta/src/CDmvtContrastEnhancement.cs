@@ -8,7 +8,7 @@ namespace Delta
     /// serialized alongside the parameters.
     /// </summary>
     [Serializable]
-    public class CDmvtContrastEnhancement : Delta.CDmvtFilterRoi
+    public partial class CDmvtContrastEnhancement : Delta.CDmvtFilterRoi
     {
         #region --- Handle ---
 

@@ -133,7 +133,7 @@ namespace Delta
     /// （4）注意：对于复合类型的外部存储的成员参数，需要另外继承编写ISerializable的GetObjectData函数；
     /// </summary>
     [Serializable]
-    public class CDmvtGrayLevelAssign : CDmvtFilterRoi
+    public partial class CDmvtGrayLevelAssign : CDmvtFilterRoi
     {
         #region Variable Parameter
 

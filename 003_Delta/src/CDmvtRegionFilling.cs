@@ -2,7 +2,7 @@ namespace Delta {
     using System;
     using System.Runtime.Serialization;
 
-    [Serializable]public class CDmvtRegionFilling : CDmvtFilterRoi
+    [Serializable]public partial class CDmvtRegionFilling : CDmvtFilterRoi
     {
         private bool mFillOuter;
 

@@ -10,7 +10,7 @@ namespace Delta
     /// native block and serializes each value under its own name.
     /// </summary>
     [Serializable]
-    public class CDmvtShadingRemoval : CDmvtFilterRoi
+    public partial class CDmvtShadingRemoval : CDmvtFilterRoi
     {
         private int mGain;
         private int mMode;

@@ -1,0 +1,64 @@
+using System;
+using System.Runtime.InteropServices;
+using DmvtNative = Delta.Module1;
+
+namespace Delta
+{
+	public partial class CDmvtSubtraction
+	{
+		/// <summary>
+		/// Creates the native param block and bounding box and the output images; throws when the
+		/// native side cannot, so that the constructors release what the base holds.
+		/// </summary>
+		private unsafe void Initialize()
+		{
+			this.mParam = DmvtNative.dmvtSubtractionParamCreate();
+			this.mBbox = DmvtNative.dmvtBBoxCreate();
+			this.mOutputImage = new CDmvtImage();
+			this.mOutputImageMask = new CDmvtImage();
+			if (this.mParam == null || this.mBbox == null)
+			{
+				throw new OutOfMemoryException();
+			}
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		private unsafe bool GetXY(ref float x, ref float y)
+		{
+			return DmvtNative.dmvtSubtractionParamGetXY(this.mParam, ref x, ref y) == 1u;
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		private unsafe bool GetOffset(ref float x, ref float y, ref float theta)
+		{
+			return DmvtNative.dmvtSubtractionParamGetOffset(this.mParam, ref x, ref y, ref theta) == 1u;
+		}
+
+		private unsafe en_DMVT_SUBTRACTION_METHOD GetMethod()
+		{
+			return DmvtNative.dmvtSubtractionParamGetMethod(this.mParam);
+		}
+
+		private unsafe int GetFilterCnt()
+		{
+			return DmvtNative.dmvtSubtractionParamGetOpeningCnt(this.mParam);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		private unsafe bool SetBBox(short x, short y, short w, short h)
+		{
+			return DmvtNative.dmvtBBoxSet(this.mBbox, x, y, w, h) == 1u;
+		}
+
+		private unsafe int GetParamSerializingLen()
+		{
+			return DmvtNative.dmvtSubtractionParamGetSerializingLen(this.mParam);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		private unsafe bool ParamDeSerializing(int len, byte[] input)
+		{
+			return NativeParamBytes.DeSerializing(len, input, (n, buf) => DmvtNative.dmvtSubtractionParamDeSerializing(this.mParam, n, buf));
+		}
+	}
+}
