@@ -15,6 +15,8 @@ namespace DeltaViewer.View
 			// The view model gets callbacks for opening the dialogs and doesn't reference window
 			// types.
 			DataContext = new ViewModel.MainWindow(OpenImageSaveConfigWindow, ImageSaved);
+			// The title bar's "Save to..." button opens the image save configuration.
+			btnSaveTo.SetBinding(Button.CommandProperty, "ImageSaveConfig");
 		}
 
 		private void OpenImageSaveConfigWindow(ImageSaveConfigData windowViewModel)

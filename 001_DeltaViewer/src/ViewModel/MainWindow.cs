@@ -49,7 +49,6 @@ namespace DeltaViewer.ViewModel
         public CameraDevice SelectingDevice
         {
             get { return selectingDevice; }
-            private
             set
             {
                 selectingDevice = value;
