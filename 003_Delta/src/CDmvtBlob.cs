@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 namespace Delta
 {
     [Serializable]
-    public class CDmvtBlob : CDmvtAlgoBase
+    public partial class CDmvtBlob : CDmvtAlgoBase
     {
         [NonSerialized]
         unsafe private void* mBbox = null;

@@ -10,7 +10,7 @@ namespace Delta {
   /// choice; all are saved and restored through ISerializable.
   /// </summary>
   [Serializable]
-  public class CDmvtBlobFilter : CDmvtFilterRoi {
+  public partial class CDmvtBlobFilter : CDmvtFilterRoi {
     private uint mAreaLower;
 
     private uint mAreaUpper;

@@ -12,7 +12,7 @@ namespace Delta
     /// GetObjectData.
     /// </summary>
     [Serializable]
-    public class CDmvtBlobMatch : CDmvtModelBase
+    public partial class CDmvtBlobMatch : CDmvtModelBase
     {
         /// <summary>
         /// Raw native pointers are excluded from serialization. Each is freed and set to null only

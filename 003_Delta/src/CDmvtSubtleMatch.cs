@@ -590,7 +590,7 @@ namespace Delta
 					byte[] array2 = new byte[modelSerializingLen];
 					if (array2 != null)
 					{
-						base.ModelSerializing(array2);
+						this.ModelSerializing(array2);
 						info.AddValue("ShapeModel", array2, array2.GetType());
 					}
 				}

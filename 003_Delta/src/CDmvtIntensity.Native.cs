@@ -1,0 +1,66 @@
+namespace Delta
+{
+	using System;
+	using System.Runtime.InteropServices;
+
+	using NativeMethods = Delta.Module1;
+
+	public partial class CDmvtIntensity
+	{
+		/// <summary>
+		/// Creates the native param block and output and the transform; throws when a handle cannot
+		/// be made, so that the constructors release what was made.
+		/// </summary>
+		unsafe void Initialize()
+		{
+			mParam = NativeMethods.dmvtIntensityParamCreate();
+			mOutput = NativeMethods.dmvtIntensityOutputCreate();
+			mTrans = new CDmvtRigidTrans();
+			if ((mParam == null) || (mOutput == null))
+			{
+				throw new OutOfMemoryException();
+			}
+		}
+
+		unsafe int GetParamSerializingLen()
+		{
+			return NativeMethods.dmvtIntensityParamGetSerializingLen(mParam);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		unsafe bool ParamDeSerializing(int len, byte[] input)
+		{
+			if ((input == null) || (len < 0) || (input.Length < len))
+			{
+				return false;
+			}
+			fixed (byte* buf = input)
+			{
+				return NativeMethods.dmvtIntensityParamDeSerializing(mParam, len, (sbyte*)buf) == 1;
+			}
+		}
+
+		/// <summary>
+		/// The native box is made on first use.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		unsafe bool SetBBox(short x, short y, short w, short h)
+		{
+			if (mBbox == null)
+			{
+				mBbox = NativeMethods.dmvtBBoxCreate();
+			}
+			return NativeMethods.dmvtBBoxSet(mBbox, x, y, w, h) == 1;
+		}
+
+		/// <summary>
+		/// Measures the gray pixels of gray inside the box where mask is not 0 (the mask is already
+		/// placed by trans) into the native output; false when there are none.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		unsafe bool Execute(CDmvtImage gray, CDmvtImage mask, CDmvtRigidTrans trans)
+		{
+			return NativeMethods.dmvtRunIntensity(gray.GetHandle(), mask.GetHandle(), mBbox, mParam, mOutput) == 1;
+		}
+	};
+}

@@ -1,0 +1,116 @@
+using System;
+using System.Runtime.InteropServices;
+using static Delta.Module1;
+
+namespace Delta
+{
+    public partial class CDmvtStain
+    {
+        /// <summary>
+        /// Creates the native param block and output and the transform; throws when a handle cannot
+        /// be made, so that the constructors release what was made.
+        /// </summary>
+        private unsafe void Initialize()
+        {
+            mParam = dmvtStainParamCreate();
+            mOutput = dmvtStainOutputCreate();
+            mTrans = new CDmvtRigidTrans();
+            if (mParam == null || mOutput == null)
+            {
+                throw new OutOfMemoryException();
+            }
+        }
+
+        private unsafe int GetSortCriteria()
+        {
+            return dmvtStainParamGetSortCriteria(mParam);
+        }
+
+        private unsafe int GetScanType()
+        {
+            return dmvtStainParamGetScanType(mParam);
+        }
+
+        private unsafe byte GetThreshold()
+        {
+            return dmvtStainParamGetThreshold(mParam);
+        }
+
+        private unsafe bool GetBlockSize(ref int width, ref int length)
+        {
+            fixed (int* w = &width, h = &length)
+            {
+                return dmvtStainParamGetBlockSize(mParam, w, h) == 1;
+            }
+        }
+
+        private unsafe int GetBlockShift()
+        {
+            return dmvtStainParamGetBlockShift(mParam);
+        }
+
+        private unsafe int GetTargetCnt()
+        {
+            return dmvtStainParamGetTargetCnt(mParam);
+        }
+
+        private unsafe int GetMinArea()
+        {
+            return dmvtStainParamGetMinArea(mParam);
+        }
+
+        private unsafe Int32 GetParamSerializingLen()
+        {
+            return dmvtStainParamGetSerializingLen(mParam);
+        }
+
+        private unsafe bool ParamDeSerializing(Int32 length, byte[] input)
+        {
+            if (input == null || length < 0 || input.Length < length)
+            {
+                return false;
+            }
+            fixed (byte* buf = input)
+            {
+                return dmvtStainParamDeSerializing(mParam, length, (sbyte*)buf) == 1;
+            }
+        }
+
+        /// <summary>
+        /// The native box is made on first use.
+        /// </summary>
+        private unsafe bool SetBBox(Int16 x, Int16 y, Int16 w, Int16 h)
+        {
+            if (mBbox == null)
+            {
+                mBbox = dmvtBBoxCreate();
+            }
+            return dmvtBBoxSet(mBbox, x, y, w, h) == 1;
+        }
+
+        /// <summary>
+        /// Searches the stains of gray inside the box where mask is not 0; the mask, drawn from the
+        /// search regions that roi leads, is already placed by trans.
+        /// </summary>
+        private unsafe bool Execute(CDmvtImage gray, CDmvtImage mask, CDmvtRoi roi, CDmvtRigidTrans trans)
+        {
+            return dmvtRunStain(gray.GetHandle(), mask.GetHandle(), mBbox, mParam, mOutput) == 1;
+        }
+
+        private unsafe Int32 GetElemSize()
+        {
+            return dmvtStainOutputGetSize(mOutput);
+        }
+
+        /// <summary>
+        /// Stain idx of the last run; an out-of-range idx gives an element of zeros.
+        /// </summary>
+        public unsafe CDmvtStainElem GetElem(int idx)
+        {
+            float x = 0, y = 0;
+            int area = 0, total = 0, target = 0;
+            dmvtStainOutputGetElem(mOutput, idx, &x, &y, &area, &total, &target);
+            return new CDmvtStainElem(x, y, area, total, target);
+        }
+    }
+}
