@@ -84,7 +84,7 @@ namespace Delta
         public static int dmvtSubtleMatchOutputGetSize(void* output) => Handle.Get<SubtleMatchOutput>(output)?.Defects.Count ?? 0;
 
         /// <summary>
-        /// Writes defect idx as 7 ints: centre x, y (rounded), box x, y, w, h, area.
+        /// Writes defect idx as 7 ints: centre x, y (rounded half up), box x, y, w, h, area.
         /// </summary>
         public static int dmvtSubtleMatchOutputGetElem(void* output, int idx, int* values)
         {
@@ -92,7 +92,7 @@ namespace Delta
             if (o == null || values == null || idx < 0 || idx >= o.Defects.Count)
                 return 0;
             Component c = o.Defects[idx];
-            int[] v = { (int)Math.Round(c.CenterX), (int)Math.Round(c.CenterY), c.MinX, c.MinY, c.MaxX - c.MinX + 1, c.MaxY - c.MinY + 1, c.Area };
+            int[] v = { (int)Math.Floor(c.CenterX + 0.5), (int)Math.Floor(c.CenterY + 0.5), c.MinX, c.MinY, c.MaxX - c.MinX + 1, c.MaxY - c.MinY + 1, c.Area };
             for (int i = 0; i < v.Length; i++)
                 values[i] = v[i];
             return 1;
