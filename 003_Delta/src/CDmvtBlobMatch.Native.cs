@@ -107,7 +107,7 @@ namespace Delta
         {
             if (img == null || mask == null)
                 return false;
-            mModel = Module1.dmvtBlobMatchTrain(img.GetHandle(), mask.GetHandle(), mBbox, mParam);
+            mModel = Module1.dmvtBlobMatchTrain(img.GetHandle(), mask.GetHandle(), mBbox);
             ModelIsValid = mModel != null;
             return ModelIsValid;
         }
