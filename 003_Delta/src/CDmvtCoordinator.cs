@@ -336,7 +336,7 @@ namespace Delta
         /// throwing. The conditions short-circuit, so the model handle is requested only for a
         /// valid calibrator.
         /// </summary>
-        public bool AddToCoordinatorModelList(CDmvtCalibrator param)
+        public unsafe bool AddToCoordinatorModelList(CDmvtCalibrator param)
         {
             if (param != null && this.mCoordinatorModelList != IntPtr.Zero && param.ModelIsValid && Module1.dmvtCoorCaliModelAdd(this.mCoordinatorModelList, param.GetCoorCalibrationModelHandle()) == 1)
             {
