@@ -26,6 +26,19 @@ namespace Delta
             mEnd_angle = end_angle;
         }
 
+        /// <summary>
+        /// What SetRoi set, for the runs that scan along the radii.
+        /// </summary>
+        internal void GetRoi(out int cx, out int cy, out int inner_radius, out int outer_radius, out float start_angle, out float end_angle)
+        {
+            cx = mCx;
+            cy = mCy;
+            inner_radius = mInner_radius;
+            outer_radius = mOuter_radius;
+            start_angle = mStart_angle;
+            end_angle = mEnd_angle;
+        }
+
         internal override RectangleF GetLocalBounds()
         {
             return Around(mCx, mCy, mOuter_radius);

@@ -8,7 +8,7 @@ namespace Delta
     using System.Runtime.ExceptionServices;
 
     [Serializable]
-    public class CDmvtCircleFitting : CDmvtAlgoBase
+    public partial class CDmvtCircleFitting : CDmvtAlgoBase
     {
         /// <summary>
         /// The tracer is not serialized as a field. Its state is written through GetObjectData

@@ -11,7 +11,7 @@ namespace Delta
     /// default serialization. GetObjectData writes its state explicitly, behind an "Exist" flag.
     /// </summary>
     [Serializable()]
-    public class CDmvtLineFitting : CDmvtAlgoBase
+    public partial class CDmvtLineFitting : CDmvtAlgoBase
     {
         [NonSerialized()]
         private CDmvtEdgePosTracing mParam;

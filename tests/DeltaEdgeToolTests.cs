@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using Delta;
+using Xunit;
+
+namespace Tests
+{
+    public class DeltaEdgeToolTests
+    {
+        /// <summary>
+        /// A w x h gray image that is 0 where f(x, y) is -0.5 or less, 200 where it is 0.5 or more and
+        /// runs linearly between: an edge placed to a fraction of a pixel where f is 0.
+        /// </summary>
+        internal static CDmvtImage Shade(int w, int h, Func<float, float, float> f)
+        {
+            var pixels = new byte[w * h];
+            for (int i = 0; i < pixels.Length; i++)
+                pixels[i] = (byte)Math.Round(200 * Math.Min(1, Math.Max(0, f(i % w, i / w) + 0.5)));
+            return DeltaImageTests.Gray(w, h, pixels);
+        }
+
+        internal static T RoundTrip<T>(T obj)
+        {
+            var stream = new MemoryStream();
+            new BinaryFormatter().Serialize(stream, obj);
+            stream.Position = 0;
+            return (T)new BinaryFormatter().Deserialize(stream);
+        }
+
+        private static float Disc(float x, float y, float cx, float cy, float r) =>
+            r - (float)Math.Sqrt((x - cx) * (x - cx) + (y - cy) * (y - cy));
+
+        private static void AssertLine(CDmvtLineFitting fit, CDMVT_LINE_EQUATION_TYPE type, float a, float b)
+        {
+            CDMVT_LINE_EQUATION_TYPE t;
+            float fa, fb, angle;
+            fit.GetLineFittingOutput(out t, out fa, out fb, out angle);
+            Assert.Equal(type, t);
+            Assert.Equal(a, fa, 2);
+            Assert.Equal(b, fb, 1);
+        }
+
+        [Fact]
+        public void LineFittingFitsASlantedEdgeWhereverTheMovePlacesIt()
+        {
+            using (var fit = new CDmvtLineFitting())
+            using (CDmvtImage img = Shade(24, 20, (x, y) => x - (0.25f * y + 6.3f)))
+            using (CDmvtImage moved = Shade(24, 20, (x, y) => x - (0.25f * y + 9.3f)))
+            {
+                Assert.False(fit.AddSearchROI(new CDmvtRingRoi(5, 5, 1, 3)));
+                Assert.True(fit.AddSearchROI(new CDmvtRectRoi(2, 2, 18, 16)));
+                Assert.False(fit.Execute(img, null));
+                fit.EdgeType = CDMVT_EDGE_TRACE_DIR.DARK_TO_LIGHT;
+                Assert.True(fit.Execute(img, null));
+                // Lines 4 wide, 1 apart, across rows 2 to 17: their middles run from row 3.5 to 15.5.
+                Assert.Equal(13, fit.ProfileNumber);
+                Assert.Equal(13, fit.ValidNumber);
+                Assert.Equal(3.5f, fit.CloneValidPoint()[0].Y, 3);
+                Assert.Equal(0.25f * 3.5f + 6.3f - 2, fit.CloneValidPointToRefPointDistance()[0], 1);
+                AssertLine(fit, CDMVT_LINE_EQUATION_TYPE.X_EQUAL_AY_ADD_B, 0.25f, 6.3f);
+                Assert.True(fit.Execute(moved, new CDmvtRigidTrans(DMVT_REF_MODE.SAME_SRC, 3, 0, 0, 0, 0, 0, 0)));
+                AssertLine(fit, CDMVT_LINE_EQUATION_TYPE.X_EQUAL_AY_ADD_B, 0.25f, 9.3f);
+                // From right to left the edge is light to dark.
+                fit.ScanDir = CDMVT_LINE_SCAN_DIR.RIGHT_TO_LEFT;
+                Assert.False(fit.Execute(img, null));
+                fit.EdgeType = CDMVT_EDGE_TRACE_DIR.LIGHT_TO_DARK;
+                Assert.True(fit.Execute(img, null));
+                AssertLine(fit, CDMVT_LINE_EQUATION_TYPE.X_EQUAL_AY_ADD_B, 0.25f, 6.3f);
+            }
+        }
+
+        [Fact]
+        public void LineFittingFindsAThinLineAndAHorizontalEdge()
+        {
+            var pixels = Enumerable.Repeat((byte)200, 20 * 12).ToArray();
+            for (int y = 0; y < 12; y++)
+                pixels[y * 20 + 10] = 0;
+            using (var fit = new CDmvtLineFitting())
+            using (CDmvtImage img = DeltaImageTests.Gray(20, 12, pixels))
+            using (CDmvtImage edge = Shade(20, 12, (x, y) => y - 5.6f))
+            {
+                fit.AddSearchROI(new CDmvtRectRoi(2, 1, 16, 10));
+                fit.SmoothLevel = 1;
+                Assert.True(fit.Execute(img, null));
+                AssertLine(fit, CDMVT_LINE_EQUATION_TYPE.X_EQUAL_AY_ADD_B, 0, 9.5f);
+                fit.FindThinLine = true;
+                Assert.True(fit.Execute(img, null));
+                AssertLine(fit, CDMVT_LINE_EQUATION_TYPE.X_EQUAL_AY_ADD_B, 0, 10);
+                fit.ProfileID = 2;
+                byte[] profile = fit.CloneValidPointProfile();
+                Assert.Equal(16, profile.Length);
+                Assert.Equal(new byte[] { 200, 0, 200 }, profile.Skip(7).Take(3));
+                fit.FindThinLine = false;
+                fit.EdgeType = CDMVT_EDGE_TRACE_DIR.DARK_TO_LIGHT;
+                fit.ScanDir = CDMVT_LINE_SCAN_DIR.UP_TO_DOWN;
+                Assert.True(fit.Execute(edge, null));
+                AssertLine(fit, CDMVT_LINE_EQUATION_TYPE.Y_EQUAL_AX_ADD_B, 0, 5.6f);
+            }
+        }
+
+        [Fact]
+        public void CircleFittingFitsADiscInARingAndInAnArc()
+        {
+            using (var ring = new CDmvtCircleFitting())
+            using (var arc = new CDmvtCircleFitting())
+            using (CDmvtImage img = Shade(40, 40, (x, y) => Disc(x, y, 19.5f, 20.25f, 10)))
+            using (CDmvtImage moved = Shade(40, 40, (x, y) => Disc(x, y, 22.5f, 20.25f, 10)))
+            {
+                Assert.False(ring.AddSearchROI(new CDmvtRectRoi(1, 1, 5, 5)));
+                Assert.True(ring.AddSearchROI(new CDmvtRingRoi(20, 20, 4, 16)));
+                Assert.True(ring.Execute(img, null));
+                float x, y;
+                Assert.True(ring.GetCircleXY(out x, out y));
+                Assert.Equal(19.5f, x, 0.1f);
+                Assert.Equal(20.25f, y, 0.1f);
+                Assert.Equal(10, ring.Radius, 0.1f);
+                Assert.InRange(ring.Roundness, 0, 0.3f);
+                // One radial line a pixel apart at radius 10, from 4 out to 16.
+                Assert.Equal(62, ring.ProfileNumber);
+                Assert.Equal(62, ring.ValidNumber);
+                Assert.All(ring.CloneValidPointToRefPointDistance(), d => Assert.InRange(d, 5, 7));
+                Assert.True(ring.Execute(moved, new CDmvtRigidTrans(DMVT_REF_MODE.SAME_SRC, 3, 0, 0, 0, 0, 0, 0)));
+                Assert.True(ring.GetCircleXY(out x, out y));
+                Assert.Equal(22.5f, x, 0.1f);
+                Assert.Equal(23, ((CDmvtRingRoi)ring.CloneRunTimeROI()[0]).X);
+
+                // The lower half, from the outside in: the edge is dark to light.
+                arc.AddSearchROI(new CDmvtArcRoi(20, 20, 4, 16, 0, 180));
+                arc.ScanDir = CDMVT_CIRCLE_SCAN_DIR.OUT_TO_CENTER;
+                Assert.False(arc.Execute(img, null));
+                arc.EdgeType = CDMVT_EDGE_TRACE_DIR.DARK_TO_LIGHT;
+                Assert.True(arc.Execute(img, null));
+                Assert.Equal(32, arc.ProfileNumber);
+                Assert.True(arc.GetCircleXY(out x, out y));
+                Assert.Equal(19.5f, x, 0.1f);
+                Assert.Equal(20.25f, y, 0.1f);
+            }
+        }
+
+        [Fact]
+        public void FittingsRunTheSameAfterABinaryFormatterRoundTrip()
+        {
+            using (CDmvtImage img = Shade(40, 40, (x, y) => Disc(x, y, 19.5f, 20.25f, 10)))
+            {
+                using (var line = new CDmvtLineFitting())
+                {
+                    line.AddSearchROI(new CDmvtRectRoi(2, 18, 14, 5));
+                    line.EdgeType = CDMVT_EDGE_TRACE_DIR.DARK_TO_LIGHT;
+                    line.BlockWidth = 2;
+                    using (CDmvtLineFitting copy = RoundTrip(line))
+                    {
+                        Assert.Equal(2, copy.BlockWidth);
+                        Assert.True(copy.Execute(img, null));
+                        Assert.Equal(4, copy.ValidNumber);
+                    }
+                }
+                using (var circle = new CDmvtCircleFitting())
+                {
+                    circle.AddSearchROI(new CDmvtRingRoi(20, 20, 4, 16));
+                    circle.StartAngle = 45;
+                    using (CDmvtCircleFitting copy = RoundTrip(circle))
+                    {
+                        Assert.Equal(45, copy.StartAngle);
+                        Assert.True(copy.Execute(img, null));
+                        Assert.Equal(10, copy.Radius, 0.1f);
+                        Assert.Equal(45, Math.Atan2(copy.CloneValidPoint()[0].Y - 20, copy.CloneValidPoint()[0].X - 20) * 180 / Math.PI, 0);
+                    }
+                }
+            }
+        }
+    }
+}
