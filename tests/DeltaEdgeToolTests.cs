@@ -172,5 +172,73 @@ namespace Tests
                 }
             }
         }
+        /// <summary>
+        /// A dark bar across a bright ground from row 7.5 to row 13.5 (moved down by dy), with the
+        /// caliper's regions on its top edge, its bottom edge and, for the base line, its top edge.
+        /// </summary>
+        private static CDmvtImage Bar(float dy) => Shade(30, 24, (x, y) => Math.Max(7.5f + dy - y, y - 13.5f - dy));
+
+        private static CDmvtCaliperTool Caliper()
+        {
+            var caliper = new CDmvtCaliperTool();
+            Assert.False(caliper.AddSearchROI(new CDmvtRectRoi(1, 1, 3, 3)));
+            caliper.AddSearchROI(new CDmvtRotRectRoi(10, 7, 4, 4, 0));
+            caliper.AddSearchROI(new CDmvtRotRectRoi(10, 14, 4, 4, 0));
+            caliper.AddSearchROI(new CDmvtRotRectRoi(20, 7, 4, 4, 0));
+            return caliper;
+        }
+
+        [Fact]
+        public void CaliperToolMeasuresTheDistanceBetweenTwoEdges()
+        {
+            using (CDmvtCaliperTool caliper = Caliper())
+            using (CDmvtImage img = Bar(0))
+            using (CDmvtImage moved = Bar(3))
+            {
+                Assert.False(caliper.Execute(img, null));
+                Assert.True(caliper.Train(img, DMVT_ALGO_CALIPER_TOOL_OBJECT_TYPE.BLACK, DMVT_ALGO_CALIPER_TOOL_SEARCH_DIR.INWARD));
+                Assert.True(caliper.ModelIsValid);
+                Assert.True(caliper.Execute(img, null));
+                CDmvtCaliperToolOutput output = caliper.GetOutput();
+                Assert.Equal(6, output.Node1ToNode2Dist, 0.01f);
+                Assert.Equal(new PointF(10, 7.5f), output.Node1);
+                Assert.Equal(new PointF(10, 13.5f), output.Node2);
+                Assert.Equal(new PointF(10, 7.5f), output.Point1);
+                // The measuring line x = 10, and the base line y = 7.5 at angle 0.
+                Assert.Equal(0, output.CoefficientB, 3);
+                Assert.Equal(0, output.CoefficientA * 10 + output.CoefficientC, 3);
+                Assert.Equal(6, output.Region1ValidPoint.Length);
+                CDmvtBaseLineDetectionOutput baseline = caliper.GetBaseLineOutput();
+                Assert.Equal(0, baseline.CoefficientA * 3 + baseline.CoefficientB * 7.5 + baseline.CoefficientC, 3);
+                Assert.Equal(0, baseline.BaseLineAngle, 3);
+                Assert.Equal(90, baseline.AnglePerpendicularToLine, 3);
+                Assert.Equal(new PointF(22.5f, 7.5f), baseline.ValidPoint.Last());
+
+                Assert.True(caliper.Execute(moved, new CDmvtRigidTrans(DMVT_REF_MODE.SAME_SRC, 0, 3, 0, 0, 0, 0, 0)));
+                Assert.Equal(6, caliper.GetOutput().Node1ToNode2Dist, 0.01f);
+                Assert.Equal(new PointF(10, 10.5f), caliper.GetOutput().Node1);
+                using (CDmvtCaliperTool copy = RoundTrip(caliper))
+                {
+                    Assert.True(copy.Execute(img, null));
+                    Assert.Equal(new PointF(10, 13.5f), copy.GetOutput().Node2);
+                }
+            }
+        }
+
+        [Fact]
+        public void CaliperToolSearchesThePolarityItsObjectAndDirectionGive()
+        {
+            using (CDmvtCaliperTool caliper = Caliper())
+            using (CDmvtImage img = Bar(0))
+            {
+                // Into a white object the edges would go dark to light; out of a black one they do.
+                Assert.False(caliper.Train(img, DMVT_ALGO_CALIPER_TOOL_OBJECT_TYPE.WHITE, DMVT_ALGO_CALIPER_TOOL_SEARCH_DIR.INWARD));
+                Assert.False(caliper.ModelIsValid);
+                Assert.False(caliper.Train(img, DMVT_ALGO_CALIPER_TOOL_OBJECT_TYPE.WHITE, DMVT_ALGO_CALIPER_TOOL_SEARCH_DIR.OUTWARD));
+                Assert.True(caliper.Train(img, DMVT_ALGO_CALIPER_TOOL_OBJECT_TYPE.BLACK, DMVT_ALGO_CALIPER_TOOL_SEARCH_DIR.OUTWARD));
+                Assert.True(caliper.Execute(img, null));
+                Assert.Equal(6, caliper.GetOutput().Node1ToNode2Dist, 0.01f);
+            }
+        }
     }
 }
