@@ -240,5 +240,61 @@ namespace Tests
                 Assert.Equal(6, caliper.GetOutput().Node1ToNode2Dist, 0.01f);
             }
         }
+        /// <summary>
+        /// Row y of img with '#' for 255, '.' for 0 and '?' for anything else.
+        /// </summary>
+        private static string Row(CDmvtImage img, int y) =>
+            new string(DeltaImageTests.Pixels(img).Skip(y * img.Width).Take(img.Width).Select(v => v == 255 ? '#' : v == 0 ? '.' : '?').ToArray());
+
+        /// <summary>
+        /// A 22 x 10 image with 3 pixel thick bars of 200, given as (first column, last column,
+        /// first row), each over 3 rows; the top-left pixel is 200 too.
+        /// </summary>
+        private static CDmvtImage Bars(params int[][] bars)
+        {
+            var pixels = new byte[22 * 10];
+            pixels[0] = 200;
+            foreach (int[] bar in bars)
+                for (int y = bar[2]; y < bar[2] + 3; y++)
+                    for (int x = bar[0]; x <= bar[1]; x++)
+                        pixels[y * 22 + x] = 200;
+            return DeltaImageTests.Gray(22, 10, pixels);
+        }
+
+        private static CDmvtImage Skeleton(CDmvtImage img, float distance, int link)
+        {
+            using (var skeleton = new CDmvtSkeletonPath())
+            {
+                skeleton.AddSearchROI(new CDmvtRectRoi(0, 1, 22, 9));
+                skeleton.DistanceThreshold = distance;
+                skeleton.LinkThreshold = link;
+                using (CDmvtSkeletonPath copy = RoundTrip(skeleton))
+                    Assert.True(copy.Execute(img));
+            }
+            return img;
+        }
+
+        [Fact]
+        public void SkeletonPathThinsJoinsAndPrunes()
+        {
+            // A bar with a spur below its middle: thinned to its middle row and a 2 pixel spur, which
+            // goes when branches must be 3 long. The pixel outside the region stays.
+            using (CDmvtImage img = Skeleton(Bars(new[] { 1, 20, 3 }, new[] { 10, 12, 6 }), 0, 0))
+            {
+                Assert.Equal("?.....................", Row(img, 0));
+                Assert.Equal("..#################...", Row(img, 4));
+                Assert.Equal("...........#..........", Row(img, 6));
+            }
+            using (CDmvtImage img = Skeleton(Bars(new[] { 1, 20, 3 }, new[] { 10, 12, 6 }), 3, 0))
+            {
+                Assert.Equal("..#################...", Row(img, 4));
+                Assert.Equal("......................", Row(img, 5));
+            }
+            // Two bars whose skeletons end 6 pixels apart: joined only when ends closer than 7 are.
+            using (CDmvtImage img = Skeleton(Bars(new[] { 1, 8, 3 }, new[] { 11, 20, 3 }), 0, 6))
+                Assert.Equal("..#####.....#######...", Row(img, 4));
+            using (CDmvtImage img = Skeleton(Bars(new[] { 1, 8, 3 }, new[] { 11, 20, 3 }), 0, 7))
+                Assert.Equal("..#################...", Row(img, 4));
+        }
     }
 }

@@ -1,0 +1,50 @@
+using System;
+using System.Runtime.InteropServices;
+using MainDmvt = Delta.Module1;
+
+namespace Delta
+{
+	public partial class CDmvtSkeletonPath
+	{
+		/// <summary>
+		/// Creates the native param block; throws when it cannot, so that the constructors release
+		/// what the base holds.
+		/// </summary>
+		unsafe private void Initialize()
+		{
+			mParam = MainDmvt.dmvtSkeletonPathParamCreate();
+			if (mParam == null)
+			{
+				throw new OutOfMemoryException();
+			}
+		}
+
+		unsafe private int GetParamSerializingLen()
+		{
+			return MainDmvt.dmvtSkeletonPathParamGetSerializingLen(mParam);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		unsafe private bool ParamDeSerializing(int len, Byte[] input)
+		{
+			if ((input == null) || (len < 0) || (input.Length < len))
+			{
+				return false;
+			}
+			fixed (byte* buf = input)
+			{
+				return MainDmvt.dmvtSkeletonPathParamDeSerializing(mParam, len, (sbyte*)buf) == 1;
+			}
+		}
+
+		/// <summary>
+		/// Turns the pixels inside the search regions, placed by the locate source, into the
+		/// skeleton of the objects there (255 on it, 0 off it).
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool Execute(CDmvtImage img)
+		{
+			return FilterProcess(img, GetLocateSource(), mParam);
+		}
+	};
+}
