@@ -296,5 +296,61 @@ namespace Tests
             using (CDmvtImage img = Skeleton(Bars(new[] { 1, 8, 3 }, new[] { 11, 20, 3 }), 0, 7))
                 Assert.Equal("..#################...", Row(img, 4));
         }
+        /// <summary>
+        /// A dark spring on white, 30 long and 12 deep, its outline 2 + |p mod 8 - 4| pixels in from
+        /// the top (from the left when transposed): peaks 2 in at 4, 12, 20 and 28, valleys 6 in at
+        /// 8, 16 and 24.
+        /// </summary>
+        private static CDmvtImage Spring(bool transposed)
+        {
+            var pixels = new byte[30 * 12];
+            for (int p = 0; p < 30; p++)
+                for (int d = 0; d < 12; d++)
+                    pixels[transposed ? p * 12 + d : d * 30 + p] = d >= 2 + Math.Abs(p % 8 - 4) ? (byte)0 : (byte)255;
+            return transposed ? DeltaImageTests.Gray(12, 30, pixels) : DeltaImageTests.Gray(30, 12, pixels);
+        }
+
+        [Fact]
+        public void SpringInspectionMeasuresPeaksOfTheOutline()
+        {
+            using (var spring = new CDmvtSpringInspection())
+            using (CDmvtImage img = Spring(false))
+            using (CDmvtImage transposed = Spring(true))
+            {
+                Assert.True(spring.Execute(img));
+                // Only the peaks at 12 and 20 have valleys on both sides.
+                List<CDmvtSpringHeightInfo> heights = spring.GetHeightElem();
+                Assert.Equal(2, heights.Count);
+                Assert.Equal(new PointF(12, 2), heights[0].Peak);
+                Assert.Equal(new PointF(8, 6), heights[0].Fit1);
+                Assert.Equal(new PointF(16, 6), heights[0].Fit2);
+                Assert.Equal(4, heights[0].Height, 3);
+                Assert.Equal(CDMVT_LINE_EQUATION.Y_EQUAL_AX_ADD_B, heights[0].Type);
+                Assert.Equal(6, heights[0].CoefficientB, 3);
+                Assert.Equal(new[] { 8f, 8f }, spring.GetThicknessElem().Select(t => t.Thickness));
+                Assert.Equal(new[] { 8f, 8f, 8f }, spring.GetWidthElem().Select(w => w.Width));
+                Assert.Equal(new PointF(28, 2), spring.GetWidthElem()[2].Peak2);
+
+                // Without the last peak and the first valley, only the peak at 20 keeps both.
+                spring.FirstPeakIgnorePos = CDMVT_SPRING_IGNORE_POS.End;
+                spring.FirstPeakIgnoreNum = 1;
+                spring.SecondPeakIgnoreNum = 1;
+                using (CDmvtSpringInspection copy = RoundTrip(spring))
+                {
+                    Assert.Equal(CDMVT_SPRING_IGNORE_POS.End, copy.FirstPeakIgnorePos);
+                    Assert.Equal(CDMVT_SPRING_IGNORE_POS.Start, copy.SecondPeakIgnorePos);
+                    Assert.True(copy.Execute(img));
+                    Assert.Equal(new PointF(20, 2), copy.GetHeightElem().Single().Peak);
+                    Assert.Equal(2, copy.GetWidthElem().Count);
+                    Assert.Single(copy.GetThicknessElem());
+                    copy.PeakDir = CDMVT_SPRING_PEAK_DIR.Vertical;
+                    Assert.True(copy.Execute(transposed));
+                    CDmvtSpringHeightInfo height = copy.GetHeightElem().Single();
+                    Assert.Equal(new PointF(2, 20), height.Peak);
+                    Assert.Equal(CDMVT_LINE_EQUATION.X_EQUAL_AY_ADD_B, height.Type);
+                    Assert.Equal(4, height.Height, 3);
+                }
+            }
+        }
     }
 }
