@@ -352,5 +352,56 @@ namespace Tests
                 }
             }
         }
+        /// <summary>
+        /// A 48 x 48 cup of gray 128 about (24, 24) with a bright seam 12 degrees wide at seam
+        /// degrees, from radius 9 to 17, a dark shadow 4 degrees wide beside it, and a dark 3 x 3
+        /// stain about (33, 33), 13 out at 45 degrees, when stained.
+        /// </summary>
+        private static CDmvtImage Cup(double seam, bool stained)
+        {
+            var pixels = new byte[48 * 48];
+            for (int i = 0; i < pixels.Length; i++)
+            {
+                int x = i % 48, y = i / 48;
+                double r = Math.Sqrt((x - 24) * (x - 24) + (y - 24) * (y - 24));
+                double off = ((Math.Atan2(y - 24, x - 24) * 180 / Math.PI - seam) % 360 + 540) % 360 - 180;
+                bool stain = stained && Math.Abs(x - 33) <= 1 && Math.Abs(y - 33) <= 1;
+                pixels[i] = r < 9 || r > 17 ? (byte)128 : Math.Abs(off) <= 6 ? (byte)255 : stain || (off > 6 && off <= 10) ? (byte)20 : (byte)128;
+            }
+            return DeltaImageTests.Gray(48, 48, pixels);
+        }
+
+        [Fact]
+        public void CirclePaperCupInspectionFindsTheSeamAndTheStains()
+        {
+            using (var cup = new CDmvtCirclePaperCupInspection())
+            using (CDmvtImage trained = Cup(90, false))
+            using (CDmvtImage img = Cup(0, true))
+            {
+                Assert.False(cup.AddSearchROI(new CDmvtCircleRoi(24, 24, 16)));
+                Assert.True(cup.AddSearchROI(new CDmvtRingRoi(24, 24, 10, 16)));
+                cup.LineLevel = 200;
+                cup.Threshold = 64;
+                cup.StainMaskRegionRange = 3;
+                cup.StainRegionWidth = 5;
+                cup.MinStainArea = 4;
+                Assert.False(cup.Execute(img, null));
+                Assert.True(cup.Train(trained));
+                using (CDmvtCirclePaperCupInspection copy = RoundTrip(cup))
+                {
+                    Assert.True(copy.Execute(img, null));
+                    CDmvtPaperCupLineDetection seam = copy.GetLineElem().Single();
+                    Assert.Equal(0, seam.Angle);
+                    Assert.Equal(new Point(37, 24), seam.LineRoiCenter);
+                    // The middle of the stain band, radius 10 to 14.
+                    Assert.Equal(new Point(36, 24), seam.LineMaskRoiCenter);
+                    // The shadow beside the seam is masked out.
+                    CDmvtCirclePaperCupDefectInfo stain = copy.GetDefectElem().Single();
+                    Assert.InRange(stain.X, 32.5f, 33.5f);
+                    Assert.InRange(stain.Y, 32.5f, 33.5f);
+                    Assert.InRange(stain.Area, 4, 12);
+                }
+            }
+        }
     }
 }
