@@ -403,5 +403,61 @@ namespace Tests
                 }
             }
         }
+        [Fact]
+        public void GeoLocatorMeasuresBetweenPointsFittedLinesAndCircles()
+        {
+            Assert.Equal(5, CDmvtGeoLocator.GetPointToPointDist(new PointF(0, 0), new PointF(3, 4)), 3);
+            Assert.Equal(45, CDmvtGeoLocator.GetAngle(new PointF(0, 0), new PointF(2, 2)), 2);
+            Assert.Equal(90, CDmvtGeoLocator.GetAngle(new PointF(1, 5), new PointF(1, 1)));
+            // The bright quadrant right of x = 8.3 and below y = 5.6.
+            using (var vertical = new CDmvtLineFitting())
+            using (var horizontal = new CDmvtLineFitting())
+            using (CDmvtImage img = Shade(24, 20, (x, y) => Math.Min(x - 8.3f, y - 5.6f)))
+            {
+                vertical.AddSearchROI(new CDmvtRectRoi(2, 10, 18, 8));
+                vertical.EdgeType = CDMVT_EDGE_TRACE_DIR.DARK_TO_LIGHT;
+                horizontal.AddSearchROI(new CDmvtRectRoi(12, 1, 10, 14));
+                horizontal.EdgeType = CDMVT_EDGE_TRACE_DIR.DARK_TO_LIGHT;
+                horizontal.ScanDir = CDMVT_LINE_SCAN_DIR.UP_TO_DOWN;
+                Assert.Null(CDmvtGeoLocator.GetLineIntersection(vertical, horizontal));
+                Assert.True(vertical.Execute(img, null));
+                Assert.True(horizontal.Execute(img, null));
+                Assert.Equal(new PointF(8.3f, 5.6f), CDmvtGeoLocator.GetLineIntersection(vertical, horizontal).Single());
+                Assert.Equal(new PointF(8.3f, 3), CDmvtGeoLocator.GetProjectPoint(vertical, new PointF(2, 3)));
+                Assert.Equal(2.6f, CDmvtGeoLocator.GetPointToLineDist(horizontal, new PointF(2, 3)), 3);
+            }
+            using (var left = new CDmvtCircleFitting())
+            using (var right = new CDmvtCircleFitting())
+            using (CDmvtImage img = Shade(42, 34, (x, y) => Math.Max(Disc(x, y, 10.5f, 12, 5), Disc(x, y, 30.5f, 22, 5))))
+            {
+                left.AddSearchROI(new CDmvtRingRoi(10, 12, 2, 8));
+                right.AddSearchROI(new CDmvtRingRoi(30, 22, 2, 8));
+                Assert.Equal(-1, CDmvtGeoLocator.GetPointToPointDist(left, right));
+                Assert.True(left.Execute(img, null));
+                Assert.True(right.Execute(img, null));
+                PointF middle = CDmvtGeoLocator.GetAvgCenter(left, right).Single();
+                Assert.Equal(20.5f, middle.X, 0.1f);
+                Assert.Equal(17, middle.Y, 0.1f);
+                Assert.Equal(Math.Sqrt(500), CDmvtGeoLocator.GetPointToPointDist(left, right), 0.1);
+                Assert.Equal(Math.Atan2(10, 20) * 180 / Math.PI, CDmvtGeoLocator.GetAngle(left, right), 0.2);
+            }
+        }
+
+        [Fact]
+        public void GeoRMSListsTheValuesAndTheDefectSegments()
+        {
+            var data = new List<CDmvtRootMeanSquare>
+            {
+                new CDmvtRootMeanSquare(0.5f, 0, 4, false), new CDmvtRootMeanSquare(2.5f, 5, 9, true),
+                new CDmvtRootMeanSquare(1, 10, 14, false), new CDmvtRootMeanSquare(3, 15, 19, true),
+            };
+            Assert.Equal(new[] { 0.5f, 2.5f, 1, 3 }, CDmvtGeoRMS.GetRootMeanSquare(data));
+            int[] start, end;
+            Assert.True(CDmvtGeoRMS.GetDefectPos(data, out start, out end));
+            Assert.Equal(new[] { 5, 15 }, start);
+            Assert.Equal(new[] { 9, 19 }, end);
+            Assert.False(CDmvtGeoRMS.GetDefectPos(data.Take(1).ToList(), out start, out end));
+            Assert.Null(start);
+        }
     }
 }
