@@ -45,12 +45,17 @@ namespace Delta
         /// <summary>
         /// A new model read from the len bytes that Serializing wrote; null when they do not fit.
         /// </summary>
-        public static void* dmvtCaliperToolModelDeSerializing(int len, sbyte* buf)
+        public static void* dmvtCaliperToolModelDeSerializing(int len, sbyte* buf) => DeSerialized(new CaliperModel(), len, buf);
+
+        /// <summary>
+        /// A handle of block with the len bytes in buf read into it; null when they do not fit it.
+        /// </summary>
+        private static void* DeSerialized(ParamBlock block, int len, sbyte* buf)
         {
-            void* model = Handle.New(new CaliperModel());
-            if (ParamBlock.DeSerializing(model, len, buf) == 1)
-                return model;
-            Handle.Free(model);
+            void* handle = Handle.New(block);
+            if (ParamBlock.DeSerializing(handle, len, buf) == 1)
+                return handle;
+            Handle.Free(handle);
             return null;
         }
 

@@ -65,14 +65,7 @@ namespace Delta
         /// <summary>
         /// A new model read from the len bytes that Serializing wrote; null when they do not fit.
         /// </summary>
-        public static void* dmvtCirclePaperCupModelDeSerializing(int len, sbyte* buf)
-        {
-            void* model = Handle.New(new CirclePaperCupModel());
-            if (ParamBlock.DeSerializing(model, len, buf) == 1)
-                return model;
-            Handle.Free(model);
-            return null;
-        }
+        public static void* dmvtCirclePaperCupModelDeSerializing(int len, sbyte* buf) => DeSerialized(new CirclePaperCupModel(), len, buf);
 
         public static void dmvtCirclePaperCupModelFree(void* model) => Handle.Free(model);
 
