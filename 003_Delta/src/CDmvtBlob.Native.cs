@@ -24,10 +24,7 @@ namespace Delta
         [return: MarshalAsAttribute(UnmanagedType.U1)]
         unsafe private bool ParamDeSerializing(int len, byte[] input)
         {
-            if (input == null || len < 0 || input.Length < len)
-                return false;
-            fixed (byte* buf = input)
-                return Module1.dmvtBlobParamDeSerializing(mParam, len, (sbyte*)buf) == 1;
+            return NativeParamBytes.DeSerializing(len, input, (n, buf) => Module1.dmvtBlobParamDeSerializing(mParam, n, buf));
         }
         [return: MarshalAsAttribute(UnmanagedType.U1)]
         unsafe private bool GetGrayThresh(ref byte lower, ref byte upper)

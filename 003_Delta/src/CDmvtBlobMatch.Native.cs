@@ -63,10 +63,7 @@ namespace Delta
         [return: MarshalAs(UnmanagedType.U1)]
         private unsafe bool ParamDeSerializing(int Size, byte[] Data)
         {
-            if (Data == null || Size < 0 || Data.Length < Size)
-                return false;
-            fixed (byte* Buff = Data)
-                return Module1.dmvtBlobMatchParamDeSerializing(mParam, Size, (sbyte*)Buff) == 1;
+            return NativeParamBytes.DeSerializing(Size, Data, (n, buf) => Module1.dmvtBlobMatchParamDeSerializing(mParam, n, buf));
         }
 
         private unsafe int GetModelSerializingLen()

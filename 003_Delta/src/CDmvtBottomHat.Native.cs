@@ -36,14 +36,7 @@ namespace Delta
         [return: MarshalAs(UnmanagedType.U1)]
         unsafe bool ParamDeSerializing(int len, byte[] input)
         {
-            if ((input == null) || (len < 0) || (input.Length < len))
-            {
-                return false;
-            }
-            fixed (byte* buf = input)
-            {
-                return Module1.dmvtBottomHatParamDeSerializing(mParam, len, (sbyte*)buf) == 1;
-            }
+            return NativeParamBytes.DeSerializing(len, input, (n, buf) => Module1.dmvtBottomHatParamDeSerializing(mParam, n, buf));
         }
     }
 }

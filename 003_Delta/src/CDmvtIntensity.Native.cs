@@ -30,14 +30,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe bool ParamDeSerializing(int len, byte[] input)
 		{
-			if ((input == null) || (len < 0) || (input.Length < len))
-			{
-				return false;
-			}
-			fixed (byte* buf = input)
-			{
-				return NativeMethods.dmvtIntensityParamDeSerializing(mParam, len, (sbyte*)buf) == 1;
-			}
+			return NativeParamBytes.DeSerializing(len, input, (n, buf) => NativeMethods.dmvtIntensityParamDeSerializing(mParam, n, buf));
 		}
 
 		/// <summary>

@@ -33,14 +33,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe bool ParamDeSerializing(int len, byte[] input)
 		{
-			if ((input == null) || (len < 0) || (input.Length < len))
-			{
-				return false;
-			}
-			fixed (byte* buf = input)
-			{
-				return NativeMethods.dmvtLaplacianParamDeSerializing(mParam, len, (sbyte*)buf) == 1;
-			}
+			return NativeParamBytes.DeSerializing(len, input, (n, buf) => NativeMethods.dmvtLaplacianParamDeSerializing(mParam, n, buf));
 		}
 	}
 }

@@ -27,14 +27,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe private bool ParamDeSerializing(int len, Byte[] input)
 		{
-			if ((input == null) || (len < 0) || (input.Length < len))
-			{
-				return false;
-			}
-			fixed (byte* buf = input)
-			{
-				return MainDmvt.dmvtSkeletonPathParamDeSerializing(mParam, len, (sbyte*)buf) == 1;
-			}
+			return NativeParamBytes.DeSerializing(len, input, (n, buf) => MainDmvt.dmvtSkeletonPathParamDeSerializing(mParam, n, buf));
 		}
 
 		/// <summary>

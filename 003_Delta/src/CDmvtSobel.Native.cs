@@ -37,14 +37,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe bool ParamDeSerializing(int len, byte[] input)
 		{
-			if ((input == null) || (len < 0) || (input.Length < len))
-			{
-				return false;
-			}
-			fixed (byte* buf = input)
-			{
-				return MainDmvt.dmvtSobelParamDeSerializing(mParam, len, (sbyte*)buf) == 1;
-			}
+			return NativeParamBytes.DeSerializing(len, input, (n, buf) => MainDmvt.dmvtSobelParamDeSerializing(mParam, n, buf));
 		}
 	}
 }

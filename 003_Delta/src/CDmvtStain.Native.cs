@@ -66,14 +66,7 @@ namespace Delta
 
         private unsafe bool ParamDeSerializing(Int32 length, byte[] input)
         {
-            if (input == null || length < 0 || input.Length < length)
-            {
-                return false;
-            }
-            fixed (byte* buf = input)
-            {
-                return dmvtStainParamDeSerializing(mParam, length, (sbyte*)buf) == 1;
-            }
+            return NativeParamBytes.DeSerializing(length, input, (n, buf) => dmvtStainParamDeSerializing(mParam, n, buf));
         }
 
         /// <summary>

@@ -69,14 +69,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool ParamDeSerializing(int len, byte[] input)
 		{
-			if (input == null || len < 0 || input.Length < len)
-			{
-				return false;
-			}
-			fixed (byte* buf = input)
-			{
-				return DmvtNative.dmvtSubtleMatchParamDeSerializing(this.mParam, len, (sbyte*)buf) == 1;
-			}
+			return NativeParamBytes.DeSerializing(len, input, (n, buf) => DmvtNative.dmvtSubtleMatchParamDeSerializing(this.mParam, n, buf));
 		}
 
 		private unsafe int GetModelSerializingLen()
