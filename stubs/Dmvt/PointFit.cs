@@ -5,6 +5,7 @@
 // blocks write a point as its two doubles.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 
 namespace Delta
@@ -109,20 +110,15 @@ namespace Delta
         }
 
         /// <summary>
-        /// The centre of the circle through points, fitted as x^2 + y^2 + D x + E y + F = 0; null
-        /// with fewer than three points or when they lie on a line.
+        /// The centre of the least-squares circle through points (Fit.Circle); null with fewer than
+        /// three points or when they lie on a line.
         /// </summary>
         internal static (double X, double Y)? Circle(IList<(double X, double Y)> points)
         {
-            var rows = new List<double[]>();
-            var rhs = new List<double>();
+            var pts = new List<PointF>();
             foreach (var p in points)
-            {
-                rows.Add(new[] { p.X, p.Y, 1 });
-                rhs.Add(-(p.X * p.X + p.Y * p.Y));
-            }
-            double[] s = points.Count < 3 ? null : LeastSquares(rows, rhs);
-            return s == null ? ((double, double)?)null : (-s[0] / 2, -s[1] / 2);
+                pts.Add(new PointF((float)p.X, (float)p.Y));
+            return Fit.Circle(pts, out float x, out float y, out _) ? (x, y) : ((double, double)?)null;
         }
 
         /// <summary>
