@@ -95,14 +95,19 @@ namespace Tests
             }
         }
 
-        [Fact(Timeout = 10000)]
-        public async Task ServerResetRaisesDisconnectEvent()
+        [Theory(Timeout = 10000)]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async Task ServerResetOrCloseRaisesDisconnectEvent(bool reset)
         {
             await Task.Yield();
             var raised = new ManualResetEventSlim();
             client.DisconnectEvent += (s, e) => raised.Set();
             Socket server = ConnectAndAccept();
-            server.LingerState = new LingerOption(true, 0);
+            if (reset)
+            {
+                server.LingerState = new LingerOption(true, 0);
+            }
             server.Close();
             Assert.True(raised.Wait(5000));
         }

@@ -207,8 +207,8 @@ namespace EvroVan
                     SocketPacketClient packet = (SocketPacketClient)asyn.AsyncState;
                     int bufferCnt = packet.CurrentSocket.EndReceive(asyn);
 
-                    // Zero bytes means the peer closed the connection; the socket is dropped here
-                    // without raising DisconnectEvent.
+                    // Zero bytes means the peer closed the connection; the socket is dropped and
+                    // DisconnectEvent raised.
                     if (bufferCnt != 0 && packet.CurrentSocket.Connected)
                     {
                         // Any bytes arriving while a send is pending count as the reply; their
@@ -227,6 +227,7 @@ namespace EvroVan
                     {
                         clientSocket?.Close();
                         clientSocket = null;
+                        DisconnectEvent?.Invoke(this, EventArgs.Empty);
                     }
                 }
                 catch (ObjectDisposedException disposedE)
