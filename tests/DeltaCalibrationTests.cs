@@ -180,8 +180,8 @@ namespace Tests
         /// Training: the mark at image (50, 50) moves to (70, 50) with robot X +10, to (50, 70) with
         /// Y +10, and to (40, 60) with a turn of 90 (centre (40, 50)). Found at (44, 58) turned 90
         /// against the reference (50, 50): turned back about the centre it is at (48, 46), 1 and 2
-        /// robot units off. Without turning, it is (3, -4) off. The trained alignment runs after a
-        /// serialization round trip.
+        /// robot units off. Without turning, it is (3, -4) off. The trained alignment, with its
+        /// positions and direction, runs after a serialization round trip.
         /// </summary>
         [Theory]
         [InlineData(DMVT_ROBOT_ALIGN_MODE.XY_THETA, DMVT_ROBOT_OPT_DIRECTION.POSITIVE, 1, 2, -90)]
@@ -198,13 +198,13 @@ namespace Tests
                 Assert.True(align.SetXY(0, 50, 50) && align.SetXY(1, 70, 50) && align.SetXY(2, 50, 70) && align.SetXY(3, 40, 60));
                 Assert.False(align.Execute(null, null));
                 Assert.True(align.Train());
+                align.RefPosX = align.RefPosY = 50;
+                align.AlignPosX = 44;
+                align.AlignPosY = 58;
+                align.AlignAngle = 90;
+                align.OptDirection = dir;
                 using (CDmvtRobotAlign copy = RoundTrip(align))
                 {
-                    copy.RefPosX = copy.RefPosY = 50;
-                    copy.AlignPosX = 44;
-                    copy.AlignPosY = 58;
-                    copy.AlignAngle = 90;
-                    copy.OptDirection = dir;
                     Assert.True(copy.Execute(null, null));
                     Robot_Align_Output output = copy.GetRobotAlignOutput();
                     Assert.Equal(x, output.X, 3);

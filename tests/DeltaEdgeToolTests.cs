@@ -408,7 +408,9 @@ namespace Tests
         {
             Assert.Equal(5, CDmvtGeoLocator.GetPointToPointDist(new PointF(0, 0), new PointF(3, 4)), 3);
             Assert.Equal(45, CDmvtGeoLocator.GetAngle(new PointF(0, 0), new PointF(2, 2)), 2);
-            Assert.Equal(90, CDmvtGeoLocator.GetAngle(new PointF(1, 5), new PointF(1, 1)));
+            // Level and upright pairs agree with Atan2.
+            Assert.Equal(0, CDmvtGeoLocator.GetAngle(new PointF(0, 0), new PointF(5, 0)));
+            Assert.Equal(-90, CDmvtGeoLocator.GetAngle(new PointF(1, 5), new PointF(1, 1)));
             // The bright quadrant right of x = 8.3 and below y = 5.6.
             using (var vertical = new CDmvtLineFitting())
             using (var horizontal = new CDmvtLineFitting())

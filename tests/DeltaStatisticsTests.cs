@@ -29,9 +29,14 @@ namespace Tests
             using (CDmvtImage img = DeltaImageTests.Gray(3, 2, 1, 2, 3, 4, 5, 6))
             {
                 intensity.AddSearchROI(new CDmvtRectRoi(1, 0, 2, 2));
+                Assert.Null(intensity.CloneOutput());
                 Assert.True(intensity.Execute(img, null));
                 // Moved off the image, the region covers none of its pixels.
                 Assert.False(intensity.Execute(img, new CDmvtRigidTrans(DMVT_REF_MODE.SAME_SRC, 5, 0, 0, 0, 0, 0, 0)));
+                // The pixels 2, 3, 5 and 6 of the last successful run.
+                CDmvtPixelStatisticsOutput s = intensity.CloneOutput();
+                Assert.Equal((4f, (byte)6, (byte)2), (s.Average, s.Maximum, s.Minimum));
+                Assert.Equal(System.Math.Sqrt(2.5), s.StandardDeviation, 5);
             }
         }
 

@@ -47,6 +47,22 @@ namespace Delta
 		}
 
 		/// <summary>
+		/// The average, standard deviation, maximum and minimum of the last successful run; null
+		/// before any.
+		/// </summary>
+		public unsafe CDmvtPixelStatisticsOutput CloneOutput()
+		{
+			float avg = 0.0F, std = 0.0F;
+			byte max_val = 0, min_val = 0;
+
+			if (NativeMethods.dmvtIntensityOutputGet(mOutput, &avg, &std, &max_val, &min_val) != 1)
+			{
+				return null;
+			}
+			return new CDmvtPixelStatisticsOutput(avg, std, max_val, min_val);
+		}
+
+		/// <summary>
 		/// Measures the gray pixels of gray inside the box where mask is not 0 (the mask is already
 		/// placed by trans) into the native output; false when there are none.
 		/// </summary>

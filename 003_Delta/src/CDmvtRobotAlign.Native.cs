@@ -5,7 +5,8 @@ namespace Delta {
     public partial class CDmvtRobotAlign
     {
         /// <summary>
-        /// Reads back the parameter block and the search regions that GetObjectData wrote.
+        /// Reads back the parameter block, the positions, the direction and the search regions that
+        /// GetObjectData wrote.
         /// </summary>
         protected CDmvtRobotAlign(SerializationInfo info, StreamingContext context) : base()
         {
@@ -18,6 +19,12 @@ namespace Delta {
                 {
                     NativeBlock.Get(info, "ParameterLen", "Parameters", (len, buf) => ParamDeSerializing(len, buf));
                 }
+                mOptDir = info.GetInt32("OptDirection");
+                mRefPosX = info.GetSingle("RefPosX");
+                mRefPosY = info.GetSingle("RefPosY");
+                mAlignPosX = info.GetSingle("AlignPosX");
+                mAlignPosY = info.GetSingle("AlignPosY");
+                mAlignAngle = info.GetSingle("AlignAngle");
                 DeSerializeAlgoBaseData(info, context);
 
                 bIsSuccessful = true;
@@ -33,7 +40,7 @@ namespace Delta {
 
         /// <summary>
         /// "ParameterLen", then the parameter bytes as "Parameters" when there are any, then the
-        /// search regions.
+        /// direction and the positions under their properties' names, then the search regions.
         /// </summary>
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
         {
@@ -47,6 +54,12 @@ namespace Delta {
                     ParamSerializing(buf);
                     info.AddValue("Parameters", buf, buf.GetType());
                 }
+                info.AddValue("OptDirection", mOptDir);
+                info.AddValue("RefPosX", mRefPosX);
+                info.AddValue("RefPosY", mRefPosY);
+                info.AddValue("AlignPosX", mAlignPosX);
+                info.AddValue("AlignPosY", mAlignPosY);
+                info.AddValue("AlignAngle", mAlignAngle);
                 SerializeAlgoBaseData(info, context);
             }
         }

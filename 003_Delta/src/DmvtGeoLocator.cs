@@ -264,8 +264,9 @@ namespace Delta
     {
         /// <summary>
         /// Direction from point 1 to point 2 in degrees, from Atan2, so in the range -180..180.
-        /// Axis-aligned cases are special-cased by a 1e-10 tolerance. Any vertical pair gives 90
-        /// and any horizontal pair gives 180, whatever the direction. Coincident points give 0.
+        /// Axis-aligned cases are special-cased by a 1e-10 tolerance and agree with Atan2: a vertical
+        /// pair gives 90 or -90 by the sign of dy, a horizontal pair 0 or 180 by the sign of dx.
+        /// Coincident points give 0.
         /// </summary>
         private static float GetPointsAngle(float x1, float y1, float x2, float y2)
         {
@@ -282,11 +283,11 @@ namespace Delta
             }
             else if (tmpdx < (Double)1e-10)
             {
-                ret = (float)90;
+                ret = dy > 0 ? (float)90 : (float)-90;
             }
             else if ((float)System.Math.Abs((float)dy) < (Double)1e-10)
             {
-                ret = (float)180;
+                ret = dx > 0 ? (float)0 : (float)180;
             }
             else
             {

@@ -42,6 +42,21 @@ namespace Delta
         public static void dmvtIntensityOutputFree(void* output) => Handle.Free(output);
 
         /// <summary>
+        /// The statistics that the last successful run kept; 0 before any.
+        /// </summary>
+        public static int dmvtIntensityOutputGet(void* output, float* avg, float* std, byte* max, byte* min)
+        {
+            Stats s = Handle.Get<IntensityOutput>(output)?.Result;
+            if (s == null || avg == null || std == null || max == null || min == null)
+                return 0;
+            *avg = (float)s.Mean;
+            *std = (float)s.Std;
+            *max = s.Max;
+            *min = s.Min;
+            return 1;
+        }
+
+        /// <summary>
         /// Keeps the statistics of the region's gray pixels in output; 0 when there are none.
         /// </summary>
         public static int dmvtRunIntensity(void* img, void* mask, void* bbox, void* param, void* output)
