@@ -154,6 +154,31 @@ namespace Tests
         }
 
         [Fact]
+        public void SingleFrameModeDeliversOneFramePerStart()
+        {
+            var mode = Parameters.Enums["AcquisitionMode"];
+            Parameters.Floats["ExposureTime"].FromString("1000");
+            var frames = new BlockingCollection<ImageAcquiredEventArgs>();
+            camera.OnImageAcquired += (s, e) => frames.Add(e);
+            mode.ValueString = "SingleFrame";
+            try
+            {
+                Assert.Equal("SingleFrame", mode.ValueString);
+                camera.AcquisitionStart();
+                Assert.True(frames.TryTake(out _, 5000));
+                Assert.False(frames.TryTake(out _, 300));
+                Assert.False(camera.IsAcquiring);
+                camera.AcquisitionStart();
+                Assert.True(frames.TryTake(out _, 5000));
+            }
+            finally
+            {
+                camera.AcquisitionStop();
+                mode.ValueString = "Continuous";
+            }
+        }
+
+        [Fact]
         public void UnplugRaisesConnectionLostAndTheInfoStaysReadable()
         {
             var other = system.Device[1];

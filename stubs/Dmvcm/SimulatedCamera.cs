@@ -196,7 +196,7 @@ namespace Dmvcm
         public readonly List<Device> Devices = new List<Device>();
         /// <summary>The node map in its native order: every node but the enum entries.</summary>
         public readonly List<Node> Nodes = new List<Node>();
-        readonly Node width, height, exposureTime, model, userId;
+        readonly Node width, height, exposureTime, model, userId, mode;
         volatile bool streaming;
         Thread stream;
 
@@ -217,8 +217,8 @@ namespace Dmvcm
             var reverseX = Add(GenParameterType.Boolean, "ReverseX", Node.Expert, n => { });
             var imageFormat = Category("ImageFormatControl", Node.Beginner, width, height, offsetX, pixelFormat, reverseX);
 
-            var mode = Add(GenParameterType.Enum, "AcquisitionMode", Node.Beginner, n => { });
-            mode.Children = new[] { Entry(mode, "Continuous", 0, true), Entry(mode, "SingleFrame", 1, false) };
+            mode = Add(GenParameterType.Enum, "AcquisitionMode", Node.Beginner, n => { });
+            mode.Children = new[] { Entry(mode, "Continuous", 0, true), Entry(mode, "SingleFrame", 1, true) };
             var start = Add(GenParameterType.Command, "AcquisitionStart", Node.Beginner, n => n.Run = Start);
             var stop = Add(GenParameterType.Command, "AcquisitionStop", Node.Beginner, n => n.Run = Stop);
             exposureTime = Add(GenParameterType.Float, "ExposureTime", Node.Beginner, n => { n.Float = 10000; n.FloatMin = 10; n.FloatMax = 1000000; n.Unit = "us"; });
@@ -296,7 +296,8 @@ namespace Dmvcm
             if (running != null && running != Thread.CurrentThread) running.Join();
         }
 
-        /// <summary>Sends a frame of the current size to the owner once per exposure time.</summary>
+        /// <summary>Sends a frame of the current size to the owner once per exposure time; in SingleFrame
+        /// mode one frame, and then acquisition ends.</summary>
         void Stream()
         {
             for (int frame = 0; streaming; frame++)
@@ -313,6 +314,11 @@ namespace Dmvcm
                         var image = new DmvcmImage { Width = w, Height = h, Buffer = buffer };
                         ((delegate* unmanaged[Cdecl]<void*, DmvcmImage*, void>)owner.OnImage)((void*)owner.Handle, &image);
                     }
+                if (mode.Value == 1)
+                {
+                    streaming = false;
+                    break;
+                }
                 Thread.Sleep((int)Math.Max(1, exposureTime.Float / 1000));
             }
         }

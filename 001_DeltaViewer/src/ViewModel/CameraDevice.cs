@@ -2,7 +2,6 @@ using DaldaRel;
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
-using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -45,7 +44,7 @@ namespace DeltaViewer.ViewModel
 
         public ICommand Open
         {
-            get { return new DelegateCommand(() => { Device.Open(); RaisePropertyChangedEvent("OpenClose"); }); }
+            get { return Warning("open", () => { Device.Open(); RaisePropertyChangedEvent("OpenClose"); }); }
         }
 
         /// <summary>
@@ -53,7 +52,7 @@ namespace DeltaViewer.ViewModel
         /// </summary>
         public ICommand Close
         {
-            get { return new DelegateCommand(() => { Device.Close(); RaisePropertyChangedEvent("OpenClose"); RaisePropertyChangedEvent("PlayStop"); }); }
+            get { return Warning("close", () => { Device.Close(); RaisePropertyChangedEvent("OpenClose"); RaisePropertyChangedEvent("PlayStop"); }); }
         }
 
         /// <summary>
@@ -61,12 +60,30 @@ namespace DeltaViewer.ViewModel
         /// </summary>
         public ICommand Resume
         {
-            get { return new DelegateCommand(() => { Device.AcquisitionStart(); RaisePropertyChangedEvent("PlayStop"); }); }
+            get { return Warning("play", () => { Device.AcquisitionStart(); RaisePropertyChangedEvent("PlayStop"); }); }
         }
 
         public ICommand Stop
         {
-            get { return new DelegateCommand(() => { Device.AcquisitionStop(); RaisePropertyChangedEvent("PlayStop"); }); }
+            get { return Warning("stop", () => { Device.AcquisitionStop(); RaisePropertyChangedEvent("PlayStop"); }); }
+        }
+
+        /// <summary>
+        /// A command whose refused SDK call is shown as a warning, as the parameter nodes show theirs.
+        /// </summary>
+        ICommand Warning(string action, Action run)
+        {
+            return new DelegateCommand(() =>
+            {
+                try
+                {
+                    run();
+                }
+                catch (DmvcmException ex)
+                {
+                    Application.Current.Dispatcher.BeginInvoke(new Action(() => { throw new InvalidOperationException($"cannot {action} {this}: {ex.Message}") { Data = { { "Warn", null } } }; }));
+                }
+            });
         }
 
         /// <summary>
@@ -80,24 +97,31 @@ namespace DeltaViewer.ViewModel
 
         /// <summary>
         /// Writes the latest frame into the save directory, as PNG or, with MainWindow.SaveRaw, as its
-        /// raw Mono8 bytes; false when no frame has come yet.
+        /// raw Mono8 bytes; false when no frame has come yet or the file cannot be written.
         /// </summary>
         public bool SaveImage()
         {
             var frame = Image;
             if (frame == null) return false;
             var path = Path.Combine(configuration.ImageSaveConfig.Directory, $"{Device.DeviceInfo.CameraInfo.SerialNumber}_{DateTime.Now:yyyyMMdd_HHmmss_fff}");
-            if (MainWindow.SaveRaw)
+            try
             {
-                var bytes = new byte[frame.PixelWidth * frame.PixelHeight];
-                frame.CopyPixels(bytes, frame.PixelWidth, 0);
-                File.WriteAllBytes(path + ".raw", bytes);
+                if (MainWindow.SaveRaw)
+                {
+                    var bytes = new byte[frame.PixelWidth * frame.PixelHeight];
+                    frame.CopyPixels(bytes, frame.PixelWidth, 0);
+                    File.WriteAllBytes(path + ".raw", bytes);
+                }
+                else
+                {
+                    var encoder = new PngBitmapEncoder();
+                    encoder.Frames.Add(BitmapFrame.Create(frame));
+                    using (var stream = File.Create(path + ".png")) encoder.Save(stream);
+                }
             }
-            else
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
-                var encoder = new PngBitmapEncoder();
-                encoder.Frames.Add(BitmapFrame.Create(frame));
-                using (var stream = File.Create(path + ".png")) encoder.Save(stream);
+                return false;
             }
             return true;
         }
@@ -111,17 +135,7 @@ namespace DeltaViewer.ViewModel
             // Frozen, so the view's thread can draw what this thread made.
             frame.Freeze();
             Image = frame;
-            try
-            {
-                SaveAutomatically();
-            }
-            catch (Exception ex)
-            {
-                // Automatic saving goes back to Manual at the first failure, so the failure is shown
-                // once and not for every frame.
-                configuration.ImageSaveConfig.SelectingMode = configuration.ImageSaveConfig.SaveModes.First();
-                Application.Current?.Dispatcher.BeginInvoke(new Action(() => { throw new InvalidOperationException($"cannot save image: {ex.Message}") { Data = { { "Warn", null } } }; }));
-            }
+            SaveAutomatically();
         }
 
         /// <summary>
