@@ -15,9 +15,14 @@ namespace Delta
         /// Mean, population standard deviation, maximum and minimum of the gray pixels in the region;
         /// 0 when the image is not gray or the region holds no pixel.
         /// </summary>
-        public static int dmvtRunPixelStatistics(void* img, void* mask, void* bbox, float* avg, float* std, byte* max, byte* min)
+        public static int dmvtRunPixelStatistics(void* img, void* mask, void* bbox, float* avg, float* std, byte* max, byte* min) =>
+            CopyStats(Stats.Of(img, mask, bbox), avg, std, max, min);
+
+        /// <summary>
+        /// Writes s out; 0 when there is none or a pointer is null.
+        /// </summary>
+        private static int CopyStats(Stats s, float* avg, float* std, byte* max, byte* min)
         {
-            Stats s = Stats.Of(img, mask, bbox);
             if (s == null || avg == null || std == null || max == null || min == null)
                 return 0;
             *avg = (float)s.Mean;
@@ -44,17 +49,8 @@ namespace Delta
         /// <summary>
         /// The statistics that the last successful run kept; 0 before any.
         /// </summary>
-        public static int dmvtIntensityOutputGet(void* output, float* avg, float* std, byte* max, byte* min)
-        {
-            Stats s = Handle.Get<IntensityOutput>(output)?.Result;
-            if (s == null || avg == null || std == null || max == null || min == null)
-                return 0;
-            *avg = (float)s.Mean;
-            *std = (float)s.Std;
-            *max = s.Max;
-            *min = s.Min;
-            return 1;
-        }
+        public static int dmvtIntensityOutputGet(void* output, float* avg, float* std, byte* max, byte* min) =>
+            CopyStats(Handle.Get<IntensityOutput>(output)?.Result, avg, std, max, min);
 
         /// <summary>
         /// Keeps the statistics of the region's gray pixels in output; 0 when there are none.
