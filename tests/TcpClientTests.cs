@@ -8,6 +8,10 @@ using Xunit;
 
 namespace Tests
 {
+    // Run alone: Connect waits a fixed second for a connect that Mono completes on the thread
+    // pool, which the other tests may keep busy for longer.
+    [CollectionDefinition(nameof(TcpClientTests), DisableParallelization = true)]
+    [Collection(nameof(TcpClientTests))]
     public class TcpClientTests : IDisposable
     {
         private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);

@@ -120,6 +120,9 @@ namespace EvroVan
 
         public bool Connect()
         {
+            // A socket still open from an earlier Connect is closed first, so its receive loop
+            // ends and cannot later close the new one.
+            this.clientSocket?.Close();
             this.clientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
             IPAddress ipAddress = null;
@@ -303,7 +306,9 @@ namespace EvroVan
 
         public bool SendPacket(byte[] data)
         {
-            if (clientSocket == null || !clientSocket.Connected)
+            // Read once: a peer's close may null the field from the receive callback meanwhile.
+            Socket socket = clientSocket;
+            if (socket == null || !socket.Connected)
             {
                 return false;
             }
@@ -319,11 +324,16 @@ namespace EvroVan
 
                 try
                 {
-                    clientSocket.Send(data);
+                    socket.Send(data);
                 }
                 catch (SocketException socketE)
                 {
                     Console.WriteLine(ToString() + ".SandPacket: " + socketE.ToString());
+                    return false;
+                }
+                catch (ObjectDisposedException disposedE)
+                {
+                    Console.WriteLine(ToString() + ".SandPacket: " + disposedE.ToString());
                     return false;
                 }
                 catch (Exception ex)
