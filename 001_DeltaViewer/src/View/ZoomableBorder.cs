@@ -51,8 +51,8 @@ namespace DeltaViewer.View
         }
 
         /// <summary>
-        /// Each call subscribes the mouse handlers again on this border, so the handlers run once
-        /// per call made.
+        /// The mouse handlers are taken off before they are subscribed, so however many children
+        /// the border is given, each runs once per event.
         /// </summary>
         public void Initialize(UIElement element)
         {
@@ -68,10 +68,15 @@ namespace DeltaViewer.View
                 // Origin at the top-left keeps the pan bounds simple: the image covers 0 to
                 // ScaleX*w, so tt.X must stay between (1-ScaleX)*w and 0.
                 child.RenderTransformOrigin = new Point(0.0, 0.0);
+                this.MouseWheel -= child_MouseWheel;
                 this.MouseWheel += child_MouseWheel;
+                this.MouseLeftButtonDown -= child_MouseLeftButtonDown;
                 this.MouseLeftButtonDown += child_MouseLeftButtonDown;
+                this.MouseLeftButtonUp -= child_MouseLeftButtonUp;
                 this.MouseLeftButtonUp += child_MouseLeftButtonUp;
+                this.MouseMove -= child_MouseMove;
                 this.MouseMove += child_MouseMove;
+                this.PreviewMouseRightButtonDown -= child_PreviewMouseRightButtonDown;
                 this.PreviewMouseRightButtonDown += child_PreviewMouseRightButtonDown;
             }
         }

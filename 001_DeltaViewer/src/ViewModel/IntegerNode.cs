@@ -52,9 +52,9 @@ namespace DeltaViewer.ViewModel
                                 return string.Format("0x{0:X}", this.SpecificParameter.ValueInt32);
                             }
                         case DmvcmGenRepresentation.IPV4Address:
-                            // IPAddress(long) treats the value's lowest byte as the first octet,
-                            // the opposite order to the hex branch above.
-                            return new IPAddress((uint)this.SpecificParameter.ValueInt32).ToString();
+                            // The highest byte is the first octet, as in the hex branch above and
+                            // the setter.
+                            return new IPAddress(BitConverter.GetBytes(this.SpecificParameter.ValueInt32).Reverse().ToArray()).ToString();
                         case DmvcmGenRepresentation.Linear:
                         case DmvcmGenRepresentation.Undefined:
                         default:

@@ -213,7 +213,9 @@ namespace DeltaViewer.ViewModel
                         // on the UI thread and not inside this foreach.
                         app.Dispatcher.BeginInvoke(new Action(() =>
                         {
+                            // Disposed here, since MainWindow.Dispose sees only the listed devices.
                             Devices.Remove(device);
+                            device.Dispose();
                             RaisePropertyChangedEvent("Devices");
                             RaisePropertyChangedEvent("IsNotAcquiring");
                         }));
@@ -227,25 +229,27 @@ namespace DeltaViewer.ViewModel
                 var lostMac = (sender as DmvcmDevice).DeviceInfo.CameraInfo.MAC.ToString();
                 System.Threading.Tasks.Task.Run(() =>
                 {
-                    // Waits 23 seconds on a worker thread before the first attempt, then marshals
-                    // the retry loop to the UI thread, where Devices is rebound.
+                    // Waits 23 seconds on a worker thread before the first attempt. The retry loop
+                    // stays on this thread and marshals each attempt to the UI thread, where
+                    // Devices is rebound, so the window keeps answering between attempts.
                     System.Threading.Thread.Sleep(23000);
-                    Application.Current?.Dispatcher.Invoke(new Action<string>((mac) =>
+                    // Appends a timestamp and then one line per attempt to connection_lost.txt in
+                    // the working directory.
+                    using (StreamWriter writer = new StreamWriter("connection_lost.txt", true))
                     {
-                        // Appends a timestamp and then one line per attempt to connection_lost.txt
-                        // in the working directory.
-                        using (StreamWriter writer = new StreamWriter("connection_lost.txt", true))
+                        writer.WriteLine(DateTime.Now);
+                        writer.Flush();
+                        // Repeats every 2 seconds until a camera with the same MAC is found and
+                        // opened, or no application is left; any exception just starts the next
+                        // attempt.
+                        while (true)
                         {
-                            writer.WriteLine(DateTime.Now);
+                            writer.WriteLine("try update devices");
                             writer.Flush();
-                            // Repeats every 2 seconds until a camera with the same MAC is found
-                            // and opened; any exception just starts the next attempt.
-                            while (true)
+                            var opened = Application.Current?.Dispatcher.Invoke(new Func<string, bool>((mac) =>
                             {
                                 try
                                 {
-                                    writer.WriteLine("try update devices");
-                                    writer.Flush();
                                     UpdateDevices();
                                     var device = Devices.Where((dev) => { return dev.Device.DeviceInfo.CameraInfo.MAC.ToString() == mac; }).FirstOrDefault();
                                     if (device != null)
@@ -261,16 +265,18 @@ namespace DeltaViewer.ViewModel
                                         catch (Exception)
                                         {
                                         }
-                                        break;
+                                        return true;
                                     }
                                 }
                                 catch (Exception)
                                 {
                                 }
-                                System.Threading.Thread.Sleep(2000);
-                            }
+                                return false;
+                            }), lostMac);
+                            if (!(opened is false)) break;
+                            System.Threading.Thread.Sleep(2000);
                         }
-                    }), lostMac);
+                    }
                 });
             }
         }

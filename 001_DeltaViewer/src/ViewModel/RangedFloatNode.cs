@@ -23,8 +23,8 @@ namespace DeltaViewer.ViewModel
     /// <summary>
     /// Upper range limit, possibly adjusted for small change and usability.
     /// </summary>
-    /// <remarks>If the parameter defines the same minimum and maximum, which is not correct enough to invalidate the configuration file, a small value is added.</remarks>
-    public double Max { get { return SpecificParameter.Max <= SpecificParameter.Min ? SpecificParameter.Max + double.Epsilon : SpecificParameter.Max; } }
+    /// <remarks>If the parameter defines the same minimum and maximum, which is not correct enough to invalidate the configuration file, a small value is added: a millionth of a billionth of the value, more than the gap to the next double, or double.Epsilon at 0.</remarks>
+    public double Max { get { return SpecificParameter.Max <= SpecificParameter.Min ? SpecificParameter.Max + Math.Max( Math.Abs( SpecificParameter.Max ) * 1e-15, double.Epsilon ) : SpecificParameter.Max; } }
     /// <summary>
     /// Lower range limit.
     /// </summary>
@@ -44,9 +44,9 @@ namespace DeltaViewer.ViewModel
         }
         else
         {
-          // Otherwise a large change is a thirtieth of the range, capped at SmallChange. For
-          // example, a range of 0 to 300 gives min(10, 3.33) = 3.33.
-          return Math.Min( ( SpecificParameter.Max - SpecificParameter.Min ) / 30, SmallChange );
+          // Otherwise a large change is a thirtieth of the range, but at least SmallChange. For
+          // example, a range of 0 to 300 gives max(10, 3.33) = 10.
+          return Math.Max( ( SpecificParameter.Max - SpecificParameter.Min ) / 30, SmallChange );
         }
       }
     }

@@ -27,11 +27,12 @@ namespace DeltaViewer.ViewModel
         {
             get 
             {
-                // Adds Double.Epsilon when the range is empty so Max is never at or below Min. For
-                // ordinary values the double result does not change.
+                // Adds a small value when the range is empty so Max is never at or below Min: a
+                // millionth of a billionth of Max, more than the gap to the next double, or
+                // Double.Epsilon at 0.
                 if (this.SpecificParameter.Max <= this.SpecificParameter.Min)
                 {
-                    return this.SpecificParameter.Max + Double.Epsilon;
+                    return this.SpecificParameter.Max + Math.Max(Math.Abs((double)this.SpecificParameter.Max) * 1e-15, Double.Epsilon);
                 }else
                 {
                     return this.SpecificParameter.Max;
@@ -64,7 +65,7 @@ namespace DeltaViewer.ViewModel
                 if (this.SpecificParameter.IncMode == DmvcmGenIncMode.Fixed && this.SpecificParameter.Increment < Int32.MaxValue)
                     return (int)Math.Min(this.SpecificParameter.Max - this.SpecificParameter.Min, SmallChange*3);
                 else
-                    return (int)Math.Min((this.SpecificParameter.Max - this.SpecificParameter.Min) / 30, SmallChange);
+                    return (int)Math.Max((this.SpecificParameter.Max - this.SpecificParameter.Min) / 30, SmallChange);
             }
         }
 
