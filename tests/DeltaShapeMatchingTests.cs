@@ -129,6 +129,19 @@ namespace Tests
         }
 
         [Fact]
+        public void TrainingWithAMaskFailsForAModelOutsideTheImage()
+        {
+            using (var finder = new CDmvtShapeFinder())
+            using (CDmvtImage model = Scene(40, 40, 200, (L, 20, 20, 0)))
+            {
+                // Left of the image, so both crops come back null.
+                finder.AddModelROI(new CDmvtRectRoi(-30, 8, 25, 25));
+                Assert.Equal(0, finder.Train(model, model));
+                Assert.False(finder.ModelIsValid);
+            }
+        }
+
+        [Fact]
         public void ModelEdgePointsLieOnTheShapesBorder()
         {
             using (var finder = new CDmvtShapeFinder())

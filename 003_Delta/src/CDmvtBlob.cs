@@ -534,7 +534,7 @@ namespace Delta
                 // If anything above throws, native resources already allocated are released before
                 // the exception leaves the constructor.
                 if (!flag)
-                    base.Dispose(true);
+                    Dispose(true);
             }
         }
         /// <summary>
@@ -552,7 +552,8 @@ namespace Delta
                 byte[] output = new byte[paramSerializingLen];
                 if (output != null)
                 {
-                    ParamSerializing(output);
+                    if (!ParamSerializing(output))
+                        throw new System.Runtime.Serialization.SerializationException("the parameters cannot be serialized");
                     info.AddValue("Parameters", (object)output, output.GetType());
                 }
             }

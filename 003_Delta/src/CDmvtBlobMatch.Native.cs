@@ -38,7 +38,7 @@ namespace Delta
             finally
             {
                 if (Initialized == false)
-                    base.Dispose(true);
+                    Dispose(true);
             }
         }
 

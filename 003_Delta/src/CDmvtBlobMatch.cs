@@ -80,7 +80,11 @@ namespace Delta
                     MaskImage1 = img.Cutting(NativeX, NativeY, NativeW, NativeH);
                 }
                 else
+                {
+                    // A mask cloned before a failed preparation is disposed, not dropped.
+                    MaskImage1?.Dispose();
                     MaskImage1 = MaskImage = null;
+                }
 
                 // The two-image overload receives the image crop first and the mask crop second.
                 if (NativeRet)
@@ -241,7 +245,8 @@ namespace Delta
                 else
                     NativeRet = false;
 
-                // An empty search ROI list makes the run fail without calling the native matcher.
+                // A missing or empty search ROI list makes the run fail without calling the native
+                // matcher.
                 if ((SearchRoiHandle != null) && NativeRet)
                 {
                     if (SearchRoiHandle.Count > 0)
@@ -249,6 +254,8 @@ namespace Delta
                     else
                         NativeRet = false;
                 }
+                else
+                    NativeRet = false;
 
                 return NativeRet;
             }
@@ -315,6 +322,8 @@ namespace Delta
                         else
                             NativeRet = false;
                     }
+                    else
+                        NativeRet = false;
 
                     return NativeRet;
                 }
@@ -359,8 +368,9 @@ namespace Delta
                     mData = new byte[Size];
                     if (mData != null)
                     {
-
-                        ParamSerializing(mData);
+                        // A block that cannot be serialized fails the write rather than storing zeros.
+                        if (!ParamSerializing(mData))
+                            throw new SerializationException("the parameters cannot be serialized");
                         info.AddValue("Parameter", mData, mData.GetType());
                     }
                 }
@@ -375,8 +385,8 @@ namespace Delta
                     mData = new byte[Size];
                     if (mData != null)
                     {
-
-                        ModelSerializing(mData);
+                        if (!ModelSerializing(mData))
+                            throw new SerializationException("the model cannot be serialized");
                         info.AddValue("ShapeModel", mData, mData.GetType());
                     }
                 }

@@ -104,7 +104,7 @@ namespace Delta
             finally
             {
                 if (Initialized == false)
-                    base.Dispose(true);
+                    Dispose(true);
             }
         }
         [return: MarshalAs(UnmanagedType.U1)]
@@ -173,7 +173,8 @@ namespace Delta
                     if (mData != null)
                     {
 
-                        ParamSerializing(mData);
+                        if (!ParamSerializing(mData))
+                            throw new SerializationException("the parameters cannot be serialized");
                         info.AddValue("Parameters", mData, mData.GetType());
                     }
                 }

@@ -147,7 +147,7 @@ namespace Delta
             finally
             {
                 if (Initialized == false)
-                    base.Dispose(true);
+                    Dispose(true);
             }
         }
 
@@ -184,7 +184,8 @@ namespace Delta
                     if (mData != null)
                     {
 
-                        ParamSerializing(mData);
+                        if (!ParamSerializing(mData))
+                            throw new SerializationException("the parameters cannot be serialized");
                         info.AddValue("Parameters", mData, mData.GetType());
                     }
                 }

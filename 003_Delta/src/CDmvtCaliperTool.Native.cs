@@ -30,7 +30,7 @@ namespace Delta
             {
                 if (!callSuppressFinalize)
                 {
-                    base.Dispose(true);
+                    Dispose(true);
                 }
             }
         }

@@ -116,9 +116,9 @@ namespace Delta
                     output = new byte[size];
                     if (output != null)
                     {
-                        // The result is ignored; a failed copy still stores a zero-filled array of
-                        // the reported length.
-                        ModelSerializing(output);
+                        // A block that cannot be serialized fails the write rather than storing zeros.
+                        if (!ModelSerializing(output))
+                            throw new SerializationException("the model cannot be serialized");
                         info.AddValue("Model", output, output.GetType());
                     }
                 }

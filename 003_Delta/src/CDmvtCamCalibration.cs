@@ -277,7 +277,8 @@ namespace Delta
                     byte[] carry_data = new byte[serializing_len];
                     if (carry_data != null)
                     {
-                        this.WarpParamSerializing(carry_data);
+                        if (!this.WarpParamSerializing(carry_data))
+                            throw new SerializationException("the parameters cannot be serialized");
                         info.AddValue("WarpParameter", carry_data, carry_data.GetType());
                     }
                 }
@@ -300,7 +301,8 @@ namespace Delta
                 byte[] carry_data = new byte[serializing_len];
                 if (carry_data != null)
                 {
-                    this.TableParamSerializing(carry_data);
+                    if (!this.TableParamSerializing(carry_data))
+                        throw new SerializationException("the parameters cannot be serialized");
                     info.AddValue("TableParameter", carry_data, carry_data.GetType());
                 }
             }
@@ -321,7 +323,8 @@ namespace Delta
                     byte[] carry_data = new byte[serializing_len];
                     if (carry_data != null)
                     {
-                        this.TableOutputSerializing(carry_data);
+                        if (!this.TableOutputSerializing(carry_data))
+                            throw new SerializationException("the output cannot be serialized");
                         info.AddValue("TableOutput", carry_data, carry_data.GetType());
                     }
                 }
@@ -343,7 +346,8 @@ namespace Delta
                     byte[] carry_data = new byte[serializing_len];
                     if (carry_data != null)
                     {
-                        this.FeatureParamSerializing(carry_data);
+                        if (!this.FeatureParamSerializing(carry_data))
+                            throw new SerializationException("the parameters cannot be serialized");
                         info.AddValue("FeatureParameter", carry_data, carry_data.GetType());
                     }
                 }
@@ -365,7 +369,8 @@ namespace Delta
                     byte[] carry_data = new byte[serializing_len];
                     if (carry_data != null)
                     {
-                        this.FeatureOutputSerializing(carry_data);
+                        if (!this.FeatureOutputSerializing(carry_data))
+                            throw new SerializationException("the output cannot be serialized");
                         info.AddValue("FeatureOutput", carry_data, carry_data.GetType());
                     }
                 }

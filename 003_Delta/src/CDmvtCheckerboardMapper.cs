@@ -96,7 +96,8 @@ namespace Delta
                     byte[] carry_data = new byte[serializing_len];
                     if (carry_data != null)
                     {
-                        this.ParamSerializing(carry_data);
+                        if (!this.ParamSerializing(carry_data))
+                            throw new SerializationException("the parameters cannot be serialized");
                         info.AddValue("Parameter", carry_data, carry_data.GetType());
                     }
                 }
@@ -112,7 +113,8 @@ namespace Delta
                     byte[] carry_data = new byte[model_serializing_len];
                     if (carry_data != null)
                     {
-                        this.ModelSerializing(carry_data);
+                        if (!this.ModelSerializing(carry_data))
+                            throw new SerializationException("the model cannot be serialized");
                         info.AddValue("ShapeModel", carry_data, carry_data.GetType());
                     }
                 }

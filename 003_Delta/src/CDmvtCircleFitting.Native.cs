@@ -23,7 +23,7 @@ namespace Delta
             }
             finally
             {
-                if (!retState) base.Dispose(true);
+                if (!retState) Dispose(true);
             }
         }
     }

@@ -185,7 +185,7 @@ namespace Delta
             {
                 if (false == firstBaseFinishInitialize)
                 {
-                        base.Dispose(true);
+                        Dispose(true);
                 }
             }           
         }
@@ -215,9 +215,9 @@ namespace Delta
 
                     if (null != encryptedObject)
                     {
-                        // The return value is ignored, so a failed native serialization stores an
-                        // all-zero array of the stated length.
-                        this.ParamSerializing(encryptedObject);
+                        // A block that cannot be serialized fails the write rather than storing zeros.
+                        if (!this.ParamSerializing(encryptedObject))
+                            throw new SerializationException("the parameters cannot be serialized");
 
                         info.AddValue("Parameters", encryptedObject, encryptedObject.GetType());
                     }

@@ -179,7 +179,7 @@ namespace Delta
             {
                 if (false == firstBaseFinishInitialize)
                 {
-                        base.Dispose(true);
+                        Dispose(true);
                 }
             }
            
@@ -229,9 +229,9 @@ namespace Delta
 
                     if (null != encryptedObject)
                     {
-                        // A failed serialization is not reported; the zeroed array is still
-                        // stored.
-                        this.ParamSerializing(encryptedObject);
+                        // A block that cannot be serialized fails the write rather than storing zeros.
+                        if (!this.ParamSerializing(encryptedObject))
+                            throw new SerializationException("the parameters cannot be serialized");
 
                         info.AddValue("Parameters", encryptedObject, encryptedObject.GetType());
                     }

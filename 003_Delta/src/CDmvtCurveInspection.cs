@@ -99,7 +99,9 @@ namespace Delta
                 buffer = new byte[num];
                 if (buffer != null)
                 {
-                    this.ModelSerializing(buffer);
+                    // A model that cannot be serialized fails the write rather than storing zeros.
+                    if (!this.ModelSerializing(buffer))
+                        throw new SerializationException("the model cannot be serialized");
                     info.AddValue("Model", buffer, buffer.GetType());
                 }
             }

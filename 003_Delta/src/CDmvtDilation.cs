@@ -137,7 +137,7 @@ namespace Delta
             finally
             {
                 if (bInit == false)
-                    base.Dispose(true);
+                    Dispose(true);
             }
         }
 
@@ -156,9 +156,9 @@ namespace Delta
                 arrBytes = new byte[nLen];
                 if (arrBytes != null)
                 {
-                    // The return value is ignored, so a failed native serialize still stores an
-                    // all-zero array of nLen bytes.
-                    ParamSerializing(arrBytes);
+                    // A block that cannot be serialized fails the write rather than storing zeros.
+                    if (!ParamSerializing(arrBytes))
+                        throw new SerializationException("the parameters cannot be serialized");
                     info.AddValue("Parameters", arrBytes, arrBytes.GetType());
                 }
             }

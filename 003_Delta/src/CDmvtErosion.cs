@@ -123,7 +123,7 @@ namespace Delta
             {
                 if (!dsp)
                 {
-                    base.Dispose(true);
+                    Dispose(true);
                 }
             }
         }
@@ -218,9 +218,9 @@ namespace Delta
                     data = new byte[param_len];
                     if (null != data)
                     {
-                        // The result is not checked, so if serialization fails a zero-filled array
-                        // of the right length is still stored.
-                        ParamSerializing(data);
+                        // A block that cannot be serialized fails the write rather than storing zeros.
+                        if (!ParamSerializing(data))
+                            throw new SerializationException("the parameters cannot be serialized");
                         info.AddValue("Parameters", data, data.GetType());
                     }
                 }

@@ -176,7 +176,7 @@ namespace Delta
             {
                 if (!dsp)
                 {
-                    base.Dispose(true);
+                    Dispose(true);
                 }
             }
         }
@@ -230,9 +230,9 @@ namespace Delta
                     data = new byte[param_len];
                     if (null != data)
                     {
-                        // The return value is ignored; if the engine fails, a zero-filled array of
-                        // the right size is stored.
-                        ParamSerializing(data);
+                        // A block that cannot be serialized fails the write rather than storing zeros.
+                        if (!ParamSerializing(data))
+                            throw new SerializationException("the parameters cannot be serialized");
                         info.AddValue("Parameters", data, data.GetType());
                     }
                 }

@@ -187,7 +187,7 @@ namespace Delta
             {
                 if (!dsp)
                 {
-                    base.Dispose(true);
+                    Dispose(true);
                 }
             }
         }
@@ -216,9 +216,9 @@ namespace Delta
                     data = new byte[param_len];
                     if (null != data)
                     {
-                        // The result is unchecked; if the engine fails, a zeroed array is still
-                        // stored.
-                        ParamSerializing(data);
+                        // A block that cannot be serialized fails the write rather than storing zeros.
+                        if (!ParamSerializing(data))
+                            throw new SerializationException("the parameters cannot be serialized");
                         info.AddValue("Parameters", data, data.GetType());
                     }
                 }

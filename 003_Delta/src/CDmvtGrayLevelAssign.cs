@@ -300,7 +300,7 @@ namespace Delta
             {
                 if (!dsp)
                 {
-                    base.Dispose(true);
+                    Dispose(true);
                 }
             }
         }

@@ -101,9 +101,9 @@ namespace Delta
                     var output = new byte[b];
                     if (output != null)
                     {
-                        ParamSerializing(output);
-                        // The array is added even if ParamSerializing returned false, and then it
-                        // stays all zero. When the length is zero, only ParameterLen is written.
+                        if (!ParamSerializing(output))
+                            throw new SerializationException("the parameters cannot be serialized");
+                        // When the length is zero, only ParameterLen is written.
                         info.AddValue("Parameters", output, output.GetType());
                     }
                 }

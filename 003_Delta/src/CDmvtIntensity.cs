@@ -351,7 +351,7 @@ namespace Delta
 			{
 				if (!success)
 				{
-					base.Dispose(true);
+					Dispose(true);
 				}
 			}
 		}
@@ -372,9 +372,9 @@ namespace Delta
 					p = new byte[tlen];
 					if (p != null)
 					{
-						// The result is ignored, so a failed native serialization stores a
-						// zero-filled array of the reported length.
-						ParamSerializing(p);
+						// A block that cannot be serialized fails the write rather than storing zeros.
+						if (!ParamSerializing(p))
+							throw new SerializationException("the parameters cannot be serialized");
 						info.AddValue("Parameters", p, p.GetType());
 					}
 				}

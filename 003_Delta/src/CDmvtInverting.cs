@@ -131,7 +131,7 @@ namespace Delta
 			{
 				if (!success)
 				{
-					base.Dispose(true);
+					Dispose(true);
 				}
 			}
 		}
@@ -152,7 +152,8 @@ namespace Delta
 					p = new byte[tlen];
 					if (p != null)
 					{
-						ParamSerializing(p);
+						if (!ParamSerializing(p))
+							throw new SerializationException("the parameters cannot be serialized");
 						info.AddValue("Parameters", p, p.GetType());
 					}
 				}

@@ -25,7 +25,7 @@ namespace Delta
             {
                 if (false == constructed)
                 {
-                    base.Dispose(true);
+                    Dispose(true);
                 }
             }
         }

@@ -151,7 +151,7 @@ namespace Delta
 			{
 				if (!success)
 				{
-					base.Dispose(true);
+					Dispose(true);
 				}
 			}
 		}
@@ -200,7 +200,8 @@ namespace Delta
 					p = new byte[tlen];
 					if (p != null)
 					{
-						ParamSerializing(p);
+						if (!ParamSerializing(p))
+							throw new SerializationException("the parameters cannot be serialized");
 						info.AddValue("Parameters", p, p.GetType());
 					}
 				}

@@ -82,7 +82,7 @@ namespace Delta {
             {
                 if (!bIsSuccessful)
                 {
-                    base.Dispose(true);
+                    Dispose(true);
                 }
             }
         }

@@ -107,7 +107,7 @@ namespace Delta {
             {
                 if (!bIsSuccessful)
                 {
-                    base.Dispose(true);
+                    Dispose(true);
                 }
             }
         }

@@ -33,7 +33,7 @@ namespace Delta {
             {
                 if (!bIsSuccessful)
                 {
-                    base.Dispose(true);
+                    Dispose(true);
                 }
             }
         }
@@ -51,7 +51,8 @@ namespace Delta {
                 if (len > 0)
                 {
                     byte[] buf = new byte[len];
-                    ParamSerializing(buf);
+                    if (!ParamSerializing(buf))
+                        throw new SerializationException("the parameters cannot be serialized");
                     info.AddValue("Parameters", buf, buf.GetType());
                 }
                 info.AddValue("OptDirection", mOptDir);

@@ -170,7 +170,7 @@ namespace Delta
                 // disposing stays false only when an exception escaped the try block.
                 if (!disposing)
                 {
-                    base.Dispose(true);
+                    Dispose(true);
                 }
             }
         }
@@ -207,9 +207,9 @@ namespace Delta
                     byte[] buffer = new byte[paramSerializingLen];
                     if (buffer != null)
                     {
-                        // The result is ignored; if the native serializer fails, a zero-filled
-                        // buffer of the stated length is still stored.
-                        ParamSerializing(buffer);
+                        // A block that cannot be serialized fails the write rather than storing zeros.
+                        if (!ParamSerializing(buffer))
+                            throw new SerializationException("the parameters cannot be serialized");
                         info.AddValue("Parameters", buffer, buffer.GetType());
                     }
                 }

@@ -104,10 +104,10 @@ namespace Delta
             }
             finally
             {
-                // Runs the base dispose only when the constructor body exited by an exception.
+                // Disposes the object only when the constructor body exited by an exception.
                 if (!disposing)
                 {
-                    base.Dispose(true);
+                    Dispose(true);
                 }
             }
         }

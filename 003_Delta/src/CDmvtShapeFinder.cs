@@ -157,6 +157,8 @@ RET_LABEL:
 						}
 						else
 						{
+							// A mask cloned before a failed preparation is disposed, not dropped.
+							temp_img?.Dispose();
 							temp_img = null;
 							ret_edm_image = null;
 							ret_img = null;
@@ -232,9 +234,9 @@ RET_LABEL:
 							}
 							else
 							{
-								ft = true;
 								ret_img  = img.Cutting(LTx,LTy,Width,Height);
 								ret_edm_image = img_mask.Cutting(LTx,LTy,Width,Height);
+								ft = ret_img != null && ret_edm_image != null;
 								SetModelRect(LTx,LTy,Width,Height);
 							}
 						}
@@ -328,6 +330,8 @@ RET_LABEL:
 				}
 				else
 				{
+					// A mask cloned before a failed preparation is disposed, not dropped.
+					temp_img?.Dispose();
 					temp_img = null;
 					ret_edm_image = null;
 					ret_img = null;
@@ -833,7 +837,8 @@ RET_CLEAN:
 						Byte[] param = new Byte[len];
 						if (param != null)
 						{
-							this.ParamSerializing(param);
+							if (!this.ParamSerializing(param))
+								throw new SerializationException("the parameters cannot be serialized");
 							info.AddValue("Parameter", param, param.GetType());                    
 						}
 					}
@@ -848,7 +853,8 @@ RET_CLEAN:
 						Byte[] model = new Byte[len];
 						if (model != null)
 						{
-							this.ModelSerializing(model);
+							if (!this.ModelSerializing(model))
+								throw new SerializationException("the model cannot be serialized");
 							info.AddValue("ShapeModel", model, model.GetType());
 						}
 					}
@@ -1269,6 +1275,8 @@ RET_CLEAN:
 			}
 			else
 			{
+				// A mask cloned before a failed preparation is disposed, not dropped.
+				org_mask?.Dispose();
 				org_mask = null;
 				cloned_mask = null;
 				ret_img = null;

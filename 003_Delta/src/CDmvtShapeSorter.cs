@@ -643,7 +643,7 @@ namespace Delta
 			{ 
 				if (!bThrow)
 				{ 
-					base.Dispose(true);
+					Dispose(true);
 				}
 			}
 		}
@@ -721,7 +721,8 @@ namespace Delta
 
 					if (output != null)
 					{ 
-						ParamSerializing(output);
+						if (!ParamSerializing(output))
+							throw new SerializationException("the parameters cannot be serialized");
 						info.AddValue("Parameter", output, output.GetType());
 					}
 				}
@@ -739,7 +740,8 @@ namespace Delta
 
 					if (output != null)
 					{ 
-						ModelSerializing(output);
+						if (!ModelSerializing(output))
+							throw new SerializationException("the model cannot be serialized");
 						info.AddValue("ShapeModel", output, output.GetType());
 					}
 				}

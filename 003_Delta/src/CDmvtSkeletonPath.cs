@@ -137,7 +137,7 @@ namespace Delta
 			{ 
 				if (!bThrow)
 				{ 
-					base.Dispose(true);
+					Dispose(true);
 				}
 			}
 		}
@@ -158,7 +158,8 @@ namespace Delta
 
 					if (output != null)
 					{ 
-						ParamSerializing(output);
+						if (!ParamSerializing(output))
+							throw new SerializationException("the parameters cannot be serialized");
 						info.AddValue("Parameters", output, output.GetType());
 					}
 				}

@@ -145,7 +145,7 @@ namespace Delta
 			{ 
 				if (!bThrow)
 				{ 
-					base.Dispose(true);
+					Dispose(true);
 				}
 			}
 		}
@@ -190,7 +190,8 @@ namespace Delta
 
 					if (output != null)
 					{ 
-						ParamSerializing(output);
+						if (!ParamSerializing(output))
+							throw new SerializationException("the parameters cannot be serialized");
 						info.AddValue("Parameters", output, output.GetType());
 					}
 				}

@@ -185,7 +185,8 @@ namespace Delta
                     Byte[] pData = new Byte[len];
                     if (pData != null)
                     {
-                        ParamSerializing(pData);
+                        if (!ParamSerializing(pData))
+                            throw new SerializationException("the parameters cannot be serialized");
                         info.AddValue("Parameters", pData, pData.GetType());
                     }
                 }

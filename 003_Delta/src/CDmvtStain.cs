@@ -310,7 +310,7 @@ namespace Delta
             {
                 if (!run_finalized)
                 {
-                    base.Dispose(true);
+                    Dispose(true);
                 }
             }
         }
@@ -333,9 +333,9 @@ namespace Delta
                     data = new byte[len];
                     if (data != null)
                     {
-                        // The result of ParamSerializing is not checked; if it fails, the
-                        // zero-filled array is still saved.
-                        ParamSerializing(data);
+                        // A block that cannot be serialized fails the write rather than storing zeros.
+                        if (!ParamSerializing(data))
+                            throw new SerializationException("the parameters cannot be serialized");
                         info.AddValue("Parameters", data, data.GetType());
                     }
                 }

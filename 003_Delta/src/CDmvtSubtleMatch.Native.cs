@@ -41,7 +41,7 @@ namespace Delta
 			{
 				if (!flag)
 				{
-					base.Dispose(true);
+					Dispose(true);
 				}
 			}
 		}

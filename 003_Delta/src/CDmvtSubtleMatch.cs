@@ -575,7 +575,8 @@ namespace Delta
 					byte[] array = new byte[paramSerializingLen];
 					if (array != null)
 					{
-						this.ParamSerializing(array);
+						if (!this.ParamSerializing(array))
+							throw new SerializationException("the parameters cannot be serialized");
 						info.AddValue("Parameter", array, array.GetType());
 					}
 				}
@@ -590,7 +591,8 @@ namespace Delta
 					byte[] array2 = new byte[modelSerializingLen];
 					if (array2 != null)
 					{
-						this.ModelSerializing(array2);
+						if (!this.ModelSerializing(array2))
+							throw new SerializationException("the model cannot be serialized");
 						info.AddValue("ShapeModel", array2, array2.GetType());
 					}
 				}

@@ -382,7 +382,7 @@ namespace Delta
 			{
 				if (!flag)
 				{
-					base.Dispose(true);
+					Dispose(true);
 				}
 			}
 		}
@@ -414,7 +414,8 @@ namespace Delta
 					byte[] array = new byte[paramSerializingLen];
 					if (array != null)
 					{
-						this.ParamSerializing(array);
+						if (!this.ParamSerializing(array))
+							throw new SerializationException("the parameters cannot be serialized");
 						info.AddValue("Parameters", array, array.GetType());
 					}
 				}

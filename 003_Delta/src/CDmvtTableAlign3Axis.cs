@@ -153,7 +153,8 @@ namespace Delta
                     byte[] buf = new byte[len];
                     if (null != buf)
                     {
-                        ParamSerializing(buf);
+                        if (!ParamSerializing(buf))
+                            throw new System.Runtime.Serialization.SerializationException("the parameters cannot be serialized");
                         info.AddValue("Parameters", buf, buf.GetType());
                     }
 

@@ -244,7 +244,7 @@ namespace Delta {
             {
                 if (!bIsSuccessful)
                 {
-                    base.Dispose(true);
+                    Dispose(true);
                 }
             }
         }

@@ -250,10 +250,10 @@ namespace Delta
 				if (len > 0) {
 					info.AddValue("ParameterSize", len);
 					bytes = new byte[len];
-					// A failed ParamSerializing is not checked, so a zero-filled array of the
-					// reported length is still stored.
+					// A block that cannot be serialized fails the write rather than storing zeros.
 					if (bytes != null) {
-						ParamSerializing(bytes);
+						if (!ParamSerializing(bytes))
+							throw new SerializationException("the parameters cannot be serialized");
 						info.AddValue("Parameter", bytes, bytes.GetType());
 					}
 				}
@@ -266,7 +266,8 @@ namespace Delta
 					info.AddValue("ModelSize", len);
 					bytes = new byte[len];
 					if (bytes != null) {
-						ModelSerializing(bytes);
+						if (!ModelSerializing(bytes))
+							throw new SerializationException("the model cannot be serialized");
 						info.AddValue("Model", bytes, bytes.GetType());
 					}
 				}

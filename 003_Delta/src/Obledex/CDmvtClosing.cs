@@ -147,12 +147,12 @@ namespace Delta
 					dispose.Dispose();
 				
 				// This is reached only if every step above succeeded; any exception leaves it
-				// false and triggers base disposal.
+				// false and triggers disposal, which frees the handle Initialize created.
 				bInitialize = true;
 				
 			} finally {
 				if (!bInitialize) {
-					base.Dispose(true);
+					Dispose(true);
 				}
 			}
 		}
@@ -198,8 +198,10 @@ namespace Delta
 					// constructor exactly.
 					info.AddValue("ParameterLen", len);
 					bytes = new byte[len];
+					// A block that cannot be serialized fails the write rather than storing zeros.
 					if (bytes != null) {
-						ParamSerializing(bytes);
+						if (!ParamSerializing(bytes))
+							throw new SerializationException("the parameters cannot be serialized");
 						info.AddValue("Parameters", bytes, bytes.GetType());
 					}
 				}

@@ -178,12 +178,12 @@ namespace Delta
 				if (dispose != null)
 					dispose.Dispose();
 				
-				// Set only after every step succeeds, so a partial restore disposes the base.
+				// Set only after every step succeeds, so a partial restore disposes the object.
 				bInitialize = true;
 				
 			} finally {
 				if (!bInitialize) {
-					base.Dispose(true);
+					Dispose(true);
 				}
 			}
 		}
@@ -204,7 +204,8 @@ namespace Delta
 					info.AddValue("ParameterLen", len);
 					bytes = new byte[len];
 					if (bytes != null) {
-						ParamSerializing(bytes);
+						if (!ParamSerializing(bytes))
+							throw new SerializationException("the parameters cannot be serialized");
 						info.AddValue("Parameters", bytes, bytes.GetType());
 					}
 				}
