@@ -1,4 +1,4 @@
-// Stand-in for the native GenICam node functions beneath 002_DaldaRel's JalmebexGen* classes,
+// Stand-in for the native GenICam node functions beneath DaldaRel's JalmebexGen* classes,
 // run on the simulated camera's node map. Failed writes throw, as the native node layer does.
 using System;
 using System.Runtime.InteropServices;

@@ -1,4 +1,4 @@
-// Stand-in for the native camera SDK's flat functions beneath 002_DaldaRel: statuses (bhm to
+// Stand-in for the native camera SDK's flat functions beneath DaldaRel: statuses (bhm to
 // bhr, brt) and the system and device calls (bqg to bqs), run on the simulated cameras.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the native camera SDK's records beneath 002_DaldaRel. Statuses, camera infos and
+// Stand-in for the native camera SDK's records beneath DaldaRel. Statuses, camera infos and
 // images are real unmanaged memory in these layouts; the other records are only ever handled
 // through pointers, which are GCHandle handles of the simulated camera's objects.
 namespace Dmvcm

@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: the scan lines laid across a region, the
+// Stand-in for the native vision library beneath Delta: the scan lines laid across a region, the
 // edge search along one, and the least-squares line and circle fits. Shared by the edge tracing
 // (line and circle fitting), caliper and paper-cup runs.
 using System;

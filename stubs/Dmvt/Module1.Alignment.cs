@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: alignment of a 3-axis motion table
+// Stand-in for the native vision library beneath Delta: alignment of a 3-axis motion table
 // (image motion per pulse of each axis, and the pulses that bring the marks back) and of a robot
 // (image-to-robot map and rotation centre from training moves, and the correction for a mark).
 using System;

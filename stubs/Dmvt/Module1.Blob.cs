@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: blob analysis. Blobs splits the object
+// Stand-in for the native vision library beneath Delta: blob analysis. Blobs splits the object
 // pixels of a region into blobs with the Labeller and measures each one; the blob run (CDmvtBlob),
 // the blob filter (CDmvtBlobFilter) and the blob match (Module1.BlobMatch.cs) share it.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: the coordinate calibration (image
+// Stand-in for the native vision library beneath Delta: the coordinate calibration (image
 // to robot positions, rotation centre) and the coordinator that turns each camera's reference and
 // current marks into a robot correction through the calibrations.
 using System;

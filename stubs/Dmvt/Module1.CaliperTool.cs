@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: the caliper tool. Its three regions come
+// Stand-in for the native vision library beneath Delta: the caliper tool. Its three regions come
 // in as rectangles (a corner and the ends of the two sides from it, 6 floats each); each is scanned
 // across its second side, so its first side lies along the edge it looks for. Regions 1 and 2 find
 // the two edges to measure between, region 3 the base line.

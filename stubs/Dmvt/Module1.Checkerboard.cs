@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: the checkerboard corner finder, the
+// Stand-in for the native vision library beneath Delta: the checkerboard corner finder, the
 // camera calibration on it (features, per-cell mapping table to an ideal grid, bilinear de-warp)
 // and the checkerboard mapper (the corners with their board positions).
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: the circular paper-cup inspection. The
+// Stand-in for the native vision library beneath Delta: the circular paper-cup inspection. The
 // ring region is unwrapped into a strip, one radial profile (inner to outer radius) a column, all
 // round from the x axis, a pixel apart at the middle radius. A column's line profile value is its
 // number of samples at or above the line level. Training keeps the line profile of the columns about

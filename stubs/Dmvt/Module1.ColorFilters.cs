@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: the colour filters (colour to gray,
+// Stand-in for the native vision library beneath Delta: the colour filters (colour to gray,
 // colour cutting, colour distance) and Bayer demosaicing.
 using System;
 using System.IO;

@@ -1,5 +1,5 @@
-// Stand-in for the native vision library beneath 003_Delta: the curve inspection's model, output and
-// surface defect blocks. 003_Delta only serializes, reads back and frees them, and nothing here
+// Stand-in for the native vision library beneath Delta: the curve inspection's model, output and
+// surface defect blocks. Delta only serializes, reads back and frees them, and nothing here
 // builds one, so the model is the bytes it was read from, handed back as they came.
 using System;
 using System.IO;

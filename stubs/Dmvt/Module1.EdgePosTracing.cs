@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: the edge position tracing behind
+// Stand-in for the native vision library beneath Delta: the edge position tracing behind
 // CDmvtEdgePosTracing, and so CDmvtLineFitting and CDmvtCircleFitting. The regions of a run are
 // handed in as the move of the run places them; they are not part of the serialized settings.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: the in-place filter run that
+// Stand-in for the native vision library beneath Delta: the in-place filter run that
 // CDmvtFilterRoi.FilterProcess calls, and the inverting filter.
 using System.IO;
 

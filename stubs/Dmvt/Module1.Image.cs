@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: images and bounding boxes.
+// Stand-in for the native vision library beneath Delta: images and bounding boxes.
 using System;
 using System.Runtime.InteropServices;
 

@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: the neighbourhood filters (erosion,
+// Stand-in for the native vision library beneath Delta: the neighbourhood filters (erosion,
 // dilation, closing, bottom-hat, median, Gaussian, Laplacian, Sobel). Each sets every byte of the
 // region to a value worked out from the window about it in the image as it was before the run,
 // borders clamped.

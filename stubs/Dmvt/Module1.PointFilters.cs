@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: the point filters (brightness, contrast,
+// Stand-in for the native vision library beneath Delta: the point filters (brightness, contrast,
 // intensity adjustment, gray cutting, gray level assign, region filling) and the relative threshold.
 using System;
 using System.Collections.Generic;

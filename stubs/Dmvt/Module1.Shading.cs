@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: shading correction (also run by the
+// Stand-in for the native vision library beneath Delta: shading correction (also run by the
 // managed shading removal) and the subtraction of a register image.
 using System;
 using System.IO;

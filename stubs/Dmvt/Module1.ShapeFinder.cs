@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: the shape finder (dmvtRSF*), and the
+// Stand-in for the native vision library beneath Delta: the shape finder (dmvtRSF*), and the
 // search that the shape sorter runs for each of its models. Training keeps the model's edge points
 // (Sobel gradient magnitude at least EdgeThreshold times the largest one, inside the mask and the
 // pattern) with their gradient directions, on a pyramid of images halved up to three times. A run

@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: the shape sorter (dmvtShapeSorter*). Its
+// Stand-in for the native vision library beneath Delta: the shape sorter (dmvtShapeSorter*). Its
 // param block holds a copy of each registered shape finder's param block, its model the finders'
 // trained models at the same indices. A run finds each model with its own param block (the search
 // of Module1.ShapeFinder.cs), tags each hit with the model's index, keeps of hits closer than

@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: the skeleton path filter. On the pixels
+// Stand-in for the native vision library beneath Delta: the skeleton path filter. On the pixels
 // of its region it binarises (128 and up is an object), thins the objects to one-pixel skeletons,
 // joins the ends of different skeletons that are closer than the link threshold, and drops the
 // branches (from an end to a fork) shorter than the distance threshold. Skeleton pixels become 255,

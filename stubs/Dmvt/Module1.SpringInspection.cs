@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: the spring inspection. The spring is the
+// Stand-in for the native vision library beneath Delta: the spring inspection. The spring is the
 // dark part of the image (below 128) on a bright ground. Its outline is its top edge along x for a
 // Horizontal peak direction, its left edge along y for a Vertical one. The outward extremes of the
 // outline are the first peaks, the inward ones the second peaks (the valleys between them), after

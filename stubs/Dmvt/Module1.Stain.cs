@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: stain search. Blocks stepped over the
+// Stand-in for the native vision library beneath Delta: stain search. Blocks stepped over the
 // region whose mean gray differs from the region's mean by the threshold are flagged; touching
 // flagged blocks (Labeller) make one stain.
 using System;

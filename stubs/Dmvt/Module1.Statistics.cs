@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: gray statistics of a region (pixel
+// Stand-in for the native vision library beneath Delta: gray statistics of a region (pixel
 // statistics, intensity), and FieldBlock, the param block that serializes its fields, which the
 // blob, blob match, stain and subtle match blocks use too.
 using System;

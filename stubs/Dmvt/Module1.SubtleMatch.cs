@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: subtle difference inspection. The
+// Stand-in for the native vision library beneath Delta: subtle difference inspection. The
 // model is a gray crop of a good image; a run compares each region pixel with the model pixel the
 // rigid move brings it from, away from the model's edges, and labels (Labeller) the differences.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta (namespace Delta). The one native API,
+// Stand-in for the native vision library beneath Delta (namespace Delta). The one native API,
 // called there as Module1, NativeMethods, DmvtNative, MainDmvt or bare, is this class; each area
 // of it lives in its own Module1.<Area>.cs. Handles are GCHandles (Toolkit.cs) of the stand-in
 // objects: NativeImage, NativeBox and the ParamBlock classes. Results are 1 for success, 0 for failure.

@@ -1,5 +1,5 @@
-// Stand-in for the native vision library beneath 003_Delta: its enums (en_*, st_*). Each carries the
-// numbers of the managed enum that 003_Delta casts to it.
+// Stand-in for the native vision library beneath Delta: its enums (en_*, st_*). Each carries the
+// numbers of the managed enum that Delta casts to it.
 namespace Delta
 {
     public enum en_DMVT_FILTER_SCAN_DIR { HORIZONTAL = 0, VERTICAL, BOTH }

@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: its images, bounding boxes and the
+// Stand-in for the native vision library beneath Delta: its images, bounding boxes and the
 // region (box and mask) that a run works on. Images are 8-bit gray (pitch = width) or 24-bit BGR
 // (pitch = 3 x width), unpadded, and go to and from files through System.Drawing.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: the pixel arithmetic that the point,
+// Stand-in for the native vision library beneath Delta: the pixel arithmetic that the point,
 // colour and shading runs share (rounding to a byte, luminance, a k x k window).
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the native vision library beneath 003_Delta: the least-squares fits that the
+// Stand-in for the native vision library beneath Delta: the least-squares fits that the
 // calibration and alignment runs share (affine map, rigid move, circle through points, rotation
 // centre from known turns) and the small linear solve under them. Points are (X, Y) in the image's
 // y-down frame; a turn of a degrees maps (x, y) to (x cos a - y sin a, x sin a + y cos a). Param

@@ -1,5 +1,5 @@
-// Stand-in for the native vision library beneath 003_Delta: the shared toolkit of its functions.
-// Handle turns stand-in objects into the void* handles that 003_Delta holds; ParamBlock is the base
+// Stand-in for the native vision library beneath Delta: the shared toolkit of its functions.
+// Handle turns stand-in objects into the void* handles that Delta holds; ParamBlock is the base
 // of every param block (create, get/set, serialize, free); FilterParam is the base of the param
 // blocks that dmvtRunFilter runs in place.
 using System;
