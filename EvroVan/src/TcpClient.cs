@@ -33,8 +33,7 @@ namespace EvroVan
 
             set
             {
-                IPAddress tmpIp = null;
-                if (IPAddress.TryParse(value, out tmpIp))
+                if (IPAddress.TryParse(value, out _))
                 {
                     ip = value;
                 }
@@ -216,7 +215,7 @@ namespace EvroVan
                     {
                         // Any bytes arriving while a send is pending count as the reply; their
                         // content is only logged, not checked.
-                        if (isCheck == true)
+                        if (isCheck)
                         {
                             Console.WriteLine(Encoding.ASCII.GetString(packet.GetDataBuffer(), 0, bufferCnt));
                             this.isSuccess = true;
