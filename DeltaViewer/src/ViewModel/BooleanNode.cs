@@ -46,7 +46,7 @@ namespace DeltaViewer.ViewModel
                     this.SpecificParameter.Value = (bool)value;
                     RaisePropertyChangedEvent(nameof(Value));
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     Application.Current.Dispatcher.BeginInvoke(new Action(() => { throw new InvalidOperationException($"cannot set {displayName} as {value}") { Data = { { "Warn", null } } }; }));
                 }

@@ -40,7 +40,7 @@ namespace DeltaViewer.ViewModel
                     {
                         this.SpecificParameter.Execute();
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         // The exception is thrown again on the dispatcher, not here, so the button
                         // handler returns normally.

@@ -39,7 +39,7 @@ namespace DeltaViewer.ViewModel
                     // is rebuilt once and looked up again, and a second miss throws to the caller.
                     return this.SpecificParameter.IsReadable ? this.EntryDisplayNames[this.SpecificParameter.ValueString] : null;
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     CreateEntryDisplayNames();
                     return this.SpecificParameter.IsReadable ? this.EntryDisplayNames[this.SpecificParameter.ValueString] : null;
@@ -64,7 +64,7 @@ namespace DeltaViewer.ViewModel
                     // failure.
                     throw new InvalidOperationException("cannot get valid value string");
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     Application.Current.Dispatcher.BeginInvoke(new Action(() => { throw new InvalidOperationException($"cannot set {displayName} as {value}") { Data = { { "Warn", null } } }; }));
                 }

@@ -83,7 +83,7 @@ namespace DeltaViewer.ViewModel
                     }
                     RaisePropertyChangedEvent(nameof(Value));
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     // The error is rethrown later on the dispatcher, so the binding sees no error
                     // and a global handler shows it; the "Warn" key goes with it in Data.
