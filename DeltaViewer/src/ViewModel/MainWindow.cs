@@ -70,12 +70,12 @@ namespace DeltaViewer.ViewModel
         CommonConfiguration commonConfiguration = new CommonConfiguration();
 
         public delegate void OpenImageSaveConfigWindowHandler(ImageSaveConfigData viewModel);
-        OpenImageSaveConfigWindowHandler openImageSaveConfigWondow;
+        OpenImageSaveConfigWindowHandler openImageSaveConfigWindow;
         EventHandler imageSaved;
 
-        public MainWindow(OpenImageSaveConfigWindowHandler openImageSaveConfigWondow, EventHandler imageSaved) : base()
+        public MainWindow(OpenImageSaveConfigWindowHandler openImageSaveConfigWindow, EventHandler imageSaved) : base()
         {
-            this.openImageSaveConfigWondow = openImageSaveConfigWondow;
+            this.openImageSaveConfigWindow = openImageSaveConfigWindow;
             this.imageSaved = imageSaved;
             UpdateDevices();
         }
@@ -113,7 +113,7 @@ namespace DeltaViewer.ViewModel
             {
                 return new DelegateCommand(() =>
                 {
-                    openImageSaveConfigWondow(commonConfiguration.ImageSaveConfig);
+                    openImageSaveConfigWindow(commonConfiguration.ImageSaveConfig);
                     // The config window may have changed the mode, so Savable is re-read.
                     RaisePropertyChangedEvent("Savable");
                 });
