@@ -3,7 +3,7 @@ namespace DaldaRel {
     unsafe public partial class DmvcmStatus {
 
         // Releases the native status once; a second call finds nothing left to release.
-        void bvo() {
+        void Release() {
             if (ptr != null) {
                 Module1.bhn(ptr);
                 ptr = null;

@@ -18,7 +18,7 @@ namespace DaldaRel {
             ptr = (Dmvcm.DmvcmStatus*)_Status;
         }
         void Destruct() {
-            bvo();
+            Release();
         }
 
         // Properties
@@ -56,13 +56,13 @@ namespace DaldaRel {
 
         // Methods
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0) {
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
 
-            if (A_0) {
-                bvo();
+            if (disposing) {
+                Release();
             }
             else {
-                bvo();
+                Release();
             }
         }
         public void Dispose() {
