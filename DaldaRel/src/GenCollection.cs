@@ -73,9 +73,9 @@ namespace DaldaRel
         /// <returns>The value.</returns>
         public unsafe Int16 ValueInt16
         {
-            // The node value is cut to 32 bits first and then to 16, so only the low 16 bits
+            // The node value is cut to 16 bits, so only the low 16 bits
             // survive; for example 70000 reads back as 4464.
-            get { return (Int16)(Int32)GenCollection.JalmebexGenEnumEntry_ValueInt64Get(ptr); }
+            get { return (Int16)GenCollection.JalmebexGenEnumEntry_ValueInt64Get(ptr); }
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace DaldaRel
         public unsafe byte ValueByte
         {
             // Only the low 8 bits of the value survive, so 300 reads as 44 and -1 reads as 255.
-            get { return (byte)(Int32)GenCollection.JalmebexGenEnumEntry_ValueInt64Get(ptr); }
+            get { return (byte)GenCollection.JalmebexGenEnumEntry_ValueInt64Get(ptr); }
         }
     }
 
@@ -131,9 +131,9 @@ namespace DaldaRel
         /// <returns>The value.</returns>
         public unsafe Int16 ValueInt16
         {
-            // This applies the same two-step truncation as the entry accessor, so comparing this
+            // This applies the same truncation as the entry accessor, so comparing this
             // value with entry values works only when both sides use the same width.
-            get { return (Int16)(Int32)GenCollection.JalmebexGenEnum_ValueInt64Get(ptr); }
+            get { return (Int16)GenCollection.JalmebexGenEnum_ValueInt64Get(ptr); }
         }
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace DaldaRel
         {
             // A value above 255 wraps, so the result can match an entry other than the one
             // actually selected.
-            get { return (byte)(Int32)GenCollection.JalmebexGenEnum_ValueInt64Get(ptr); }
+            get { return (byte)GenCollection.JalmebexGenEnum_ValueInt64Get(ptr); }
         }
 
         public List<JalmebexGenEnumEntry> Entry
@@ -368,8 +368,8 @@ namespace DaldaRel
         /// <returns>The value.</returns>
         public unsafe Int16 ValueInt16
         {
-            // A two-step cast keeps only the low 16 bits, so 65536 reads back as 0.
-            get { return (Int16)(Int32)GenCollection.JalmebexGenInteger_ValueInt64Get(ptr); }
+            // The cast keeps only the low 16 bits, so 65536 reads back as 0.
+            get { return (Int16)GenCollection.JalmebexGenInteger_ValueInt64Get(ptr); }
         }
 
         /// <summary>
@@ -379,7 +379,7 @@ namespace DaldaRel
         public unsafe byte ValueByte
         {
             // Only the low 8 bits are kept, so a value such as 256 reads back as 0.
-            get { return (byte)(Int32)GenCollection.JalmebexGenInteger_ValueInt64Get(ptr); }
+            get { return (byte)GenCollection.JalmebexGenInteger_ValueInt64Get(ptr); }
         }
 
         /// <summary>
