@@ -49,14 +49,14 @@ namespace DaldaRel
 			}
 		}
 
-		protected virtual void raise_OnParameterUpdated(object value0, ParameterUpdatedEventArgs value1)
+		protected virtual void raise_OnParameterUpdated(object sender, ParameterUpdatedEventArgs e)
 		{
 			// The local copy stops a concurrent remove from nulling the field between the check
 			// and the call.
 			EventHandler<ParameterUpdatedEventArgs> handler = _ParameterUpdated;
 			if (handler != null)
 			{
-				handler(value0, value1);
+				handler(sender, e);
 			}
 		}
 
