@@ -73,8 +73,8 @@ namespace DaldaRel
         /// <returns>The value.</returns>
         public unsafe Int16 ValueInt16
         {
-            // The node value is cut to 16 bits, so only the low 16 bits
-            // survive; for example 70000 reads back as 4464.
+            // The node value is cut to 16 bits, so only the low 16 bits survive; for example 70000
+            // reads back as 4464.
             get { return (Int16)GenCollection.JalmebexGenEnumEntry_ValueInt64Get(ptr); }
         }
 
