@@ -94,24 +94,24 @@ namespace Delta
             return Module1.dmvtBlobOutputGetSize(mOutput);
         }
         /// <summary>
-        /// Copies the native record of blob idx, laid out as CDmvtBlobElem, into obj.
+        /// Copies the native record of blob idx, laid out as CDmvtBlobElem, into output.
         /// </summary>
         [return: MarshalAsAttribute(UnmanagedType.U1)]
-        unsafe private bool GetOutputElem(int idx, CDmvtBlobOutput obj)
+        unsafe private bool GetOutputElem(int idx, CDmvtBlobOutput output)
         {
             void* record = Module1.dmvtBlobOutputGetElem(mOutput, idx);
-            if (record == null || obj == null)
+            if (record == null || output == null)
                 return false;
             CDmvtBlobElem elem = (CDmvtBlobElem)Marshal.PtrToStructure(new IntPtr(record), typeof(CDmvtBlobElem));
-            obj.SetArea((uint)elem.Area);
-            obj.SetPerimeter((uint)elem.Perimeter);
-            obj.SetBlobInBoundaryFlag(elem.InBoundary);
-            obj.SetElemBBox(elem.RectX, elem.RectY, elem.RectW, elem.RectH);
-            obj.SetElemCenter(elem.X, elem.Y);
-            obj.SetRoundness(elem.Roundness);
-            obj.SetMajorAxisLen(elem.MajorAxisLength);
-            obj.SetMajorAxisAngle(elem.MajorAxisAngle);
-            obj.SetMinAreaRectInformation(elem.MinAreaRectCx, elem.MinAreaRectCy, elem.MinAreaRectAngle, elem.MinAreaRectLongSide, elem.MinAreaRectSmallSide);
+            output.SetArea((uint)elem.Area);
+            output.SetPerimeter((uint)elem.Perimeter);
+            output.SetBlobInBoundaryFlag(elem.InBoundary);
+            output.SetElemBBox(elem.RectX, elem.RectY, elem.RectW, elem.RectH);
+            output.SetElemCenter(elem.X, elem.Y);
+            output.SetRoundness(elem.Roundness);
+            output.SetMajorAxisLen(elem.MajorAxisLength);
+            output.SetMajorAxisAngle(elem.MajorAxisAngle);
+            output.SetMinAreaRectInformation(elem.MinAreaRectCx, elem.MinAreaRectCy, elem.MinAreaRectAngle, elem.MinAreaRectLongSide, elem.MinAreaRectSmallSide);
             return true;
         }
         /// <summary>
@@ -121,12 +121,12 @@ namespace Delta
         unsafe private bool GetFeatureRegion(out int x, out int y, out int width, out int height)
         {
             int bx = 0, by = 0, bw = 0, bh = 0;
-            bool flag = Module1.dmvtBlobOutputGetFeatureRegion(mOutput, &bx, &by, &bw, &bh) == 1;
+            bool found = Module1.dmvtBlobOutputGetFeatureRegion(mOutput, &bx, &by, &bw, &bh) == 1;
             x = bx;
             y = by;
             width = bw;
             height = bh;
-            return flag;
+            return found;
         }
         [return: MarshalAsAttribute(UnmanagedType.U1)]
         unsafe private bool GetFeatureImage(int width, int height, byte[] imageBuf)

@@ -55,149 +55,149 @@ namespace Delta
         [return: MarshalAsAttribute(UnmanagedType.U1)]
         private bool GetBlobInBoundaryFlag(int idx)
         {
-            int num = GetElemSize();
-            bool flag = false;
-            CDmvtBlobOutput obj = null;
-            if (num > 0 && idx >= 0 && idx < num)
+            int count = GetElemSize();
+            bool result = false;
+            CDmvtBlobOutput output = null;
+            if (count > 0 && idx >= 0 && idx < count)
             {
-                obj = new CDmvtBlobOutput();
-                flag = GetOutputElem(idx, obj);
-                if (flag)
-                    flag = obj.GetBlobInBoundaryFlag();
+                output = new CDmvtBlobOutput();
+                result = GetOutputElem(idx, output);
+                if (result)
+                    result = output.GetBlobInBoundaryFlag();
             }
-            if (obj != null)
+            if (output != null)
             {
-                IDisposable disposable = (object)obj as IDisposable;
+                IDisposable disposable = output as IDisposable;
                 if (disposable != null)
                     disposable.Dispose();
             }
-            return flag;
+            return result;
         }
         [return: MarshalAsAttribute(UnmanagedType.U1)]
         private bool GetElemArea(int idx, ref int area)
         {
-            int num = GetElemSize();
-            bool flag = false;
-            CDmvtBlobOutput obj = null;
-            if (num > 0 && idx >= 0 && idx < num)
+            int count = GetElemSize();
+            bool found = false;
+            CDmvtBlobOutput output = null;
+            if (count > 0 && idx >= 0 && idx < count)
             {
-                obj = new CDmvtBlobOutput();
-                flag = GetOutputElem(idx, obj);
-                if (flag)
-                    obj.GetArea(ref area);
+                output = new CDmvtBlobOutput();
+                found = GetOutputElem(idx, output);
+                if (found)
+                    output.GetArea(ref area);
             }
-            if (obj != null)
+            if (output != null)
             {
-                IDisposable disposable = (object)obj as IDisposable;
+                IDisposable disposable = output as IDisposable;
                 if (disposable != null)
                     disposable.Dispose();
             }
-            return flag;
+            return found;
         }
         [return: MarshalAsAttribute(UnmanagedType.U1)]
         private bool GetElemPerimeter(int idx, ref int value)
         {
-            int num = GetElemSize();
-            bool flag = false;
-            CDmvtBlobOutput obj = null;
-            if (num > 0 && idx >= 0 && idx < num)
+            int count = GetElemSize();
+            bool found = false;
+            CDmvtBlobOutput output = null;
+            if (count > 0 && idx >= 0 && idx < count)
             {
-                obj = new CDmvtBlobOutput();
-                flag = GetOutputElem(idx, obj);
-                if (flag)
-                    obj.GetPerimeter(ref value);
+                output = new CDmvtBlobOutput();
+                found = GetOutputElem(idx, output);
+                if (found)
+                    output.GetPerimeter(ref value);
             }
-            if (obj != null)
+            if (output != null)
             {
-                IDisposable disposable = (object)obj as IDisposable;
+                IDisposable disposable = output as IDisposable;
                 if (disposable != null)
                     disposable.Dispose();
             }
-            return flag;
+            return found;
         }
         [return: MarshalAsAttribute(UnmanagedType.U1)]
         private bool GetElemRoundness(int idx, ref float value)
         {
-            int num = GetElemSize();
-            bool flag = false;
-            CDmvtBlobOutput obj = null;
-            if (num > 0 && idx >= 0 && idx < num)
+            int count = GetElemSize();
+            bool found = false;
+            CDmvtBlobOutput output = null;
+            if (count > 0 && idx >= 0 && idx < count)
             {
-                obj = new CDmvtBlobOutput();
-                flag = GetOutputElem(idx, obj);
-                if (flag)
-                    obj.GetRoundness(ref value);
+                output = new CDmvtBlobOutput();
+                found = GetOutputElem(idx, output);
+                if (found)
+                    output.GetRoundness(ref value);
             }
-            if (obj != null)
+            if (output != null)
             {
-                IDisposable disposable = (object)obj as IDisposable;
+                IDisposable disposable = output as IDisposable;
                 if (disposable != null)
                     disposable.Dispose();
             }
-            return flag;
+            return found;
         }
         [return: MarshalAsAttribute(UnmanagedType.U1)]
         private bool GetElemCenter(int idx, ref float x, ref float y)
         {
-            int num = GetElemSize();
-            bool flag = false;
-            CDmvtBlobOutput obj = null;
-            if (num > 0 && idx >= 0 && idx < num)
+            int count = GetElemSize();
+            bool found = false;
+            CDmvtBlobOutput output = null;
+            if (count > 0 && idx >= 0 && idx < count)
             {
-                obj = new CDmvtBlobOutput();
-                flag = GetOutputElem(idx, obj);
-                if (flag)
-                    obj.GetElemCenter(ref x, ref y);
+                output = new CDmvtBlobOutput();
+                found = GetOutputElem(idx, output);
+                if (found)
+                    output.GetElemCenter(ref x, ref y);
             }
-            if (obj != null)
+            if (output != null)
             {
-                IDisposable disposable = (object)obj as IDisposable;
+                IDisposable disposable = output as IDisposable;
                 if (disposable != null)
                     disposable.Dispose();
             }
-            return flag;
+            return found;
         }
         [return: MarshalAsAttribute(UnmanagedType.U1)]
         private bool GetElemMajorAxisLen(int idx, ref float value)
         {
-            int num = GetElemSize();
-            bool flag = false;
-            CDmvtBlobOutput obj = null;
-            if (num > 0 && idx >= 0 && idx < num)
+            int count = GetElemSize();
+            bool found = false;
+            CDmvtBlobOutput output = null;
+            if (count > 0 && idx >= 0 && idx < count)
             {
-                obj = new CDmvtBlobOutput();
-                flag = GetOutputElem(idx, obj);
-                if (flag)
-                    obj.GetMajorAxisLen(ref value);
+                output = new CDmvtBlobOutput();
+                found = GetOutputElem(idx, output);
+                if (found)
+                    output.GetMajorAxisLen(ref value);
             }
-            if (obj != null)
+            if (output != null)
             {
-                IDisposable disposable = (object)obj as IDisposable;
+                IDisposable disposable = output as IDisposable;
                 if (disposable != null)
                     disposable.Dispose();
             }
-            return flag;
+            return found;
         }
         [return: MarshalAsAttribute(UnmanagedType.U1)]
         private bool GetElemMajorAxisAngle(int idx, ref float value)
         {
-            int num = GetElemSize();
-            bool flag = false;
-            CDmvtBlobOutput obj = null;
-            if (num > 0 && idx >= 0 && idx < num)
+            int count = GetElemSize();
+            bool found = false;
+            CDmvtBlobOutput output = null;
+            if (count > 0 && idx >= 0 && idx < count)
             {
-                obj = new CDmvtBlobOutput();
-                flag = GetOutputElem(idx, obj);
-                if (flag)
-                    obj.GetMajorAxisAngle(ref value);
+                output = new CDmvtBlobOutput();
+                found = GetOutputElem(idx, output);
+                if (found)
+                    output.GetMajorAxisAngle(ref value);
             }
-            if (obj != null)
+            if (output != null)
             {
-                IDisposable disposable = (object)obj as IDisposable;
+                IDisposable disposable = output as IDisposable;
                 if (disposable != null)
                     disposable.Dispose();
             }
-            return flag;
+            return found;
         }
         [return: MarshalAsAttribute(UnmanagedType.U1)]
         unsafe private bool SetRoundnessRange(double lower, double upper)
@@ -243,30 +243,29 @@ namespace Delta
         [return: MarshalAsAttribute(UnmanagedType.U1)]
         unsafe private bool ParamSerializing(byte[] output)
         {
-            sbyte *numPtr1 = (sbyte*)null;
+            sbyte *buffer = null;
             int paramSerializingLen = GetParamSerializingLen();
-            bool flag = false;
+            bool serialized = false;
             IntPtr hglobal = IntPtr.Zero;
             if (output != null && paramSerializingLen > 0)
             {
                 hglobal = Module1.wi((uint)paramSerializingLen);
                 if (hglobal != IntPtr.Zero)
                 {
-                    numPtr1 = (sbyte*)hglobal.ToPointer();
-                    sbyte* numPtr2 = numPtr1;
-                    if (numPtr2 != null)
+                    buffer = (sbyte*)hglobal.ToPointer();
+                    if (buffer != null)
                     {
                         // The buffer is copied to output whatever the native result is. Only the
                         // return value tells the caller whether the bytes are valid.
-                        flag = Module1.dmvtBlobParamSerializing(mParam, numPtr2) == 1;
-                        IntPtr pv = new IntPtr((void*)numPtr1);
+                        serialized = Module1.dmvtBlobParamSerializing(mParam, buffer) == 1;
+                        IntPtr pv = new IntPtr(buffer);
                         Marshal.Copy(pv, output, 0, paramSerializingLen);
                     }
                 }
             }
             if (hglobal != IntPtr.Zero)
                 Marshal.FreeHGlobal(hglobal);
-            return flag;
+            return serialized;
         }
         [return: MarshalAsAttribute(UnmanagedType.U1)]
         unsafe private bool SetHoleThresh(uint lower, uint upper)
@@ -312,74 +311,70 @@ namespace Delta
         [return: MarshalAsAttribute(UnmanagedType.U1)]
         public bool Execute(CDmvtImage gray, CDmvtRigidTrans cx, CDmvtRigidTrans cy, CDmvtRigidTrans dx, CDmvtRigidTrans dy, CDmvtRigidTrans dtheta)
         {
-            int num1 = 0;
-            int num2 = 0;
-            int num3 = 0;
-            int num4 = 0;
-            float num5 = 0.0f;
-            float num6 = 0.0f;
-            float num7 = 0.0f;
-            float num8 = 0.0f;
-            float num10 = 0.0f;
-            List<CDmvtRoi> roiList = (List<CDmvtRoi>)null;
+            float x = 0.0f;
+            float y = 0.0f;
+            float centerX = 0.0f;
+            float centerY = 0.0f;
+            float angle = 0.0f;
+            List<CDmvtRoi> roiList = null;
             if (dx == null || dy == null || gray == null || mTrans == null || dtheta == null)
                 return false;
             // The search ROI center is the default reference point. A non-null cx replaces only
             // its X and a non-null cy replaces only its Y, so both axes can come from different
             // sources.
-            GetSearchROICenter(ref num7, ref num8);
+            GetSearchROICenter(ref centerX, ref centerY);
             if (cx != null)
             {
                 // In DIFFERENCE_SRC mode the ROI center is the reference point; in any other mode
                 // the rotate center is used.
                 if (cx.GetReferenceMode() == DMVT_REF_MODE.DIFFERENCE_SRC)
-                    cx.GetRoiCenter(out num5, out num6);
+                    cx.GetRoiCenter(out x, out y);
                 else
-                    cx.GetRotateCenter(out num5, out num6);
-                num7 = num5;
+                    cx.GetRotateCenter(out x, out y);
+                centerX = x;
             }
             if (cy != null)
             {
                 if (cy.GetReferenceMode() == DMVT_REF_MODE.DIFFERENCE_SRC)
-                    cy.GetRoiCenter(out num5, out num6);
+                    cy.GetRoiCenter(out x, out y);
                 else
-                    cy.GetRotateCenter(out num5, out num6);
-                num8 = num6;
+                    cy.GetRotateCenter(out x, out y);
+                centerY = y;
             }
             // Each GetOffset call fills all three outputs, but only one is kept per transform: X
-            // from dx, Y from dy, and the angle (num10) from dtheta. For example, dx giving (3, 9,
+            // from dx, Y from dy, and the angle from dtheta. For example, dx giving (3, 9,
             // 1), dy giving (7, 2, 5) and dtheta giving (4, 6, 0.5) produce the offset (3, 2) with
             // angle 0.5.
-            dx.GetOffset(out num5, out num6, out num10);
-            float rotatePointOffsetX = num5;
-            dy.GetOffset(out num5, out num6, out num10);
-            float rotatePointOffsetY = num6;
-            dtheta.GetOffset(out num5, out num6, out num10);
+            dx.GetOffset(out x, out y, out angle);
+            float rotatePointOffsetX = x;
+            dy.GetOffset(out x, out y, out angle);
+            float rotatePointOffsetY = y;
+            dtheta.GetOffset(out x, out y, out angle);
             // mTrans is always put into DIFFERENCE_SRC mode here, whatever modes the inputs had.
-            mTrans.SetRefSource(DMVT_REF_MODE.DIFFERENCE_SRC, rotatePointOffsetX, rotatePointOffsetY, num10, num7, num8);
+            mTrans.SetRefSource(DMVT_REF_MODE.DIFFERENCE_SRC, rotatePointOffsetX, rotatePointOffsetY, angle, centerX, centerY);
             // The mask and bounding box must come from mTrans after SetRefSource, so that they
             // follow the shifted and rotated frame.
             CDmvtImage maskHandle = GetMaskHandle(gray, mTrans);
-            int bx = num1;
-            int bw = num3;
-            int bh = num4;
-            int by = num2;
-            bool flag2;
+            int bx = 0;
+            int by = 0;
+            int bw = 0;
+            int bh = 0;
+            bool ok;
             // The bounding box values are narrowed to short before SetBBox, so only values that
             // fit in a short pass through unchanged.
-            if (GetBBox(mTrans, ref bx, ref bw, ref bh, ref by))
-                flag2 = SetBBox((short)bx, (short)bw, (short)bh, (short)by);
+            if (GetBBox(mTrans, ref bx, ref by, ref bw, ref bh))
+                ok = SetBBox((short)bx, (short)by, (short)bw, (short)bh);
             else
-                flag2 = false;
+                ok = false;
             // Each stage runs only if the one before it succeeded. A missing mask, a bounding box
             // failure, or an empty search ROI list all return false without running the search.
-            if (maskHandle != null && flag2)
+            if (maskHandle != null && ok)
                 roiList = GetSearchRoiHandle();
             else
-                flag2 = false;
-            if (roiList != null && flag2)
-                flag2 = roiList.Count > 0 && Execute(gray, maskHandle, mTrans);
-            return flag2;
+                ok = false;
+            if (roiList != null && ok)
+                ok = roiList.Count > 0 && Execute(gray, maskHandle, mTrans);
+            return ok;
         }
         /// <summary>
         /// Runs the search in mTrans. When in_trans is given, it is copied into mTrans first; when
@@ -388,11 +383,7 @@ namespace Delta
         [return: MarshalAsAttribute(UnmanagedType.U1)]
         public bool Execute(CDmvtImage gray, CDmvtRigidTrans in_trans)
         {
-            int num1 = 0;
-            int num2 = 0;
-            int num3 = 0;
-            int num4 = 0;
-            List<CDmvtRoi> roiList = (List<CDmvtRoi>)null;
+            List<CDmvtRoi> roiList = null;
             CDmvtRigidTrans rigidTrans;
             if (gray == null)
                 return false;
@@ -415,64 +406,64 @@ namespace Delta
             // From here the steps match the five-transform overload: mask, then bounding box, then
             // ROI list, then the native search.
             CDmvtImage maskHandle = GetMaskHandle(gray, rigidTrans);
-            int bx = num1;
-            int bw = num3;
-            int bh = num4;
-            int by = num2;
-            bool flag2;
-            if (GetBBox(rigidTrans, ref bx, ref bw, ref bh, ref by))
-                flag2 = SetBBox((short)bx, (short)bw, (short)bh, (short)by);
+            int bx = 0;
+            int by = 0;
+            int bw = 0;
+            int bh = 0;
+            bool ok;
+            if (GetBBox(rigidTrans, ref bx, ref by, ref bw, ref bh))
+                ok = SetBBox((short)bx, (short)by, (short)bw, (short)bh);
             else
-                flag2 = false;
-            if (maskHandle != null && flag2)
+                ok = false;
+            if (maskHandle != null && ok)
                 roiList = GetSearchRoiHandle();
             else
-                flag2 = false;
-            if (roiList != null && flag2)
-                flag2 = roiList.Count > 0 && Execute(gray, maskHandle, rigidTrans);
-            return flag2;
+                ok = false;
+            if (roiList != null && ok)
+                ok = roiList.Count > 0 && Execute(gray, maskHandle, rigidTrans);
+            return ok;
         }
         [return: MarshalAsAttribute(UnmanagedType.U1)]
         private bool GetElemBBox(int idx, ref uint bx, ref uint by, ref uint bw, ref uint bh)
         {
-            int num = GetElemSize();
-            bool flag = false;
-            CDmvtBlobOutput obj = null;
-            if (num > 0 && idx >= 0 && idx < num)
+            int count = GetElemSize();
+            bool found = false;
+            CDmvtBlobOutput output = null;
+            if (count > 0 && idx >= 0 && idx < count)
             {
-                obj = new CDmvtBlobOutput();
-                flag = GetOutputElem(idx, obj);
-                if (flag)
-                    obj.GetElemBBox(ref bx, ref by, ref bw, ref bh);
+                output = new CDmvtBlobOutput();
+                found = GetOutputElem(idx, output);
+                if (found)
+                    output.GetElemBBox(ref bx, ref by, ref bw, ref bh);
             }
-            if (obj != null)
+            if (output != null)
             {
-                IDisposable disposable = (object)obj as IDisposable;
+                IDisposable disposable = output as IDisposable;
                 if (disposable != null)
                     disposable.Dispose();
             }
-            return flag;
+            return found;
         }
         [return: MarshalAsAttribute(UnmanagedType.U1)]
         private bool GetMinAreaRectInformation(int idx, ref float x, ref float y, ref float angle, ref float lengthside, ref float shortside)
         {
-            int num = GetElemSize();
-            bool flag = false;
-            CDmvtBlobOutput obj = null;
-            if (num > 0 && idx >= 0 && idx < num)
+            int count = GetElemSize();
+            bool found = false;
+            CDmvtBlobOutput output = null;
+            if (count > 0 && idx >= 0 && idx < count)
             {
-                obj = new CDmvtBlobOutput();
-                flag = GetOutputElem(idx, obj);
-                if (flag)
-                    obj.GetMinAreaRectInformation(ref x, ref y, ref angle, ref lengthside, ref shortside);
+                output = new CDmvtBlobOutput();
+                found = GetOutputElem(idx, output);
+                if (found)
+                    output.GetMinAreaRectInformation(ref x, ref y, ref angle, ref lengthside, ref shortside);
             }
-            if (obj != null)
+            if (output != null)
             {
-                IDisposable disposable = (object)obj as IDisposable;
+                IDisposable disposable = output as IDisposable;
                 if (disposable != null)
                     disposable.Dispose();
             }
-            return flag;
+            return found;
         }
         /// <summary>
         /// If Initialize throws, the partly built native state is released through the base
@@ -480,15 +471,15 @@ namespace Delta
         /// </summary>
         public CDmvtBlob()
         {
-            bool flag = false;
+            bool constructed = false;
             try
             {
                 Initialize();
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                     base.Dispose(true);
             }
         }
@@ -499,12 +490,12 @@ namespace Delta
         /// </summary>
         protected CDmvtBlob(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
         {
-            bool flag = false;
+            bool constructed = false;
             try
             {
                 List<string> list = CloneSerializeInfo(info);
-                int num = 0;
-                byte[] buf = (byte[])null;
+                int len = 0;
+                byte[] buf = null;
                 byte[] Parameters = new byte[0];
                 // Initialize must run before ParamDeSerializing, because the native parameter
                 // handle is created there.
@@ -513,27 +504,27 @@ namespace Delta
                 {
                     if (list.IndexOf("ParameterLen") > -1)
                     {
-                        num = (int)info.GetValue("ParameterLen", ((object)num).GetType());
-                        if (num > 0)
+                        len = (int)info.GetValue("ParameterLen", len.GetType());
+                        if (len > 0)
                         {
                             if (list.IndexOf("Parameters") > -1)
                                 buf = info.GetValue("Parameters", Parameters.GetType()) as byte[];
                             if (buf != null)
-                                ParamDeSerializing(num, buf);
+                                ParamDeSerializing(len, buf);
                         }
                     }
                     DeSerializeAlgoBaseData(info, context);
-                    IDisposable disposable = (object)list as IDisposable;
+                    IDisposable disposable = list as IDisposable;
                     if (disposable != null)
                         disposable.Dispose();
                 }
-                flag = true;
+                constructed = true;
             }
             finally
             {
                 // If anything above throws, native resources already allocated are released before
                 // the exception leaves the constructor.
-                if (!flag)
+                if (!constructed)
                     Dispose(true);
             }
         }
@@ -554,7 +545,7 @@ namespace Delta
                 {
                     if (!ParamSerializing(output))
                         throw new System.Runtime.Serialization.SerializationException("the parameters cannot be serialized");
-                    info.AddValue("Parameters", (object)output, output.GetType());
+                    info.AddValue("Parameters", output, output.GetType());
                 }
             }
             else
@@ -580,8 +571,8 @@ namespace Delta
                 byte upper = byte.MaxValue;
                 byte lower = 0;
                 GetGrayThresh(ref lower, ref upper);
-                byte lower1 = (int)value <= (int)upper ? value : upper;
-                if (!SetGrayThresh(lower1, upper))
+                byte newLower = value <= upper ? value : upper;
+                if (!SetGrayThresh(newLower, upper))
                     return;
                 OnPropertyChanged("GrayLower");
             }
@@ -604,8 +595,8 @@ namespace Delta
                 byte lower = 0;
                 byte upper = byte.MaxValue;
                 GetGrayThresh(ref lower, ref upper);
-                byte upper1 = (int)value >= (int)lower ? value : lower;
-                if (!SetGrayThresh(lower, upper1))
+                byte newUpper = value >= lower ? value : lower;
+                if (!SetGrayThresh(lower, newUpper))
                     return;
                 OnPropertyChanged("GrayUpper");
             }
@@ -628,8 +619,8 @@ namespace Delta
                 uint upper = 999999U;
                 uint lower = 0;
                 GetAreaThresh(ref lower, ref upper);
-                uint lower1 = value < upper ? value : upper;
-                if (!SetAreaThresh(lower1, upper))
+                uint newLower = value < upper ? value : upper;
+                if (!SetAreaThresh(newLower, upper))
                     return;
                 OnPropertyChanged("AreaLower");
             }
@@ -652,8 +643,8 @@ namespace Delta
                 uint lower = 0;
                 uint upper = 999999U;
                 GetAreaThresh(ref lower, ref upper);
-                uint upper1 = value > lower ? value : lower;
-                if (!SetAreaThresh(lower, upper1))
+                uint newUpper = value > lower ? value : lower;
+                if (!SetAreaThresh(lower, newUpper))
                     return;
                 OnPropertyChanged("AreaUpper");
             }
@@ -736,8 +727,8 @@ namespace Delta
                 double upper = 100.0;
                 double lower = 0.0;
                 GetRoundnessRange(ref lower, ref upper);
-                double lower1 = value < upper ? value : upper;
-                if (!SetRoundnessRange(lower1, upper))
+                double newLower = value < upper ? value : upper;
+                if (!SetRoundnessRange(newLower, upper))
                     return;
                 OnPropertyChanged("RoundnessLower");
             }
@@ -756,8 +747,8 @@ namespace Delta
                 double lower = 0.0;
                 double upper = 100.0;
                 GetRoundnessRange(ref lower, ref upper);
-                double upper1 = value > lower ? value : lower;
-                if (!SetRoundnessRange(lower, upper1))
+                double newUpper = value > lower ? value : lower;
+                if (!SetRoundnessRange(lower, newUpper))
                     return;
                 OnPropertyChanged("RoundnessUpper");
             }
@@ -779,8 +770,8 @@ namespace Delta
                 double upper = 999999.0;
                 double lower = 0.0;
                 GetMajorAxisLenRange(ref lower, ref upper);
-                double lower1 = value < upper ? value : upper;
-                if (!SetMajorAxisLenRange(lower1, upper))
+                double newLower = value < upper ? value : upper;
+                if (!SetMajorAxisLenRange(newLower, upper))
                     return;
                 OnPropertyChanged("MajorAxisLower");
             }
@@ -799,8 +790,8 @@ namespace Delta
                 double lower = 0.0;
                 double upper = 999999.0;
                 GetMajorAxisLenRange(ref lower, ref upper);
-                double upper1 = value > lower ? value : lower;
-                if (!SetMajorAxisLenRange(lower, upper1))
+                double newUpper = value > lower ? value : lower;
+                if (!SetMajorAxisLenRange(lower, newUpper))
                     return;
                 OnPropertyChanged("MajorAxisUpper");
             }
@@ -822,8 +813,8 @@ namespace Delta
                 uint upper = 999999U;
                 uint lower = 0;
                 GetPerimeterRange(ref lower, ref upper);
-                uint lower1 = value < upper ? value : upper;
-                if (!SetPerimeterRange(lower1, upper))
+                uint newLower = value < upper ? value : upper;
+                if (!SetPerimeterRange(newLower, upper))
                     return;
                 OnPropertyChanged("PerimeterLower");
             }
@@ -842,8 +833,8 @@ namespace Delta
                 uint lower = 0;
                 uint upper = 999999U;
                 GetPerimeterRange(ref lower, ref upper);
-                uint upper1 = value > lower ? value : lower;
-                if (!SetPerimeterRange(lower, upper1))
+                uint newUpper = value > lower ? value : lower;
+                if (!SetPerimeterRange(lower, newUpper))
                     return;
                 OnPropertyChanged("PerimeterUpper");
             }
@@ -884,8 +875,8 @@ namespace Delta
                 uint upper = 999999U;
                 uint lower = 0;
                 GetHoleThresh(ref lower, ref upper);
-                uint lower1 = value < upper ? value : upper;
-                if (!SetHoleThresh(lower1, upper))
+                uint newLower = value < upper ? value : upper;
+                if (!SetHoleThresh(newLower, upper))
                     return;
                 OnPropertyChanged("HoleAreaLower");
             }
@@ -904,8 +895,8 @@ namespace Delta
                 uint lower = 0;
                 uint upper = 999999U;
                 GetHoleThresh(ref lower, ref upper);
-                uint upper1 = value > lower ? value : lower;
-                if (!SetHoleThresh(lower, upper1))
+                uint newUpper = value > lower ? value : lower;
+                if (!SetHoleThresh(lower, newUpper))
                     return;
                 OnPropertyChanged("HoleAreaUpper");
             }
@@ -996,7 +987,7 @@ namespace Delta
             float x = 0.0f;
             float y = 0.0f;
             float roundness = 0.0f;
-            float value = 0.0f;
+            float angle = 0.0f;
             float lengthside = 0.0f;
             float shortside = 0.0f;
             int area = 0;
@@ -1057,11 +1048,11 @@ namespace Delta
                 // x and y are reused here for the min-area-rect center. If this read fails, the
                 // MinAreaRect fields keep the element's defaults instead of being explicitly
                 // zeroed.
-                if (GetMinAreaRectInformation(idx, ref x, ref y, ref value, ref lengthside, ref shortside))
+                if (GetMinAreaRectInformation(idx, ref x, ref y, ref angle, ref lengthside, ref shortside))
                 {
                     cdmvtBlobElem.MinAreaRectCx = x;
                     cdmvtBlobElem.MinAreaRectCy = y;
-                    cdmvtBlobElem.MinAreaRectAngle = value;
+                    cdmvtBlobElem.MinAreaRectAngle = angle;
                     cdmvtBlobElem.MinAreaRectLongSide = lengthside;
                     cdmvtBlobElem.MinAreaRectSmallSide = shortside;
                 }
@@ -1074,22 +1065,22 @@ namespace Delta
         /// </summary>
         public List<CDmvtBlobElem> GetElem()
         {
-            int num1 = GetElemSize();
-            List<CDmvtBlobElem> list = (List<CDmvtBlobElem>)null;
-            if (num1 > 0)
+            int count = GetElemSize();
+            List<CDmvtBlobElem> list = null;
+            if (count > 0)
             {
                 list = new List<CDmvtBlobElem>();
                 if (list != null)
                 {
-                    int num2 = 0;
-                    if (0 < num1)
+                    int i = 0;
+                    if (0 < count)
                     {
                         do
                         {
-                            CDmvtBlobElem elem = GetElem(num2);
+                            CDmvtBlobElem elem = GetElem(i);
                             list.Add(elem);
                         }
-                        while (++num2 < num1);
+                        while (++i < count);
                     }
                 }
             }
@@ -1104,7 +1095,7 @@ namespace Delta
             int y = 0;
             int width = 0;
             int height = 0;
-            CDmvtImage cdmvtImage = (CDmvtImage)null;
+            CDmvtImage cdmvtImage = null;
             if (!GetFeatureRegion(out x, out y, out width, out height) || x < 0 || (y < 0 || width <= 0) || height <= 0)
                 return null;
             // The buffer holds two bytes per pixel, but FromRawData is given a stride of width.
@@ -1140,13 +1131,13 @@ namespace Delta
             if (bbox != null)
             {
                 Module1.dmvtBBoxFree(bbox);
-                mBbox = (void*)0;
+                mBbox = null;
             }
             void* param = mParam;
             if (param!=null)
             {
                 Module1.dmvtBlobParamFree(param);
-                mParam = (void*)0;
+                mParam = null;
             }
             CDmvtRigidTrans cdmvtRigidTrans = mTrans;
             if (cdmvtRigidTrans != null)
@@ -1158,7 +1149,7 @@ namespace Delta
             if (output == null)
                 return;
             Module1.dmvtBlobOutputFree(output);
-            mOutput = (void*)0;
+            mOutput = null;
         }
         /// <summary>
         /// The attribute lets corrupted-state exceptions raised by native code be handled in this
