@@ -188,8 +188,8 @@ namespace Delta {
     /// This class holds no resources of its own, so both paths only forward to the base.
     /// </summary>
     [HandleProcessCorruptedStateExceptions]
-    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0) {
-      if (A_0) {
+    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+      if (disposing) {
         try {
         } finally {
           base.Dispose(true);

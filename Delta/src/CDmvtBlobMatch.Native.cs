@@ -37,7 +37,7 @@ namespace Delta
             }
             finally
             {
-                if (Initialized == false)
+                if (!Initialized)
                     Dispose(true);
             }
         }

@@ -65,7 +65,7 @@ namespace Delta
                 {
                     // The mask is built at full image size and then cut with the same box as the
                     // image. This gives both crops the same size and origin.
-                    NativeRet = PrepareModelMaskImage((Int32)img.Width, (Int32)img.Height);
+                    NativeRet = PrepareModelMaskImage(img.Width, img.Height);
                     MaskImage1 = CloneModelMaskImage();
                 }
                 else
@@ -145,8 +145,8 @@ namespace Delta
                     if ((NativeBuff != null) && Module1.dmvtBlobMatchParamSerializing(mParam, NativeBuff) == 1)
                     {
                         NativeRet = true;
-                        IntPtr m_CSBuffer = new IntPtr(NativeBuff);
-                        Marshal.Copy(m_CSBuffer, output, 0, BuffSize);
+                        IntPtr NativePtr = new IntPtr(NativeBuff);
+                        Marshal.Copy(NativePtr, output, 0, BuffSize);
                     }
                 }
 
@@ -269,7 +269,7 @@ namespace Delta
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Execute(CDmvtImage gray, CDmvtRigidTrans in_trans)
         {
-            CDmvtRigidTrans Clone;
+            CDmvtRigidTrans RigidTrans;
             bool NativeRet;
 
             List<CDmvtRoi> SearchRoiHandle = null;
@@ -278,15 +278,15 @@ namespace Delta
 
             if (gray != null)
             {
-                // Clone, and Clone2 below, refer to the same object as mTrans, so every change
-                // here lands in mTrans.
-                Clone = mTrans;
+                // RigidTrans refers to the same object as mTrans, so every change here lands in
+                // mTrans.
+                RigidTrans = mTrans;
 
-                if (Clone != null)
+                if (RigidTrans != null)
                 {
                     if (in_trans != null)
                     {
-                        if (SetRigidTrans(in_trans, Clone) == false)
+                        if (!SetRigidTrans(in_trans, RigidTrans))
                             return false;
                         CDmvtRigidTrans Trans = mTrans;
                         MaskHandle = GetMaskHandle(gray, Trans);
@@ -298,8 +298,7 @@ namespace Delta
                     }
                     else
                     {
-                        CDmvtRigidTrans Clone2 = Clone;
-                        Clone2.SetRefSource(DMVT_REF_MODE.SAME_SRC, 0f, 0f, 0f,
+                        RigidTrans.SetRefSource(DMVT_REF_MODE.SAME_SRC, 0f, 0f, 0f,
                             0f, 0f);
                         CDmvtRigidTrans Trans = mTrans;
                         MaskHandle = GetMaskHandle(gray, Trans);
@@ -344,7 +343,7 @@ namespace Delta
             }
             finally
             {
-                if (Initialized == false)
+                if (!Initialized)
                     base.Dispose(true);
             }
         }
@@ -358,20 +357,20 @@ namespace Delta
         {
             if (info != null)
             {
-                byte[] mData;
+                byte[] Data;
                 int Size;
                 Size = GetParamSerializingLen();
                 if (Size > 0)
                 {
                     info.AddValue("ParameterSize", Size);
 
-                    mData = new byte[Size];
-                    if (mData != null)
+                    Data = new byte[Size];
+                    if (Data != null)
                     {
                         // A block that cannot be serialized fails the write rather than storing zeros.
-                        if (!ParamSerializing(mData))
+                        if (!ParamSerializing(Data))
                             throw new SerializationException("the parameters cannot be serialized");
-                        info.AddValue("Parameter", mData, mData.GetType());
+                        info.AddValue("Parameter", Data, Data.GetType());
                     }
                 }
                 else
@@ -382,12 +381,12 @@ namespace Delta
                 {
                     info.AddValue("ModelSize", Size);
 
-                    mData = new byte[Size];
-                    if (mData != null)
+                    Data = new byte[Size];
+                    if (Data != null)
                     {
-                        if (!ModelSerializing(mData))
+                        if (!ModelSerializing(Data))
                             throw new SerializationException("the model cannot be serialized");
-                        info.AddValue("ShapeModel", mData, mData.GetType());
+                        info.AddValue("ShapeModel", Data, Data.GetType());
                     }
                 }
                 else
@@ -404,9 +403,9 @@ namespace Delta
         /// exception.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
-        protected override unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool IsSelf)
+        protected override unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (IsSelf)
+            if (disposing)
             {
                 try
                 {
@@ -516,9 +515,9 @@ namespace Delta
             [param: MarshalAs(UnmanagedType.U1)]
             set
             {
-                Int32 IsBoundary = value ? 1 : 0;
+                Int32 bFlag = value ? 1 : 0;
 
-                if (Module1.dmvtBlobMatchParamSetBoundaryFlag(mParam, IsBoundary) == 1)
+                if (Module1.dmvtBlobMatchParamSetBoundaryFlag(mParam, bFlag) == 1)
                     OnPropertyChanged("IgnoreBoundary");
             }
         }
