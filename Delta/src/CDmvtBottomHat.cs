@@ -28,7 +28,7 @@ namespace Delta
             }
             finally
             {
-                if (Initialized == false)
+                if (!Initialized)
                     base.Dispose(true);
             }
         }
@@ -90,7 +90,7 @@ namespace Delta
                     return;
                 }
 
-                Value = (object)DataName as IDisposable;
+                Value = DataName as IDisposable;
 
                 if (Value == null)
                 {
@@ -103,7 +103,7 @@ namespace Delta
             }
             finally
             {
-                if (Initialized == false)
+                if (!Initialized)
                     Dispose(true);
             }
         }
@@ -142,8 +142,8 @@ namespace Delta
                     if ((NativeBuff != null) && Module1.dmvtBottomHatParamSerializing(mParam, NativeBuff) == 1)
                     {
                         NativeRet = true;
-                        IntPtr m_CSBuffer = new IntPtr(NativeBuff);
-                        Marshal.Copy(m_CSBuffer, output, 0, BuffSize);
+                        IntPtr NativePtr = new IntPtr(NativeBuff);
+                        Marshal.Copy(NativePtr, output, 0, BuffSize);
                     }
                 }
 
@@ -162,20 +162,20 @@ namespace Delta
         {
             if (info != null)
             {
-                byte[] mData;
+                byte[] Data;
                 int Size;
                 Size = GetParamSerializingLen();
                 if (Size > 0)
                 {
                     info.AddValue("ParameterLen", Size);
 
-                    mData = new byte[Size];
-                    if (mData != null)
+                    Data = new byte[Size];
+                    if (Data != null)
                     {
 
-                        if (!ParamSerializing(mData))
+                        if (!ParamSerializing(Data))
                             throw new SerializationException("the parameters cannot be serialized");
-                        info.AddValue("Parameters", mData, mData.GetType());
+                        info.AddValue("Parameters", Data, Data.GetType());
                     }
                 }
                 else
@@ -231,9 +231,9 @@ namespace Delta
         /// finally run after a corrupted-state exception.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
-        protected override unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool IsSelf)
+        protected override unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (IsSelf)
+            if (disposing)
             {
                 try
                 {

@@ -20,7 +20,7 @@ namespace Delta
         private unsafe bool SetRefBrightness(byte value)
         {
 
-            return Module1.dmvtBrightnessParamSetRefValue(mParam, (byte)value) == 1;
+            return Module1.dmvtBrightnessParamSetRefValue(mParam, value) == 1;
         }
 
         /// <summary>
@@ -48,8 +48,8 @@ namespace Delta
                     if ((NativeBuff != null) && Module1.dmvtBrightnessParamSerializing(mParam, NativeBuff) == 1)
                     {
                         NativeRet = true;
-                        IntPtr m_CSBuffer = new IntPtr(NativeBuff);
-                        Marshal.Copy(m_CSBuffer, output, 0, BuffSize);
+                        IntPtr NativePtr = new IntPtr(NativeBuff);
+                        Marshal.Copy(NativePtr, output, 0, BuffSize);
                     }
                 }
 
@@ -72,7 +72,7 @@ namespace Delta
             }
             finally
             {
-                if (Initialized == false)
+                if (!Initialized)
                     base.Dispose(true);
             }
         }
@@ -132,7 +132,7 @@ namespace Delta
                     return;
                 }
 
-                Value = (object)DataName as IDisposable;
+                Value = DataName as IDisposable;
 
                 if (Value == null)
                 {
@@ -146,7 +146,7 @@ namespace Delta
             }
             finally
             {
-                if (Initialized == false)
+                if (!Initialized)
                     Dispose(true);
             }
         }
@@ -173,20 +173,20 @@ namespace Delta
         {
             if (info != null)
             {
-                byte[] mData;
+                byte[] Data;
                 int Size;
                 Size = GetParamSerializingLen();
                 if (Size > 0)
                 {
                     info.AddValue("ParameterLen", Size);
 
-                    mData = new byte[Size];
-                    if (mData != null)
+                    Data = new byte[Size];
+                    if (Data != null)
                     {
 
-                        if (!ParamSerializing(mData))
+                        if (!ParamSerializing(Data))
                             throw new SerializationException("the parameters cannot be serialized");
-                        info.AddValue("Parameters", mData, mData.GetType());
+                        info.AddValue("Parameters", Data, Data.GetType());
                     }
                 }
                 else
@@ -206,9 +206,9 @@ namespace Delta
         /// Nulls the handle so that repeated disposal does not free it twice.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
-        protected override unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool IsSelf)
+        protected override unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (IsSelf)
+            if (disposing)
             {
                 try
                 {
