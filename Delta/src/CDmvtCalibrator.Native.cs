@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
-using NativeMethods = Delta.Module1;
 namespace Delta
 {
     public partial class CDmvtCalibrator
@@ -50,7 +49,7 @@ namespace Delta
                 SetLearningMode((DMVT_ALGO_CC_LEARNING_MODE)info.GetUInt32("LearningMode"));
                 SetEstimationMethod((DMVT_ALGO_CC_RC_ESTIMATION_METHOD)info.GetUInt32("EstimationMethod"));
             }
-            NativeBlock.Get(info, "ModelSize", "Model", (len, p) => mCalibratorModel = NativeMethods.dmvtCoorCaliModelDeSerializing(len, p));
+            NativeBlock.Get(info, "ModelSize", "Model", (len, p) => mCalibratorModel = Module1.dmvtCoorCaliModelDeSerializing(len, p));
         }
 
         /// <summary>
@@ -62,13 +61,13 @@ namespace Delta
         public unsafe bool Train()
         {
             ReleaseCalibratorModel();
-            mCalibratorModel = NativeMethods.dmvtCoorCaliTrain(mCalibatorParam);
+            mCalibratorModel = Module1.dmvtCoorCaliTrain(mCalibatorParam);
             return mCalibratorModel != null;
         }
 
         private unsafe void CreateCalibratorParam()
         {
-            mCalibatorParam = NativeMethods.dmvtCoorCaliParamCreate();
+            mCalibatorParam = Module1.dmvtCoorCaliParamCreate();
         }
 
         /// <summary>
@@ -76,72 +75,72 @@ namespace Delta
         /// </summary>
         private unsafe void SerializeCoorCalibrationModel(SerializationInfo info, StreamingContext context)
         {
-            NativeBlock.Add(info, "ModelSize", "Model", NativeMethods.dmvtCoorCaliModelGetSerializingLen(mCalibratorModel), p => NativeMethods.dmvtCoorCaliModelSerializing(mCalibratorModel, p));
+            NativeBlock.Add(info, "ModelSize", "Model", Module1.dmvtCoorCaliModelGetSerializingLen(mCalibratorModel), p => Module1.dmvtCoorCaliModelSerializing(mCalibratorModel, p));
         }
 
         private unsafe int GetImagePositionNum()
         {
-            return NativeMethods.dmvtCoorCaliImagePosGetNum(mCalibatorParam);
+            return Module1.dmvtCoorCaliImagePosGetNum(mCalibatorParam);
         }
 
         private unsafe bool GetImagePosition(int idx, out float x, out float y)
         {
-            return NativeMethods.dmvtCoorCaliImagePosGet(mCalibatorParam, idx, out x, out y) == 1;
+            return Module1.dmvtCoorCaliImagePosGet(mCalibatorParam, idx, out x, out y) == 1;
         }
 
         private unsafe int GetRobotPositionNum()
         {
-            return NativeMethods.dmvtCoorCaliRobotPosGetNum(mCalibatorParam);
+            return Module1.dmvtCoorCaliRobotPosGetNum(mCalibatorParam);
         }
 
         private unsafe bool GetRobotPosition(int idx, out float x, out float y)
         {
-            return NativeMethods.dmvtCoorCaliRobotPosGet(mCalibatorParam, idx, out x, out y) == 1;
+            return Module1.dmvtCoorCaliRobotPosGet(mCalibatorParam, idx, out x, out y) == 1;
         }
 
         private unsafe int GetImageAnglePositionNum()
         {
-            return NativeMethods.dmvtCoorCaliImageAnglePosGetNum(mCalibatorParam);
+            return Module1.dmvtCoorCaliImageAnglePosGetNum(mCalibatorParam);
         }
 
         private unsafe bool GetImageAnglePosition(int idx, out float x, out float y)
         {
-            return NativeMethods.dmvtCoorCaliImageAnglePosGet(mCalibatorParam, idx, out x, out y) == 1;
+            return Module1.dmvtCoorCaliImageAnglePosGet(mCalibatorParam, idx, out x, out y) == 1;
         }
 
         private unsafe int GetRobotRotateAngleNum()
         {
-            return NativeMethods.dmvtCoorCaliRobotRotateAngleGetNum(mCalibatorParam);
+            return Module1.dmvtCoorCaliRobotRotateAngleGetNum(mCalibatorParam);
         }
 
         private unsafe float GetRobotRotateAngle(int idx)
         {
-            return NativeMethods.dmvtCoorCaliRobotRotateAngleGet(mCalibatorParam, idx);
+            return Module1.dmvtCoorCaliRobotRotateAngleGet(mCalibatorParam, idx);
         }
 
         private unsafe bool GetImageSize(out int w, out int h)
         {
-            return NativeMethods.dmvtCoorCaliImageSizeGet(mCalibatorParam, out w, out h) == 1;
+            return Module1.dmvtCoorCaliImageSizeGet(mCalibatorParam, out w, out h) == 1;
         }
 
         private unsafe float GetRefMotionAngle()
         {
-            return NativeMethods.dmvtCoorCaliRefMotionAngleGet(mCalibatorParam);
+            return Module1.dmvtCoorCaliRefMotionAngleGet(mCalibatorParam);
         }
 
         private unsafe DMVT_ALGO_CC_CAMERA_MOUNT_TYPE GetCamMountType()
         {
-            return (DMVT_ALGO_CC_CAMERA_MOUNT_TYPE)NativeMethods.dmvtCoorCaliCamMountTypeGet(mCalibatorParam);
+            return (DMVT_ALGO_CC_CAMERA_MOUNT_TYPE)Module1.dmvtCoorCaliCamMountTypeGet(mCalibatorParam);
         }
 
         private unsafe DMVT_ALGO_CC_LEARNING_MODE GetLearningMode()
         {
-            return (DMVT_ALGO_CC_LEARNING_MODE)NativeMethods.dmvtCoorCaliLearningModeGet(mCalibatorParam);
+            return (DMVT_ALGO_CC_LEARNING_MODE)Module1.dmvtCoorCaliLearningModeGet(mCalibatorParam);
         }
 
         private unsafe DMVT_ALGO_CC_RC_ESTIMATION_METHOD GetEstimationMethod()
         {
-            return (DMVT_ALGO_CC_RC_ESTIMATION_METHOD)NativeMethods.dmvtCoorCaliEstimationMethodGet(mCalibatorParam);
+            return (DMVT_ALGO_CC_RC_ESTIMATION_METHOD)Module1.dmvtCoorCaliEstimationMethodGet(mCalibatorParam);
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Runtime.CompilerServices;
-using NativeMethods = Delta.Module1;
 namespace Delta
 {
     [Serializable]
@@ -30,7 +29,7 @@ namespace Delta
             var  handle=mCalibatorParam;
             if (handle != null)
             {
-                NativeMethods.dmvtCoorCaliParamFree(handle);
+                Module1.dmvtCoorCaliParamFree(handle);
             }
             // Nulling after the free means a second release call, such as a repeated Dispose,
             // skips the native free.
@@ -42,7 +41,7 @@ namespace Delta
             var handle = mCalibratorModel;
             if (handle != null)
             {
-                NativeMethods.dmvtCoorCaliModelFree(handle);
+                Module1.dmvtCoorCaliModelFree(handle);
             }
             // Nulling after the free means a second release call skips the native free, and
             // GetCoorCalibrationModelHandle returns null afterwards.
@@ -212,20 +211,20 @@ namespace Delta
         public unsafe bool SetNumPlace(int num)
         {
             // The native call reports success as 1; any other return value maps to false.
-            return NativeMethods.dmvtCoorCaliNumPlaceSet(mCalibatorParam, num) == 1 ? true : false;
+            return Module1.dmvtCoorCaliNumPlaceSet(mCalibatorParam, num) == 1;
         }
         public unsafe bool SetImageSize(int w, int h)
         {
-            return NativeMethods.dmvtCoorCaliImageSizeSet(mCalibatorParam, w, h) == 1 ? true : false;
+            return Module1.dmvtCoorCaliImageSizeSet(mCalibatorParam, w, h) == 1;
         }
         public unsafe bool DeleteRobotPosition(int idx)
         {
-            var num = GetRobotPositionNum();
+            var count = GetRobotPositionNum();
             // The index is checked against the current count, so an out-of-range index returns
             // false without calling into native code.
-            if (idx >= 0 && idx < num && num > 0)
+            if (idx >= 0 && idx < count && count > 0)
             {
-                if (NativeMethods.dmvtCoorCaliRobotPosDelete(mCalibatorParam, idx) == 1)
+                if (Module1.dmvtCoorCaliRobotPosDelete(mCalibatorParam, idx) == 1)
                 {
                     return true;
                 }
@@ -234,10 +233,10 @@ namespace Delta
         }
         public unsafe bool DeleteImagePosition(int idx)
         {
-            var num = GetImagePositionNum();
-            if (idx >= 0 && idx < num && num > 0)
+            var count = GetImagePositionNum();
+            if (idx >= 0 && idx < count && count > 0)
             {
-                if (NativeMethods.dmvtCoorCaliImagePosDelete(mCalibatorParam, idx) == 1)
+                if (Module1.dmvtCoorCaliImagePosDelete(mCalibatorParam, idx) == 1)
                 {
                     return true;
                 }
@@ -246,14 +245,14 @@ namespace Delta
         }
         public unsafe bool SetRefMotionAngle(float angle)
         {
-            return NativeMethods.dmvtCoorCaliRefMotionAngleSet(mCalibatorParam, angle) == 1 ? true : false;
+            return Module1.dmvtCoorCaliRefMotionAngleSet(mCalibatorParam, angle) == 1;
         }
         public unsafe bool DeleteRobotRotateAngle(int idx)
         {
-            var num = GetRobotRotateAngleNum();
-            if (idx >= 0 && idx < num && num > 0)
+            var count = GetRobotRotateAngleNum();
+            if (idx >= 0 && idx < count && count > 0)
             {
-                if (NativeMethods.dmvtCoorCaliRobotRotateAngleDelete(mCalibatorParam, idx) == 1)
+                if (Module1.dmvtCoorCaliRobotRotateAngleDelete(mCalibatorParam, idx) == 1)
                 {
                     return true;
                 }
@@ -262,14 +261,14 @@ namespace Delta
         }
         public unsafe bool AddRobotRotateAngle(float angle)
         {
-            return NativeMethods.dmvtCoorCaliRobotRotateAngleAdd(mCalibatorParam, angle) == 1 ? true : false;
+            return Module1.dmvtCoorCaliRobotRotateAngleAdd(mCalibatorParam, angle) == 1;
         }
         public unsafe bool DeleteImageAnglePosition(int idx)
         {
-            var num = GetImageAnglePositionNum();
-            if (idx >= 0 && idx < num && num > 0)
+            var count = GetImageAnglePositionNum();
+            if (idx >= 0 && idx < count && count > 0)
             {
-                if (NativeMethods.dmvtCoorCaliImageAnglePosDelete(mCalibatorParam, idx) == 1)
+                if (Module1.dmvtCoorCaliImageAnglePosDelete(mCalibatorParam, idx) == 1)
                 {
                     return true;
                 }
@@ -278,11 +277,11 @@ namespace Delta
         }
         public unsafe bool AddRobotPosition(float x, float y)
         {
-            return NativeMethods.dmvtCoorCaliRobotPosAdd(mCalibatorParam, x, y) == 1 ? true : false;
+            return Module1.dmvtCoorCaliRobotPosAdd(mCalibatorParam, x, y) == 1;
         }
         public unsafe bool AddImagePosition(float x, float y)
         {
-            return NativeMethods.dmvtCoorCaliImagePosAdd(mCalibatorParam, x, y) == 1 ? true : false;
+            return Module1.dmvtCoorCaliImagePosAdd(mCalibatorParam, x, y) == 1;
         }
         /// <summary>
         /// This returns the raw handle without transferring ownership. The pointer must not be
@@ -294,7 +293,7 @@ namespace Delta
         }
         public unsafe bool AddImageAnglePosition(float x, float y)
         {
-            return NativeMethods.dmvtCoorCaliImageAnglePosAdd(mCalibatorParam, x, y) == 1 ? true : false;
+            return Module1.dmvtCoorCaliImageAnglePosAdd(mCalibatorParam, x, y) == 1;
         }
         #region INotifyPropertyChanged Members
         public virtual event PropertyChangedEventHandler PropertyChanged;
@@ -315,15 +314,15 @@ namespace Delta
         {
             // The cast keeps the numeric value, so the managed and native enum members must have
             // the same underlying values.
-            return NativeMethods.dmvtCoorCaliLearningModeSet(mCalibatorParam, (en_DMVT_CC_LEARNING_MODE)type) == 1 ? true : false;
+            return Module1.dmvtCoorCaliLearningModeSet(mCalibatorParam, (en_DMVT_CC_LEARNING_MODE)type) == 1;
         }
         public unsafe bool SetCamMountType(DMVT_ALGO_CC_CAMERA_MOUNT_TYPE type)
         {
-            return NativeMethods.dmvtCoorCaliCamMountTypeSet(mCalibatorParam, (en_DMVT_CC_CAMERA_MOUNT_TYPE)type) == 1 ? true : false;
+            return Module1.dmvtCoorCaliCamMountTypeSet(mCalibatorParam, (en_DMVT_CC_CAMERA_MOUNT_TYPE)type) == 1;
         }
         public unsafe bool SetEstimationMethod(DMVT_ALGO_CC_RC_ESTIMATION_METHOD type)
         {
-            return NativeMethods.dmvtCoorCaliEstimationMethodSet(mCalibatorParam, (en_DMVT_CC_RC_ESTIMATION_METHOD)type) == 1 ? true : false;
+            return Module1.dmvtCoorCaliEstimationMethodSet(mCalibatorParam, (en_DMVT_CC_RC_ESTIMATION_METHOD)type) == 1;
         }
         #endregion
         #region IDisposable 成員
