@@ -14,7 +14,7 @@ namespace Delta
         /// </summary>
         protected CDmvtCaliperTool(SerializationInfo info, StreamingContext context)
         {
-            bool callSuppressFinalize = false;
+            bool constructed = false;
             try
             {
                 List<string> names = CloneSerializeInfo(info);
@@ -24,11 +24,11 @@ namespace Delta
                     ModelDeSerializing(info.GetInt32("ModelSize"), info.GetValue("Model", typeof(byte[])) as byte[]);
                 }
                 DeSerializeAlgoBaseData(info, context);
-                callSuppressFinalize = true;
+                constructed = true;
             }
             finally
             {
-                if (!callSuppressFinalize)
+                if (!constructed)
                 {
                     Dispose(true);
                 }
@@ -135,14 +135,14 @@ namespace Delta
 
         private unsafe List<PointF> GetValidPoint(int region)
         {
-            int num = Math.Max(0, Module1.dmvtCaliperToolOutputGetPoints(mOutput, region, null));
-            float[] xy = new float[2 * num];
+            int count = Math.Max(0, Module1.dmvtCaliperToolOutputGetPoints(mOutput, region, null));
+            float[] xy = new float[2 * count];
             fixed (float* p = xy)
             {
                 Module1.dmvtCaliperToolOutputGetPoints(mOutput, region, p);
             }
             List<PointF> pts = new List<PointF>();
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < count; i++)
             {
                 pts.Add(new PointF(xy[2 * i], xy[2 * i + 1]));
             }

@@ -53,17 +53,17 @@ namespace Delta
         private unsafe bool ModelSerializing(byte[] output)
         {
             int size = GetModelSerializingLen();
-            IntPtr offset = IntPtr.Zero;
+            IntPtr hglobal = IntPtr.Zero;
             bool success = false;
             sbyte* data = null;
             if ((output != null) && (size > 0))
             {
                 // Scratch native buffer of exactly size bytes. It is freed below on every path,
                 // including when serializing fails.
-                offset = Module1.wi((uint)size);
-                if (offset != IntPtr.Zero)
+                hglobal = Module1.wi((uint)size);
+                if (hglobal != IntPtr.Zero)
                 {
-                    data = (sbyte*)offset.ToPointer();
+                    data = (sbyte*)hglobal.ToPointer();
                     if ((data != null) && ((Module1.dmvtCaliperToolModelSerializing(mModel, data) == 1)))
                     {
                         success = true;
@@ -74,9 +74,9 @@ namespace Delta
                     }
                 }
             }
-            if (offset != IntPtr.Zero)
+            if (hglobal != IntPtr.Zero)
             {
-                Marshal.FreeHGlobal(offset);
+                Marshal.FreeHGlobal(hglobal);
             }
             return success;
         }
@@ -85,15 +85,15 @@ namespace Delta
         {
             // If Initialize throws, the base disposal runs so that partially built state is
             // released before the exception propagates.
-            bool callSuppressFinalize = false;
+            bool constructed = false;
             try
             {
                 Initialize();
-                callSuppressFinalize = true;
+                constructed = true;
             }
             finally
             {
-                if (!callSuppressFinalize)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }
@@ -198,10 +198,10 @@ namespace Delta
                 mMaskImg = null;
             }
             // Each native handle is nulled after freeing, so a second call frees nothing twice.
-            void* temp = mModel;
-            if (temp != null)
+            void* model = mModel;
+            if (model != null)
             {
-                Module1.dmvtCaliperToolModelFree(temp);
+                Module1.dmvtCaliperToolModelFree(model);
                 mModel = null;
             }
             void* output = mOutput;
