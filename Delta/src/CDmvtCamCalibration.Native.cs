@@ -3,7 +3,6 @@ namespace Delta
     using System;
     using System.Runtime.InteropServices;
     using System.Runtime.Serialization;
-    using static Delta.Module1;
 
     public partial class CDmvtCamCalibration
     {
@@ -15,16 +14,16 @@ namespace Delta
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Train(CDmvtImage img)
         {
-            return img != null && dmvtCamCaliRunFeature(img.GetHandle(), mFeatureParam, mFeatureOutput) == 1 && this.ApplyFeature();
+            return img != null && Module1.dmvtCamCaliRunFeature(img.GetHandle(), mFeatureParam, mFeatureOutput) == 1 && this.ApplyFeature();
         }
 
         private unsafe void CreateParam()
         {
-            this.mWarpParam = dmvtCamCaliWarpParamCreate();
-            this.mTableParam = dmvtCamCaliTableParamCreate();
-            this.mFeatureParam = dmvtCamCaliFeatureParamCreate();
-            this.mTableOutput = dmvtCamCaliTableOutputCreate();
-            this.mFeatureOutput = dmvtCamCaliFeatureOutputCreate();
+            this.mWarpParam = Module1.dmvtCamCaliWarpParamCreate();
+            this.mTableParam = Module1.dmvtCamCaliTableParamCreate();
+            this.mFeatureParam = Module1.dmvtCamCaliFeatureParamCreate();
+            this.mTableOutput = Module1.dmvtCamCaliTableOutputCreate();
+            this.mFeatureOutput = Module1.dmvtCamCaliFeatureOutputCreate();
         }
 
         /// <summary>
@@ -32,7 +31,7 @@ namespace Delta
         /// </summary>
         private unsafe void GetFeatureParam(ref int horNum, ref int verNum)
         {
-            if (dmvtCamCaliFeatureParamGet(out uint nc, out uint nr, mFeatureParam) == 1)
+            if (Module1.dmvtCamCaliFeatureParamGet(out uint nc, out uint nr, mFeatureParam) == 1)
             {
                 horNum = (int)nc;
                 verNum = (int)nr;
@@ -45,7 +44,7 @@ namespace Delta
         /// </summary>
         private unsafe bool ApplyFeature()
         {
-            return dmvtCamCaliRunTable(mFeatureOutput, mTableParam, mTableOutput) == 1;
+            return Module1.dmvtCamCaliRunTable(mFeatureOutput, mTableParam, mTableOutput) == 1;
         }
 
         /// <summary>
@@ -53,12 +52,12 @@ namespace Delta
         /// </summary>
         private unsafe bool RunWarp(CDmvtImage img)
         {
-            void* warp = img == null ? null : dmvtCamCaliRunWarp(img.GetHandle(), mWarpParam, mTableOutput);
+            void* warp = img == null ? null : Module1.dmvtCamCaliRunWarp(img.GetHandle(), mWarpParam, mTableOutput);
             if (warp == null)
             {
                 return false;
             }
-            dmvtCamCaliWarpOutputFree(mWarpOutput);
+            Module1.dmvtCamCaliWarpOutputFree(mWarpOutput);
             mWarpOutput = warp;
             return true;
         }
@@ -76,52 +75,52 @@ namespace Delta
 
         private unsafe int GetWarpParamSerializingLen()
         {
-            return dmvtCamCaliParamGetSerializingLen(mWarpParam);
+            return Module1.dmvtCamCaliParamGetSerializingLen(mWarpParam);
         }
 
         private unsafe int GetTableParamSerializingLen()
         {
-            return dmvtCamCaliParamGetSerializingLen(mTableParam);
+            return Module1.dmvtCamCaliParamGetSerializingLen(mTableParam);
         }
 
         private unsafe int GetFeatureParamSerializingLen()
         {
-            return dmvtCamCaliParamGetSerializingLen(mFeatureParam);
+            return Module1.dmvtCamCaliParamGetSerializingLen(mFeatureParam);
         }
 
         private unsafe int GetTableOutputSerializingLen()
         {
-            return dmvtCamCaliOutputGetSerializingLen(mTableOutput);
+            return Module1.dmvtCamCaliOutputGetSerializingLen(mTableOutput);
         }
 
         private unsafe int GetFeatureOutputSerializingLen()
         {
-            return dmvtCamCaliOutputGetSerializingLen(mFeatureOutput);
+            return Module1.dmvtCamCaliOutputGetSerializingLen(mFeatureOutput);
         }
 
         private unsafe void DeSerializeWarpParam(SerializationInfo info, StreamingContext context)
         {
-            NativeBlock.Get(info, "WarpParameterSize", "WarpParameter", (len, buf) => dmvtCamCaliParamDeSerializing(mWarpParam, len, buf));
+            NativeBlock.Get(info, "WarpParameterSize", "WarpParameter", (len, buf) => Module1.dmvtCamCaliParamDeSerializing(mWarpParam, len, buf));
         }
 
         private unsafe void DeSerializeTableParam(SerializationInfo info, StreamingContext context)
         {
-            NativeBlock.Get(info, "TableParameterSize", "TableParameter", (len, buf) => dmvtCamCaliParamDeSerializing(mTableParam, len, buf));
+            NativeBlock.Get(info, "TableParameterSize", "TableParameter", (len, buf) => Module1.dmvtCamCaliParamDeSerializing(mTableParam, len, buf));
         }
 
         private unsafe void DeSerializeFeatureParam(SerializationInfo info, StreamingContext context)
         {
-            NativeBlock.Get(info, "FeatureParameterSize", "FeatureParameter", (len, buf) => dmvtCamCaliParamDeSerializing(mFeatureParam, len, buf));
+            NativeBlock.Get(info, "FeatureParameterSize", "FeatureParameter", (len, buf) => Module1.dmvtCamCaliParamDeSerializing(mFeatureParam, len, buf));
         }
 
         private unsafe void DeSerializeTableOutput(SerializationInfo info, StreamingContext context)
         {
-            NativeBlock.Get(info, "TableOutputSize", "TableOutput", (len, buf) => dmvtCamCaliOutputDeSerializing(mTableOutput, len, buf));
+            NativeBlock.Get(info, "TableOutputSize", "TableOutput", (len, buf) => Module1.dmvtCamCaliOutputDeSerializing(mTableOutput, len, buf));
         }
 
         private unsafe void DeSerializeFeatureOutput(SerializationInfo info, StreamingContext context)
         {
-            NativeBlock.Get(info, "FeatureOutputSize", "FeatureOutput", (len, buf) => dmvtCamCaliOutputDeSerializing(mFeatureOutput, len, buf));
+            NativeBlock.Get(info, "FeatureOutputSize", "FeatureOutput", (len, buf) => Module1.dmvtCamCaliOutputDeSerializing(mFeatureOutput, len, buf));
         }
     }
 

@@ -4,7 +4,6 @@ namespace Delta
     using System.ComponentModel;
     using System.Runtime.InteropServices;
     using System.Runtime.Serialization;
-    using static Delta.Module1;
 
     [Serializable]
     public partial class CDmvtCamCalibration : Exception, ISerializable, INotifyPropertyChanged, IDisposable
@@ -46,17 +45,17 @@ namespace Delta
         {
             if (mWarpParam != null)
             {
-                dmvtCamCaliWarpParamFree(mWarpParam);
+                Module1.dmvtCamCaliWarpParamFree(mWarpParam);
                 mWarpParam = null;
             }
             if (mTableParam != null)
             {
-                dmvtCamCaliTableParamFree(mTableParam);
+                Module1.dmvtCamCaliTableParamFree(mTableParam);
                 mTableParam = null;
             }
             if (mFeatureParam != null)
             {
-                dmvtCamCaliFeatureParamFree(mFeatureParam);
+                Module1.dmvtCamCaliFeatureParamFree(mFeatureParam);
                 mFeatureParam = null;
             }
         }
@@ -65,17 +64,17 @@ namespace Delta
         {
             if (mWarpOutput != null)
             {
-                dmvtCamCaliWarpOutputFree(mWarpOutput);
+                Module1.dmvtCamCaliWarpOutputFree(mWarpOutput);
                 mWarpOutput = null;
             }
             if (mTableOutput != null)
             {
-                dmvtCamCaliTableOutputFree(mTableOutput);
+                Module1.dmvtCamCaliTableOutputFree(mTableOutput);
                 mTableOutput = null;
             }
             if (mFeatureOutput != null)
             {
-                dmvtCamCaliFearureOutputFree(mFeatureOutput);
+                Module1.dmvtCamCaliFearureOutputFree(mFeatureOutput);
                 mFeatureOutput = null;
             }
         }
@@ -108,7 +107,7 @@ namespace Delta
         /// </summary>
         private unsafe bool SetFeatureParam(int nc, int nr)
         {
-            if ((nc > 0) && (nr > 0) && (dmvtCamCaliFeatureParamSet((uint)nc, (uint)nr, mFeatureParam) == 1))
+            if ((nc > 0) && (nr > 0) && (Module1.dmvtCamCaliFeatureParamSet((uint)nc, (uint)nr, mFeatureParam) == 1))
             {
                 return true;
             }
@@ -130,7 +129,7 @@ namespace Delta
                 if (ptr != IntPtr.Zero)
                 {
                     sbyte* c_output = (sbyte*)ptr.ToPointer();
-                    if (c_output != null && dmvtCamCaliParamSerializing(mWarpParam, c_output) == 1)
+                    if (c_output != null && Module1.dmvtCamCaliParamSerializing(mWarpParam, c_output) == 1)
                     {
                         result = true;
                         IntPtr temp = new IntPtr(c_output);
@@ -159,7 +158,7 @@ namespace Delta
                 if (ptr != IntPtr.Zero)
                 {
                     sbyte* c_output = (sbyte*)ptr.ToPointer();
-                    if (c_output != null && dmvtCamCaliParamSerializing(mTableParam, c_output) == 1)
+                    if (c_output != null && Module1.dmvtCamCaliParamSerializing(mTableParam, c_output) == 1)
                     {
                         result = true;
                         IntPtr temp = new IntPtr(c_output);
@@ -188,7 +187,7 @@ namespace Delta
                 if (ptr != IntPtr.Zero)
                 {
                     sbyte* c_output = (sbyte*)ptr.ToPointer();
-                    if (c_output != null && dmvtCamCaliOutputSerializing(mTableOutput, c_output) == 1)
+                    if (c_output != null && Module1.dmvtCamCaliOutputSerializing(mTableOutput, c_output) == 1)
                     {
                         result = true;
                         IntPtr temp = new IntPtr(c_output);
@@ -217,7 +216,7 @@ namespace Delta
                 if (ptr != IntPtr.Zero)
                 {
                     sbyte* c_output = (sbyte*)ptr.ToPointer();
-                    if (c_output != null && dmvtCamCaliParamSerializing(mFeatureParam, c_output) == 1)
+                    if (c_output != null && Module1.dmvtCamCaliParamSerializing(mFeatureParam, c_output) == 1)
                     {
                         result = true;
                         IntPtr temp = new IntPtr(c_output);
@@ -246,7 +245,7 @@ namespace Delta
                 if (ptr != IntPtr.Zero)
                 {
                     sbyte* c_output = (sbyte*)ptr.ToPointer();
-                    if (c_output != null && dmvtCamCaliOutputSerializing(mFeatureOutput, c_output) == 1)
+                    if (c_output != null && Module1.dmvtCamCaliOutputSerializing(mFeatureOutput, c_output) == 1)
                     {
                         result = true;
                         IntPtr temp = new IntPtr(c_output);
@@ -493,7 +492,7 @@ namespace Delta
                 {
                     block = value;
                 }
-                dmvtCamCaliTableBlockSizeSet(mTableParam, block);
+                Module1.dmvtCamCaliTableBlockSizeSet(mTableParam, block);
                 // Every table-parameter change is followed by ApplyFeature.
                 this.ApplyFeature();
                 this.OnPropertyChanged("BlockSize");
@@ -506,7 +505,7 @@ namespace Delta
             {
                 // The cast keeps the numeric value, so members of DMVT_CAM_CALI_TYPE and
                 // en_DMVT_CALI_TYPE must share values.
-                dmvtCamCaliTableCalibrationTypeSet(this.mTableParam, (en_DMVT_CALI_TYPE)value);
+                Module1.dmvtCamCaliTableCalibrationTypeSet(this.mTableParam, (en_DMVT_CALI_TYPE)value);
                 this.ApplyFeature();
                 this.OnPropertyChanged("CalibrationType");
             }

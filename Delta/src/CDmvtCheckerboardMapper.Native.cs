@@ -3,7 +3,6 @@ namespace Delta
     using System;
     using System.Runtime.InteropServices;
     using System.Runtime.Serialization;
-    using static Delta.Module1;
 
     public partial class CDmvtCheckerboardMapper
     {
@@ -12,8 +11,8 @@ namespace Delta
         /// </summary>
         protected unsafe CDmvtCheckerboardMapper(SerializationInfo info, StreamingContext context) : this()
         {
-            NativeBlock.Get(info, "ParameterSize", "Parameter", (len, buf) => dmvtCheckerboardMapperParamDeSerializing(mParam, len, buf));
-            NativeBlock.Get(info, "ModelSize", "ShapeModel", (len, buf) => mModel = dmvtCheckerboardMapperModelDeSerializing(len, buf));
+            NativeBlock.Get(info, "ParameterSize", "Parameter", (len, buf) => Module1.dmvtCheckerboardMapperParamDeSerializing(mParam, len, buf));
+            NativeBlock.Get(info, "ModelSize", "ShapeModel", (len, buf) => mModel = Module1.dmvtCheckerboardMapperModelDeSerializing(len, buf));
         }
 
         /// <summary>
@@ -80,20 +79,20 @@ namespace Delta
             this.ReleaseModel();
             if (img != null)
             {
-                mModel = dmvtCheckerboardMapperTrain(img.GetHandle(), mParam);
+                mModel = Module1.dmvtCheckerboardMapperTrain(img.GetHandle(), mParam);
             }
             return mModel != null;
         }
 
         private unsafe void Initialize()
         {
-            mParam = dmvtCheckerboardMapperParamCreate();
+            mParam = Module1.dmvtCheckerboardMapperParamCreate();
             mModel = null;
         }
 
         private unsafe (int Hor, int Ver, float Block) GetParam()
         {
-            dmvtCheckerboardMapperParamGet(mParam, out int horNum, out int verNum, out float block);
+            Module1.dmvtCheckerboardMapperParamGet(mParam, out int horNum, out int verNum, out float block);
             return (horNum, verNum, block);
         }
 
@@ -102,7 +101,7 @@ namespace Delta
         /// </summary>
         private unsafe void SetParam(int horNum, int verNum, float block, string name)
         {
-            if (dmvtCheckerboardMapperParamSet(mParam, horNum, verNum, block) == 1)
+            if (Module1.dmvtCheckerboardMapperParamSet(mParam, horNum, verNum, block) == 1)
             {
                 this.OnPropertyChanged(name);
             }
@@ -110,12 +109,12 @@ namespace Delta
 
         private unsafe int GetParamSerializingLen()
         {
-            return dmvtCheckerboardMapperParamGetSerializingLen(mParam);
+            return Module1.dmvtCheckerboardMapperParamGetSerializingLen(mParam);
         }
 
         private unsafe int GetModelSerializingLen()
         {
-            return dmvtCheckerboardMapperModelGetSerializingLen(mModel);
+            return Module1.dmvtCheckerboardMapperModelGetSerializingLen(mModel);
         }
 
         /// <summary>
@@ -130,7 +129,7 @@ namespace Delta
             }
             fixed (byte* buf = output)
             {
-                return dmvtCheckerboardMapperModelSerializing(mModel, (sbyte*)buf) == 1;
+                return Module1.dmvtCheckerboardMapperModelSerializing(mModel, (sbyte*)buf) == 1;
             }
         }
     }

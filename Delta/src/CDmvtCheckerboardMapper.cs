@@ -4,7 +4,6 @@ namespace Delta
     using System.ComponentModel;
     using System.Runtime.InteropServices;
     using System.Runtime.Serialization;
-    using static Delta.Module1;
 
     [Serializable]
     public partial class CDmvtCheckerboardMapper : Exception, ISerializable, INotifyPropertyChanged, IDisposable
@@ -30,7 +29,7 @@ namespace Delta
             void* pModel = mModel;
             if (pModel != null)
             {
-                dmvtCheckerboardMapperModelFree(pModel);
+                Module1.dmvtCheckerboardMapperModelFree(pModel);
             }
             mModel = null;
         }
@@ -51,7 +50,7 @@ namespace Delta
                 if (ptr != IntPtr.Zero)
                 {
                     sbyte* c_output = (sbyte*)ptr.ToPointer();
-                    if (c_output != null && dmvtCheckerboardMapperParamSerializing(mParam, c_output) == 1)
+                    if (c_output != null && Module1.dmvtCheckerboardMapperParamSerializing(mParam, c_output) == 1)
                     {
                         ret = true;
                         IntPtr temp = new IntPtr(c_output);
@@ -144,7 +143,7 @@ namespace Delta
                 void* pParam = this.mParam;
                 if (pParam != null)
                 {
-                    dmvtCheckerboardMapperParamFree(pParam);
+                    Module1.dmvtCheckerboardMapperParamFree(pParam);
                     mParam = null;
                 }
             }
