@@ -510,16 +510,16 @@ namespace Delta
         #region Dispose
         private void ReleaseParam()
         {
-            CDmvtEdgePosTracing param1 = this.mParam;
-            param1?.Dispose();
+            CDmvtEdgePosTracing param = this.mParam;
+            param?.Dispose();
             // The field is cleared so properties fall back to their defaults and a second Dispose
             // does nothing more to the tracer.
             this.mParam = null;
         }
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {
