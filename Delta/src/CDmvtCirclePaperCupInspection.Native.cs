@@ -35,7 +35,7 @@ namespace Delta
 					int len = info.GetInt32("ParameterSize");
 					if (bytes != null && len > 0 && bytes.Length >= len) {
 						fixed (byte* buf = bytes)
-							Module1.dmvtCirclePaperCupParamDeSerializing((void*)mParam, len, (sbyte*)buf);
+							Module1.dmvtCirclePaperCupParamDeSerializing(mParam, len, (sbyte*)buf);
 					}
 				}
 				if (names != null && names.IndexOf("ModelSize") > -1 && names.IndexOf("Model") > -1) {
@@ -57,12 +57,12 @@ namespace Delta
 
 		private unsafe int GetParamSerializingLen()
 		{
-			return Module1.dmvtCirclePaperCupParamGetSerializingLen((void*)mParam);
+			return Module1.dmvtCirclePaperCupParamGetSerializingLen(mParam);
 		}
 
 		private unsafe int GetModelSerializingLen()
 		{
-			return Module1.dmvtCirclePaperCupModelGetSerializingLen((void*)mModel);
+			return Module1.dmvtCirclePaperCupModelGetSerializingLen(mModel);
 		}
 
 		/// <summary>
@@ -72,8 +72,8 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool Train(CDmvtImage img)
 		{
-			Module1.dmvtCirclePaperCupModelFree((void*)mModel);
-			mModel = img != null ? Module1.dmvtCirclePaperCupTrain(img.GetHandle(), (void*)mParam) : null;
+			Module1.dmvtCirclePaperCupModelFree(mModel);
+			mModel = img != null ? Module1.dmvtCirclePaperCupTrain(img.GetHandle(), mParam) : null;
 			ModelIsValid = mModel != null;
 			return mModel != null;
 		}
@@ -105,19 +105,19 @@ namespace Delta
 			}
 			if (mOutput == null)
 				mOutput = Module1.dmvtCirclePaperCupOutputCreate();
-			return Module1.dmvtRunCirclePaperCup(gray.GetHandle(), (void*)mParam, (void*)mModel, dx, dy, (void*)mOutput) == 1;
+			return Module1.dmvtRunCirclePaperCup(gray.GetHandle(), mParam, mModel, dx, dy, mOutput) == 1;
 		}
 
 		private unsafe List<T> GetElem<T>(int kind, Func<float[], T> make)
 		{
-			int num = Module1.dmvtCirclePaperCupOutputGetNum((void*)mOutput, kind);
-			if (num <= 0)
+			int count = Module1.dmvtCirclePaperCupOutputGetNum(mOutput, kind);
+			if (count <= 0)
 				return null;
 			List<T> list = new List<T>();
 			float[] values = new float[5];
 			fixed (float* p = values) {
-				for (int i = 0; i < num; i++) {
-					Module1.dmvtCirclePaperCupOutputGetElem((void*)mOutput, kind, i, p);
+				for (int i = 0; i < count; i++) {
+					Module1.dmvtCirclePaperCupOutputGetElem(mOutput, kind, i, p);
 					list.Add(make(values));
 				}
 			}

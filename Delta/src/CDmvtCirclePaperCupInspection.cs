@@ -44,7 +44,7 @@ namespace Delta
 			// The change event fires only when the native setter returns 1, so a bound view is not
 			// told about a rejected value.
 			set {
-				if (Module1.dmvtCirclePaperCupParamSetLineLevel((void*)mParam, value) == 1)
+				if (Module1.dmvtCirclePaperCupParamSetLineLevel(mParam, value) == 1)
 					OnPropertyChanged("LineLevel");
 			}
 		}
@@ -55,7 +55,7 @@ namespace Delta
 		/// </summary>
 		public unsafe int StainMaskRegionRange {
 			set {
-				if (Module1.dmvtCirclePaperCupParamSetStainMaskRange((void*)mParam, value) == 1)
+				if (Module1.dmvtCirclePaperCupParamSetStainMaskRange(mParam, value) == 1)
 					OnPropertyChanged("StainMaskRegionRange");
 			}
 		}
@@ -66,7 +66,7 @@ namespace Delta
 		/// </summary>
 		public unsafe int TargetCnt {
 			set {
-				if (Module1.dmvtCirclePaperCupParamSetTargetCnt((void*)mParam, value) == 1)
+				if (Module1.dmvtCirclePaperCupParamSetTargetCnt(mParam, value) == 1)
 					OnPropertyChanged("TargetCnt");
 			}
 		}
@@ -77,7 +77,7 @@ namespace Delta
 		/// </summary>
 		public unsafe int BlockShift {
 			set {
-				if (Module1.dmvtCirclePaperCupParamSetBlockShift((void*)mParam, value) == 1)
+				if (Module1.dmvtCirclePaperCupParamSetBlockShift(mParam, value) == 1)
 					OnPropertyChanged("BlockShift");
 			}
 		}
@@ -88,7 +88,7 @@ namespace Delta
 		/// </summary>
 		public unsafe byte Threshold {
 			set {
-				if (Module1.dmvtCirclePaperCupParamSetThreshold((void*)mParam, value) == 1)
+				if (Module1.dmvtCirclePaperCupParamSetThreshold(mParam, value) == 1)
 					OnPropertyChanged("Threshold");
 			}
 		}
@@ -99,7 +99,7 @@ namespace Delta
 		/// </summary>
 		public unsafe int StainRegionWidth {
 			set {
-				if (Module1.dmvtCirclePaperCupParamSetStainRegionWidth((void*)mParam, value) == 1)
+				if (Module1.dmvtCirclePaperCupParamSetStainRegionWidth(mParam, value) == 1)
 					OnPropertyChanged("StainRegionWidth");
 			}
 		}
@@ -110,7 +110,7 @@ namespace Delta
 		/// </summary>
 		public unsafe int MinStainArea {
 			set {
-				if (Module1.dmvtCirclePaperCupParamSetMinStainArea((void*)mParam, value) == 1)
+				if (Module1.dmvtCirclePaperCupParamSetMinStainArea(mParam, value) == 1)
 					OnPropertyChanged("MinStainArea");
 			}
 		}
@@ -156,7 +156,7 @@ namespace Delta
 				{
 					ptr = (sbyte*)pOutputMem.ToPointer();
 					
-					if (ptr != null && Module1.dmvtGetCirclePaperCupParamSerializing((void*)mParam, ptr) == 1)
+					if (ptr != null && Module1.dmvtGetCirclePaperCupParamSerializing(mParam, ptr) == 1)
 					{
 						result = true;
 						
@@ -199,7 +199,7 @@ namespace Delta
 				{
 					ptr = (sbyte*)pOutputMem.ToPointer();
 					
-					if (ptr != null && Module1.dmvtCirclePaperCupModelSerializing((void*)mModel, ptr) == 1)
+					if (ptr != null && Module1.dmvtCirclePaperCupModelSerializing(mModel, ptr) == 1)
 					{
 						result = true;
 						
@@ -288,7 +288,7 @@ namespace Delta
 		/// </summary>
 		public virtual unsafe void ClearSearchROI() {
 			// Set ROI to zero size rectangle, which dismiss analysis.
-			Module1.dmvtCirclePaperCupParamSetRoi((void*)mParam, 0, 0, 0, 0);
+			Module1.dmvtCirclePaperCupParamSetRoi(mParam, 0, 0, 0, 0);
 			base.ClearSearchROI();
 		}
 
@@ -305,7 +305,7 @@ namespace Delta
 				CDmvtRingRoi _roi = (CDmvtRingRoi)roi;
 				// The ROI goes into the base list only after the native side accepts the centre
 				// and radii, so the two never diverge on a rejected ring.
-				if (Module1.dmvtCirclePaperCupParamSetRoi((void*)mParam, _roi.X, _roi.Y, _roi.InnerRadius, _roi.OuterRadius) == 1)
+				if (Module1.dmvtCirclePaperCupParamSetRoi(mParam, _roi.X, _roi.Y, _roi.InnerRadius, _roi.OuterRadius) == 1)
 					return base.AddSearchROI(roi);
 			}
 
@@ -327,17 +327,17 @@ namespace Delta
 			}
 
 			if (mParam != null) {
-				Module1.dmvtCirclePaperCupParamFree((void*)mParam);
+				Module1.dmvtCirclePaperCupParamFree(mParam);
 				mParam = null;
 			}
 
 			if (mModel != null) {
-				Module1.dmvtCirclePaperCupModelFree((void*)mModel);
+				Module1.dmvtCirclePaperCupModelFree(mModel);
 				mModel = null;
 			}
 
 			if (mOutput != null) {
-				Module1.dmvtCirclePaperCupOutputFree((void*)mOutput);
+				Module1.dmvtCirclePaperCupOutputFree(mOutput);
 				mOutput = null;
 			}
 

@@ -18,7 +18,7 @@ namespace Delta
 		{
 			// The managed enum is cast straight to the native enum, so the two must keep the same
 			// numeric values.
-			return Module1.dmvtClosingParamSetScanDir((void*)mParam, (en_DMVT_FILTER_SCAN_DIR)dir) == 1;
+			return Module1.dmvtClosingParamSetScanDir(mParam, (en_DMVT_FILTER_SCAN_DIR)dir) == 1;
 		}
 		
 		/// <summary>
@@ -30,7 +30,7 @@ namespace Delta
 		{
 			// Cast by value as well; DMVT_CLOSING_MASK_SIZE values must match
 			// en_DMVT_FILTER_MASK_TYPE.
-			return Module1.dmvtClosingParamSetMaskType((void*)mParam, (en_DMVT_FILTER_MASK_TYPE)type) == 1;
+			return Module1.dmvtClosingParamSetMaskType(mParam, (en_DMVT_FILTER_MASK_TYPE)type) == 1;
 		}
 
 		/// <summary>
@@ -56,7 +56,7 @@ namespace Delta
 				{
 					ptr = (sbyte*)pOutputMem.ToPointer();
 					
-					if (ptr != null && Module1.dmvtClosingParamSerializing((void*)mParam, ptr) == 1)
+					if (ptr != null && Module1.dmvtClosingParamSerializing(mParam, ptr) == 1)
 					{
 						result = true;
 						
@@ -121,7 +121,7 @@ namespace Delta
 					// Streams without ParameterLen keep the defaults that Initialize set up.
 					if (hSerializeNames.IndexOf("ParameterLen") > -1) {
 						
-						int paramLen = (int) 0;
+						int paramLen = 0;
 						paramLen = (int)info.GetValue("ParameterLen", paramLen.GetType());
 						
 						// A stored length of 0 means nothing was written (see GetObjectData), so
@@ -233,7 +233,7 @@ namespace Delta
 		{
 			// The handle is nulled even when it was already null, so repeated calls are harmless.
 			if (mParam != null)
-				Module1.dmvtClosingParamFree((void*)mParam);
+				Module1.dmvtClosingParamFree(mParam);
 			mParam = null;
 		}
 		
