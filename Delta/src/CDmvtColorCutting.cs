@@ -22,7 +22,7 @@ namespace Delta
 		private unsafe bool SetHSIThreshold(byte h_hi, byte h_low, byte s_hi, byte s_low, byte v_hi, byte v_low)
 		{	
 			// Argument order is upper and then lower per channel: hue, saturation, then intensity.
-			return Module1.dmvtColorCutParamSetHSIThreshold((void*)mParam, h_hi, h_low, s_hi, s_low, v_hi, v_low) == 1;
+			return Module1.dmvtColorCutParamSetHSIThreshold(mParam, h_hi, h_low, s_hi, s_low, v_hi, v_low) == 1;
 		}
 		
 		/// <summary>
@@ -39,7 +39,7 @@ namespace Delta
 		{
 			// The native call receives the blue pair before the green pair, while this method's
 			// parameters are ordered red, green, blue.
-			return Module1.dmvtColorCutParamSetRGBThreshold((void*)mParam, r_upper, r_low, b_upper, b_low, g_upper, g_low) == 1;
+			return Module1.dmvtColorCutParamSetRGBThreshold(mParam, r_upper, r_low, b_upper, b_low, g_upper, g_low) == 1;
 		}
 		
 		/// <summary>
@@ -75,7 +75,7 @@ namespace Delta
 		{
 			// The managed enum is cast by value, so it must stay numerically aligned with
 			// en_DMVT_FILTER_FIND_OBJECT_TYPE.
-			return Module1.dmvtColorCutParamSetObjectType((void*)mParam, (en_DMVT_FILTER_FIND_OBJECT_TYPE)type) == 1;
+			return Module1.dmvtColorCutParamSetObjectType(mParam, (en_DMVT_FILTER_FIND_OBJECT_TYPE)type) == 1;
 		}
 
 		/// <summary>
@@ -100,7 +100,7 @@ namespace Delta
 				{
 					ptr = (sbyte*)pOutputMem.ToPointer();
 					
-					if (ptr != null && Module1.dmvtColorCutParamSerializing((void*)mParam, ptr) == 1)
+					if (ptr != null && Module1.dmvtColorCutParamSerializing(mParam, ptr) == 1)
 					{
 						result = true;
 						
@@ -268,17 +268,17 @@ namespace Delta
 				h_low = 0;
 				s_hi = 255;
 				s_low = 0;
-				v_hi = 0;
-				v_low = 255;
+				v_low = 0;
+				v_hi = 255;
 
-				GetHSIThreshold(ref h_hi, ref h_low, ref s_hi, ref s_low, ref v_low, ref v_hi);
+				GetHSIThreshold(ref h_hi, ref h_low, ref s_hi, ref s_low, ref v_hi, ref v_low);
 				// Only values strictly below the stored upper bound are applied; anything else is
 				// ignored silently, with no event.
-				if (value < v_low) {
+				if (value < v_hi) {
 					
-					v_hi = value;
+					v_low = value;
 
-					if (SetHSIThreshold(h_hi, h_low, s_hi, s_low, v_low, value))
+					if (SetHSIThreshold(h_hi, h_low, s_hi, s_low, v_hi, value))
 						OnPropertyChanged("IntensityLower");
 				}
 			}
@@ -403,30 +403,29 @@ namespace Delta
 				byte v_low = 0, s_low = 0, h_hi = 0, h_low = 0, v_hi = 0, s_hi = 0;
 				h_hi = 255;
 				h_low = 0;
-				s_low = 255;
-				s_hi = 0;
+				s_hi = 255;
+				s_low = 0;
 				v_hi = 255;
 				v_low = 0;
 
-				// The saturation variables are passed with the upper and lower positions
-				// exchanged, and only h_low is read here.
-				GetHSIThreshold(ref h_hi, ref h_low, ref s_low, ref s_hi, ref v_hi, ref v_low);
+				// Only h_low is read here.
+				GetHSIThreshold(ref h_hi, ref h_low, ref s_hi, ref s_low, ref v_hi, ref v_low);
 				return h_low;			}
 			set {
 				byte v_hi = 0, v_low = 0, s_hi = 0, s_low = 0, h_hi = 0, h_low = 0;
 				h_hi = 255;
 				h_low = 0;
-				s_low = 255;
-				s_hi = 0;
+				s_hi = 255;
+				s_low = 0;
 				v_hi = 255;
 				v_low = 0;
 
-				GetHSIThreshold(ref h_hi, ref h_low, ref s_low, ref s_hi, ref v_hi, ref v_low);
+				GetHSIThreshold(ref h_hi, ref h_low, ref s_hi, ref s_low, ref v_hi, ref v_low);
 				// The lower hue bound must stay strictly below the upper bound; a value equal to
 				// h_hi is rejected.
 				if (value < h_hi) {
 					h_low = value;
-					if (SetHSIThreshold(h_hi, value, s_low, s_hi, v_hi, v_low))
+					if (SetHSIThreshold(h_hi, value, s_hi, s_low, v_hi, v_low))
 						OnPropertyChanged("HueLower");
 				}
 			}
@@ -440,28 +439,28 @@ namespace Delta
 				byte v_hi = 0, v_low = 0, s_hi = 0, s_low = 0, h_hi = 0, h_low = 0;
 				h_hi = 255;
 				h_low = 0;
-				s_low = 255;
-				s_hi = 0;
+				s_hi = 255;
+				s_low = 0;
 				v_hi = 255;
 				v_low = 0;
 
-				GetHSIThreshold(ref h_hi, ref h_low, ref s_low, ref s_hi, ref v_hi, ref v_low);
+				GetHSIThreshold(ref h_hi, ref h_low, ref s_hi, ref s_low, ref v_hi, ref v_low);
 				return h_hi; 				}
 			set {
 				byte v_hi = 0, v_low = 0, s_hi = 0, s_low = 0, h_hi = 0, h_low = 0;
 				h_hi = 255;
 				h_low = 0;
-				s_low = 255;
-				s_hi = 0;
+				s_hi = 255;
+				s_low = 0;
 				v_hi = 255;
 				v_low = 0;
 
-				GetHSIThreshold(ref h_hi, ref h_low, ref s_low, ref s_hi, ref v_hi, ref v_low);
+				GetHSIThreshold(ref h_hi, ref h_low, ref s_hi, ref s_low, ref v_hi, ref v_low);
 				// A value must exceed the current hue lower bound to be applied. For example, with
 				// a lower bound of 10, 10 is ignored and 11 is applied.
 				if (value > h_low) {
 					h_hi = value;
-					if (SetHSIThreshold(value, h_low, s_low, s_hi, v_hi, v_low))
+					if (SetHSIThreshold(value, h_low, s_hi, s_low, v_hi, v_low))
 						OnPropertyChanged("HueUpper");
 				}
 			}
@@ -701,7 +700,7 @@ namespace Delta
 		{
 			// The handle is nulled after freeing, so a second dispose does not free it again.
 			if (mParam != null)
-				Module1.dmvtColorCutParamFree((void*)mParam);
+				Module1.dmvtColorCutParamFree(mParam);
 			mParam = null;
 		}
 		
