@@ -18,7 +18,7 @@ namespace Delta
 			CDmvtImage result = new CDmvtImage();
 			// On failure the partly built result is disposed here, so no image leaks when null is
 			// returned.
-			if (CloneOutput(hsv_color_space, ch1, ch2, ch3, img, result) == false) {
+			if (!CloneOutput(hsv_color_space, ch1, ch2, ch3, img, result)) {
 				if (result != null)
 					result.Dispose();
 				return null;

@@ -10,8 +10,8 @@ namespace Delta
         /// </summary>
         private unsafe void Initialize()
         {
-            this.mParam = Delta.Module1.dmvtColorToGrayParamCreate();
-            this.mBbox = Delta.Module1.dmvtBBoxCreate();
+            this.mParam = Module1.dmvtColorToGrayParamCreate();
+            this.mBbox = Module1.dmvtBBoxCreate();
             this.mOutputImage = new CDmvtImage();
             if (null == this.mParam || null == this.mBbox)
             {
@@ -21,18 +21,18 @@ namespace Delta
 
         private unsafe Delta.en_DMVT_EXTRACT_CHANNEL_TYPE GetExtractChannelType()
         {
-            return Delta.Module1.dmvtColorToGrayParamGetChannelType(this.mParam);
+            return Module1.dmvtColorToGrayParamGetChannelType(this.mParam);
         }
 
         private unsafe int GetParamSerializingLen()
         {
-            return Delta.Module1.dmvtColorToGrayParamGetSerializingLen(this.mParam);
+            return Module1.dmvtColorToGrayParamGetSerializingLen(this.mParam);
         }
 
         [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
         private unsafe bool ParamDeSerializing(int len, byte[] input)
         {
-            return NativeParamBytes.DeSerializing(len, input, (n, buf) => Delta.Module1.dmvtColorToGrayParamDeSerializing(this.mParam, n, buf));
+            return NativeParamBytes.DeSerializing(len, input, (n, buf) => Module1.dmvtColorToGrayParamDeSerializing(this.mParam, n, buf));
         }
 
         /// <summary>
@@ -50,8 +50,8 @@ namespace Delta
             {
                 this.mOutputImage.GenerateImage(img.Width, img.Height, CDmvtPixel.PIXEL_FORMAT.PIXEL_FORMAT_GRAY);
             }
-            return 1 == Delta.Module1.dmvtBBoxSet(this.mBbox, 0, 0, img.Width, img.Height) &&
-                1 == Delta.Module1.dmvtRunColorToGray(img.GetHandle(), null, this.mBbox, this.mParam, this.mOutputImage.GetHandle());
+            return 1 == Module1.dmvtBBoxSet(this.mBbox, 0, 0, img.Width, img.Height) &&
+                1 == Module1.dmvtRunColorToGray(img.GetHandle(), null, this.mBbox, this.mParam, this.mOutputImage.GetHandle());
         }
     }
 }

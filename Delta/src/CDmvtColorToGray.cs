@@ -15,8 +15,8 @@ namespace Delta
 
 
         /// <summary>
-        /// Native handles belong to this instance and are released in finalize; after that they are
-        /// null.
+        /// Native handles belong to this instance and are released in ReleaseResources; after that
+        /// they are null.
         /// </summary>
         [NonSerialized()] private unsafe void* mBbox;
         [NonSerialized()] private CDmvtImage mOutputImage;
@@ -36,7 +36,7 @@ namespace Delta
 
             var parameterSerializingLen = this.GetParamSerializingLen();
 
-            sbyte* base64Str = null;
+            sbyte* buffer = null;
 
             var funcResult = false;
 
@@ -46,19 +46,19 @@ namespace Delta
             // are copied into it.
             if (output != null && parameterSerializingLen > 0)
             {
-                var mallocHandle = Delta.Module1.wi((uint)parameterSerializingLen);
+                var mallocHandle = Module1.wi((uint)parameterSerializingLen);
 
                 mallocResult = mallocHandle;
 
                 if (mallocHandle != IntPtr.Zero)
                 {
-                    base64Str = (sbyte*)mallocResult.ToPointer();
+                    buffer = (sbyte*)mallocResult.ToPointer();
 
-                    if (base64Str != null && 1 == Delta.Module1.dmvtColorToGrayParamSerializing(mParam, base64Str))
+                    if (buffer != null && 1 == Module1.dmvtColorToGrayParamSerializing(mParam, buffer))
                     {
                         funcResult = true;
 
-                        var IntPtrTmp = new IntPtr((void*)base64Str);
+                        var IntPtrTmp = new IntPtr(buffer);
 
                         System.Runtime.InteropServices.Marshal.Copy(IntPtrTmp, output, 0, parameterSerializingLen);
                     }
@@ -83,7 +83,7 @@ namespace Delta
 
             var funcResult = false;
 
-            if (1 == Delta.Module1.dmvtColorToGrayParamSetChannelType(mParam, (Delta.en_DMVT_EXTRACT_CHANNEL_TYPE)type))
+            if (1 == Module1.dmvtColorToGrayParamSetChannelType(mParam, (Delta.en_DMVT_EXTRACT_CHANNEL_TYPE)type))
             {
                 funcResult = true;
             }
@@ -112,7 +112,7 @@ namespace Delta
             }
             finally
             {
-                if (false == firstBaseFinishInitialize)
+                if (!firstBaseFinishInitialize)
                 {
                         base.Dispose(true);
                 }
@@ -130,9 +130,9 @@ namespace Delta
                 // Keys are looked up before reading because GetValue throws on a missing entry.
                 var keyValueList = CloneSerializeInfo(info);
 
-                var encryptedData = new Byte[0];
+                var emptyBytes = new Byte[0];
 
-                var encryptedObj = null as object;
+                var parametersObj = null as object;
 
                 // Must run before ParamDeSerializing so mParam exists to receive the restored
                 // settings.
@@ -140,7 +140,7 @@ namespace Delta
 
                 
 
-                if (null != encryptedData)
+                if (null != emptyBytes)
                 {
                     if (null != keyValueList && -1 < keyValueList.IndexOf("ParameterLen"))
                     {
@@ -154,12 +154,12 @@ namespace Delta
                         {
                             if (-1 < keyValueList.IndexOf("Parameters"))
                             {
-                                encryptedObj = info.GetValue("Parameters", encryptedData.GetType()) as object;                                
+                                parametersObj = info.GetValue("Parameters", emptyBytes.GetType());                                
                             }
                                                          
-                            if (null != encryptedObj)
+                            if (null != parametersObj)
                             {
-                                this.ParamDeSerializing(receivedParameterLen, (byte[])encryptedObj);
+                                this.ParamDeSerializing(receivedParameterLen, (byte[])parametersObj);
                             } 
                                 
                         }
@@ -183,7 +183,7 @@ namespace Delta
             }
             finally
             {
-                if (false == firstBaseFinishInitialize)
+                if (!firstBaseFinishInitialize)
                 {
                         Dispose(true);
                 }
@@ -204,22 +204,22 @@ namespace Delta
             if (null != info)
             {
              
-                var encryptedObject = null as byte[];
+                var parameters = null as byte[];
 
                 int parameterLen = this.GetParamSerializingLen();
                 if (0 < parameterLen)
                 {
                     info.AddValue("ParameterLen", parameterLen);
        
-                    encryptedObject = new byte[parameterLen];
+                    parameters = new byte[parameterLen];
 
-                    if (null != encryptedObject)
+                    if (null != parameters)
                     {
                         // A block that cannot be serialized fails the write rather than storing zeros.
-                        if (!this.ParamSerializing(encryptedObject))
+                        if (!this.ParamSerializing(parameters))
                             throw new SerializationException("the parameters cannot be serialized");
 
-                        info.AddValue("Parameters", encryptedObject, encryptedObject.GetType());
+                        info.AddValue("Parameters", parameters, parameters.GetType());
                     }
                 }
                 else
@@ -297,23 +297,23 @@ namespace Delta
         #region --- FunctionNonPublicMember Methods ---
 
         //---------------------------------------------------------------------------
-        private unsafe void finalize()
+        private unsafe void ReleaseResources()
         {
             // Each handle is freed once and nulled, so a second call does nothing.
-            var tmpHandle0 = this.mBbox;
+            var handle = this.mBbox;
 
             CDmvtImage tmpOutImage = null;
 
-            if (null != tmpHandle0)
+            if (null != handle)
             {
-                Delta.Module1.dmvtBBoxFree(tmpHandle0);
+                Module1.dmvtBBoxFree(handle);
                 this.mBbox = null;
             }
 
-            tmpHandle0 = mParam;
-            if (null != tmpHandle0)
+            handle = mParam;
+            if (null != handle)
             {
-                Delta.Module1.dmvtColorToGrayParamFree(tmpHandle0);
+                Module1.dmvtColorToGrayParamFree(handle);
                 this.mParam = null;
             }
 
@@ -333,13 +333,13 @@ namespace Delta
         /// </summary>
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
         protected override void Dispose(
-            [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+            [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {
-                    this.finalize();
+                    this.ReleaseResources();
                 }
                 finally
                 {

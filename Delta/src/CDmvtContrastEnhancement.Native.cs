@@ -10,7 +10,7 @@ namespace Delta
         /// </summary>
         private unsafe void Initialize()
         {
-            this.mParam = Delta.Module1.dmvtContrastEnhancementParamCreate();
+            this.mParam = Module1.dmvtContrastEnhancementParamCreate();
             if (null == this.mParam)
             {
                 throw new OutOfMemoryException();
@@ -19,18 +19,18 @@ namespace Delta
 
         private unsafe float GetAlpha()
         {
-            return Delta.Module1.dmvtContrastEnhancementParamGetAlpha(this.mParam);
+            return Module1.dmvtContrastEnhancementParamGetAlpha(this.mParam);
         }
 
         private unsafe int GetParamSerializingLen()
         {
-            return Delta.Module1.dmvtContrastEnhancementParamGetSerializingLen(this.mParam);
+            return Module1.dmvtContrastEnhancementParamGetSerializingLen(this.mParam);
         }
 
         [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
         private unsafe bool ParamDeSerializing(int len, byte[] input)
         {
-            return NativeParamBytes.DeSerializing(len, input, (n, buf) => Delta.Module1.dmvtContrastEnhancementParamDeSerializing(this.mParam, n, buf));
+            return NativeParamBytes.DeSerializing(len, input, (n, buf) => Module1.dmvtContrastEnhancementParamDeSerializing(this.mParam, n, buf));
         }
     }
 }

@@ -29,7 +29,7 @@ namespace Delta
         {
             var funcResult = false;
 
-            if (1 == Delta.Module1.dmvtContrastEnhancementParamSetAlpha(this.mParam, alpha))
+            if (1 == Module1.dmvtContrastEnhancementParamSetAlpha(this.mParam, alpha))
             {
                 funcResult = true;
             }
@@ -44,7 +44,7 @@ namespace Delta
 
             var parameterSerializingLen = this.GetParamSerializingLen();
 
-            sbyte* base64Str = null;
+            sbyte* buffer = null;
 
             var funcResult = false;
 
@@ -52,19 +52,19 @@ namespace Delta
 
             if (output != null && parameterSerializingLen > 0)
             {
-                var mallocHandle = Delta.Module1.wi((uint)parameterSerializingLen);
+                var mallocHandle = Module1.wi((uint)parameterSerializingLen);
 
                 mallocResult = mallocHandle;
 
                 if (mallocHandle != IntPtr.Zero)
                 {
-                    base64Str = (sbyte*)mallocResult.ToPointer();
+                    buffer = (sbyte*)mallocResult.ToPointer();
 
-                    if (base64Str != null && 1 == Delta.Module1.dmvtContrastEnhancementParamSerializing(mParam, base64Str))
+                    if (buffer != null && 1 == Module1.dmvtContrastEnhancementParamSerializing(mParam, buffer))
                     {
                         funcResult = true;
 
-                        var IntPtrTmp = new IntPtr((void*)base64Str);
+                        var IntPtrTmp = new IntPtr(buffer);
 
                         System.Runtime.InteropServices.Marshal.Copy(IntPtrTmp, output, 0, parameterSerializingLen);
                     }
@@ -99,7 +99,7 @@ namespace Delta
             }
             finally
             {
-                if (false == firstBaseFinishInitialize)
+                if (!firstBaseFinishInitialize)
                 {
                         base.Dispose(true);
                 }
@@ -121,15 +121,15 @@ namespace Delta
 
                 var receivedParameterLen = parameterLen;
 
-                var encryptedObj = null as object;
+                var parametersObj = null as object;
                
          
-                var encryptedData = new Byte[0];           
+                var emptyBytes = new Byte[0];           
 
                 // Creates mParam before parameters are deserialized into it.
                 this.Initialize();
 
-                if (null != encryptedData)
+                if (null != emptyBytes)
                 {
                     if (null != keyValueList)
                     {
@@ -145,12 +145,12 @@ namespace Delta
                             {
                                 if (-1 < keyValueList.IndexOf("Parameters"))
                                 {
-                                    encryptedObj = info.GetValue("Parameters", encryptedData.GetType()) as object;
+                                    parametersObj = info.GetValue("Parameters", emptyBytes.GetType());
                                 }
                                                          
-                                if (null != encryptedObj)
+                                if (null != parametersObj)
                                 {
-                                    this.ParamDeSerializing(receivedParameterLen, (byte[])encryptedObj);
+                                    this.ParamDeSerializing(receivedParameterLen, (byte[])parametersObj);
                                 } 
                                 
                             }
@@ -177,7 +177,7 @@ namespace Delta
             }
             finally
             {
-                if (false == firstBaseFinishInitialize)
+                if (!firstBaseFinishInitialize)
                 {
                         Dispose(true);
                 }
@@ -216,7 +216,7 @@ namespace Delta
             if (null != info)
             {
 
-                var encryptedObject = null as byte[];
+                var parameters = null as byte[];
 
                 int parameterLen = this.GetParamSerializingLen();
                 if (0 < parameterLen)
@@ -225,15 +225,15 @@ namespace Delta
        
                 
 
-                    encryptedObject = new byte[parameterLen];
+                    parameters = new byte[parameterLen];
 
-                    if (null != encryptedObject)
+                    if (null != parameters)
                     {
                         // A block that cannot be serialized fails the write rather than storing zeros.
-                        if (!this.ParamSerializing(encryptedObject))
+                        if (!this.ParamSerializing(parameters))
                             throw new SerializationException("the parameters cannot be serialized");
 
-                        info.AddValue("Parameters", encryptedObject, encryptedObject.GetType());
+                        info.AddValue("Parameters", parameters, parameters.GetType());
                     }
                 }
                 else
@@ -251,16 +251,13 @@ namespace Delta
         [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
         public unsafe bool Execute(Delta.CDmvtImage img)
         {
-            // A null image is passed on to FilterProcess unchanged.
-            var multiChanImg = (img != null) ? img : null;
-            
             var locSource = this.GetLocateSource();   
 
            
 
             // Runs with the current locate source and mParam, so Alpha changes apply to the next
             // call.
-            var funcResult = FilterProcess(multiChanImg, locSource, this.mParam);
+            var funcResult = FilterProcess(img, locSource, this.mParam);
 
             return funcResult;
         }
@@ -270,14 +267,14 @@ namespace Delta
         #region --- FunctionNonPublicMember Methods ---
 
         //---------------------------------------------------------------------------
-        private unsafe void finalize()
+        private unsafe void ReleaseResources()
         {
             // mParam is nulled even if it was already null, making repeated calls harmless.
-            var tmpHandle0 = this.mParam;
+            var handle = this.mParam;
 
-            if (null != tmpHandle0)
+            if (null != handle)
             {
-                Delta.Module1.dmvtContrastEnhancementParamFree(tmpHandle0);
+                Module1.dmvtContrastEnhancementParamFree(handle);
             }
 
             this.mParam = null;
@@ -288,13 +285,13 @@ namespace Delta
         /// </summary>
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
         protected override void Dispose(
-            [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+            [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {
-                    this.finalize();
+                    this.ReleaseResources();
                 }
                 finally
                 {
