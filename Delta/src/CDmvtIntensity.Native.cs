@@ -3,8 +3,6 @@ namespace Delta
 	using System;
 	using System.Runtime.InteropServices;
 
-	using NativeMethods = Delta.Module1;
-
 	public partial class CDmvtIntensity
 	{
 		/// <summary>
@@ -13,8 +11,8 @@ namespace Delta
 		/// </summary>
 		unsafe void Initialize()
 		{
-			mParam = NativeMethods.dmvtIntensityParamCreate();
-			mOutput = NativeMethods.dmvtIntensityOutputCreate();
+			mParam = Module1.dmvtIntensityParamCreate();
+			mOutput = Module1.dmvtIntensityOutputCreate();
 			mTrans = new CDmvtRigidTrans();
 			if ((mParam == null) || (mOutput == null))
 			{
@@ -24,13 +22,13 @@ namespace Delta
 
 		unsafe int GetParamSerializingLen()
 		{
-			return NativeMethods.dmvtIntensityParamGetSerializingLen(mParam);
+			return Module1.dmvtIntensityParamGetSerializingLen(mParam);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe bool ParamDeSerializing(int len, byte[] input)
 		{
-			return NativeParamBytes.DeSerializing(len, input, (n, buf) => NativeMethods.dmvtIntensityParamDeSerializing(mParam, n, buf));
+			return NativeParamBytes.DeSerializing(len, input, (n, buf) => Module1.dmvtIntensityParamDeSerializing(mParam, n, buf));
 		}
 
 		/// <summary>
@@ -41,9 +39,9 @@ namespace Delta
 		{
 			if (mBbox == null)
 			{
-				mBbox = NativeMethods.dmvtBBoxCreate();
+				mBbox = Module1.dmvtBBoxCreate();
 			}
-			return NativeMethods.dmvtBBoxSet(mBbox, x, y, w, h) == 1;
+			return Module1.dmvtBBoxSet(mBbox, x, y, w, h) == 1;
 		}
 
 		/// <summary>
@@ -55,7 +53,7 @@ namespace Delta
 			float avg = 0.0F, std = 0.0F;
 			byte max_val = 0, min_val = 0;
 
-			if (NativeMethods.dmvtIntensityOutputGet(mOutput, &avg, &std, &max_val, &min_val) != 1)
+			if (Module1.dmvtIntensityOutputGet(mOutput, &avg, &std, &max_val, &min_val) != 1)
 			{
 				return null;
 			}
@@ -69,7 +67,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe bool Execute(CDmvtImage gray, CDmvtImage mask, CDmvtRigidTrans trans)
 		{
-			return NativeMethods.dmvtRunIntensity(gray.GetHandle(), mask.GetHandle(), mBbox, mParam, mOutput) == 1;
+			return Module1.dmvtRunIntensity(gray.GetHandle(), mask.GetHandle(), mBbox, mParam, mOutput) == 1;
 		}
 	};
 }

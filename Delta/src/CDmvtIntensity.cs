@@ -10,7 +10,6 @@ namespace Delta
 	using System.Runtime.InteropServices;
 
 	using Microsoft.VisualC.StlClr;
-	using NativeMethods = Delta.Module1;
 
 
 	[Serializable]
@@ -51,7 +50,7 @@ namespace Delta
 				{
 					buf = (sbyte*)ptr.ToPointer();
 					if ((buf != null) &&
-						(NativeMethods.dmvtIntensityParamSerializing(mParam, buf) == 1))
+						(Module1.dmvtIntensityParamSerializing(mParam, buf) == 1))
 					{
 						ret = true;
 
@@ -398,13 +397,13 @@ namespace Delta
 			mem = mBbox;
 			if (mem != null)
 			{
-				NativeMethods.dmvtBBoxFree(mem);
+				Module1.dmvtBBoxFree(mem);
 				mBbox = null;
 			}
 			mem = mParam;
 			if (mem != null)
 			{
-				NativeMethods.dmvtIntensityParamFree(mem);
+				Module1.dmvtIntensityParamFree(mem);
 				mParam = null;
 			}
 
@@ -418,7 +417,7 @@ namespace Delta
 			mem_output = mOutput;
 			if (mem_output != null)
 			{
-				NativeMethods.dmvtIntensityOutputFree(mem_output);
+				Module1.dmvtIntensityOutputFree(mem_output);
 				mOutput = null;
 			}
 		}

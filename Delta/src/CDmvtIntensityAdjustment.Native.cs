@@ -3,8 +3,6 @@ namespace Delta
 	using System;
 	using System.Runtime.InteropServices;
 
-	using NativeMethods = Delta.Module1;
-
 	public partial class CDmvtIntensityAdjustment
 	{
 		/// <summary>
@@ -13,7 +11,7 @@ namespace Delta
 		/// </summary>
 		unsafe void Initialize()
 		{
-			mParam = NativeMethods.dmvtIntensityAdjustmentParamCreate();
+			mParam = Module1.dmvtIntensityAdjustmentParamCreate();
 			if (mParam == null)
 			{
 				throw new OutOfMemoryException();
@@ -22,23 +20,23 @@ namespace Delta
 
 		unsafe float GetSlpoe()
 		{
-			return NativeMethods.dmvtIntensityAdjustmentParamGetSlope(mParam);
+			return Module1.dmvtIntensityAdjustmentParamGetSlope(mParam);
 		}
 
 		unsafe short GetPixelOffset()
 		{
-			return NativeMethods.dmvtIntensityAdjustmentParamGetPixelOffset(mParam);
+			return Module1.dmvtIntensityAdjustmentParamGetPixelOffset(mParam);
 		}
 
 		unsafe int GetParamSerializingLen()
 		{
-			return NativeMethods.dmvtIntensityAdjustmentParamGetSerializingLen(mParam);
+			return Module1.dmvtIntensityAdjustmentParamGetSerializingLen(mParam);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe bool ParamDeSerializing(int len, byte[] input)
 		{
-			return NativeParamBytes.DeSerializing(len, input, (n, buf) => NativeMethods.dmvtIntensityAdjustmentParamDeSerializing(mParam, n, buf));
+			return NativeParamBytes.DeSerializing(len, input, (n, buf) => Module1.dmvtIntensityAdjustmentParamDeSerializing(mParam, n, buf));
 		}
 	};
 }

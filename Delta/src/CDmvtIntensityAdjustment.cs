@@ -10,7 +10,6 @@ namespace Delta
 	using System.Runtime.InteropServices;
 
 	using Microsoft.VisualC.StlClr;
-	using NativeMethods = Delta.Module1;
 
 
 	[Serializable]
@@ -26,13 +25,13 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe bool SetSlpoe(float slope)
 		{
-			return (NativeMethods.dmvtIntensityAdjustmentParamSetSlope(mParam, slope) == 1);
+			return (Module1.dmvtIntensityAdjustmentParamSetSlope(mParam, slope) == 1);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe bool SetPixelOffset(short offset)
 		{
-			return (NativeMethods.dmvtIntensityAdjustmentParamSetPixelOffset(mParam, offset) == 1);
+			return (Module1.dmvtIntensityAdjustmentParamSetPixelOffset(mParam, offset) == 1);
 		}
 
 		/// <summary>
@@ -56,7 +55,7 @@ namespace Delta
 				{
 					buf = (sbyte*)ptr.ToPointer();
 					if ((buf != null) &&
-						(NativeMethods.dmvtIntensityAdjustmentParamSerializing(mParam, buf) == 1))
+						(Module1.dmvtIntensityAdjustmentParamSerializing(mParam, buf) == 1))
 					{
 						ret = true;
 						IntPtr ptr_tmp = new IntPtr(buf);
@@ -230,7 +229,7 @@ namespace Delta
 			mem = mParam;
 			if (mem != null)
 			{
-				NativeMethods.dmvtIntensityAdjustmentParamFree(mem);
+				Module1.dmvtIntensityAdjustmentParamFree(mem);
 			}
 			mParam = null;
 		}

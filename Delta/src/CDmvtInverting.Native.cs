@@ -3,8 +3,6 @@ namespace Delta
 	using System;
 	using System.Runtime.InteropServices;
 
-	using NativeMethods = Delta.Module1;
-
 	public partial class CDmvtInverting
 	{
 		/// <summary>
@@ -13,7 +11,7 @@ namespace Delta
 		/// </summary>
 		unsafe void Initialize()
 		{
-			mParam = NativeMethods.dmvtInvertingParamCreate();
+			mParam = Module1.dmvtInvertingParamCreate();
 			if (mParam == null)
 			{
 				throw new OutOfMemoryException();
@@ -22,13 +20,13 @@ namespace Delta
 
 		unsafe int GetParamSerializingLen()
 		{
-			return NativeMethods.dmvtInvertingParamGetSerializingLen(mParam);
+			return Module1.dmvtInvertingParamGetSerializingLen(mParam);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe bool ParamDeSerializing(int len, byte[] input)
 		{
-			return NativeParamBytes.DeSerializing(len, input, (n, buf) => NativeMethods.dmvtInvertingParamDeSerializing(mParam, n, buf));
+			return NativeParamBytes.DeSerializing(len, input, (n, buf) => Module1.dmvtInvertingParamDeSerializing(mParam, n, buf));
 		}
 	};
 }

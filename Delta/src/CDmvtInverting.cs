@@ -10,7 +10,6 @@ namespace Delta
 	using System.Runtime.InteropServices;
 
 	using Microsoft.VisualC.StlClr;
-	using NativeMethods = Delta.Module1;
 
 
 	[Serializable]
@@ -40,7 +39,7 @@ namespace Delta
 				{
 					buf = (sbyte*)ptr.ToPointer();
 					if ((buf != null) &&
-						(NativeMethods.dmvtInvertingParamSerializing(mParam, buf) == 1))
+						(Module1.dmvtInvertingParamSerializing(mParam, buf) == 1))
 					{
 						ret = true;
 						IntPtr ptr_tmp = new IntPtr(buf);
@@ -180,7 +179,7 @@ namespace Delta
 			mem = mParam;
 			if (mem != null)
 			{
-				NativeMethods.dmvtInvertingParamFree(mem);
+				Module1.dmvtInvertingParamFree(mem);
 			}
 			mParam = null;
 		}

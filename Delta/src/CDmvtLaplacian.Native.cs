@@ -3,8 +3,6 @@ namespace Delta
 	using System;
 	using System.Runtime.InteropServices;
 
-	using NativeMethods = Delta.Module1;
-
 	public partial class CDmvtLaplacian
 	{
 		/// <summary>
@@ -13,7 +11,7 @@ namespace Delta
 		/// </summary>
 		unsafe void Initialize()
 		{
-			mParam = NativeMethods.dmvtLaplacianParamCreate();
+			mParam = Module1.dmvtLaplacianParamCreate();
 			if (mParam == null)
 			{
 				throw new OutOfMemoryException();
@@ -22,18 +20,18 @@ namespace Delta
 
 		unsafe en_DMVT_FILTER_MASK_TYPE GetMaskSize()
 		{
-			return NativeMethods.dmvtLaplacianParamGetMaskType(mParam);
+			return Module1.dmvtLaplacianParamGetMaskType(mParam);
 		}
 
 		unsafe int GetParamSerializingLen()
 		{
-			return NativeMethods.dmvtLaplacianParamGetSerializingLen(mParam);
+			return Module1.dmvtLaplacianParamGetSerializingLen(mParam);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe bool ParamDeSerializing(int len, byte[] input)
 		{
-			return NativeParamBytes.DeSerializing(len, input, (n, buf) => NativeMethods.dmvtLaplacianParamDeSerializing(mParam, n, buf));
+			return NativeParamBytes.DeSerializing(len, input, (n, buf) => Module1.dmvtLaplacianParamDeSerializing(mParam, n, buf));
 		}
 	}
 }

@@ -10,7 +10,6 @@ namespace Delta
 	using System.Runtime.InteropServices;
 
 	using Microsoft.VisualC.StlClr;
-	using NativeMethods = Delta.Module1;
 
 
 	[Serializable]
@@ -26,7 +25,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe bool SetMaskSize(DMVT_LAPLACIAN_MASK_SIZE type)
 		{
-			return (NativeMethods.dmvtLaplacianParamSetMaskType(mParam, (en_DMVT_FILTER_MASK_TYPE)type) == 1);
+			return (Module1.dmvtLaplacianParamSetMaskType(mParam, (en_DMVT_FILTER_MASK_TYPE)type) == 1);
 		}
 
 		/// <summary>
@@ -50,7 +49,7 @@ namespace Delta
 				{
 					buf = (sbyte*)ptr.ToPointer();
 					if ((buf != null) &&
-						(NativeMethods.dmvtLaplacianParamSerializing(mParam, buf) == 1))
+						(Module1.dmvtLaplacianParamSerializing(mParam, buf) == 1))
 					{
 						ret = true;
 						IntPtr ptr_tmp = new IntPtr(buf);
@@ -207,7 +206,7 @@ namespace Delta
 			mem = mParam;
 			if (mem != null)
 			{
-				NativeMethods.dmvtLaplacianParamFree(mem);
+				Module1.dmvtLaplacianParamFree(mem);
 			}
 			mParam = null;
 		}

@@ -3,8 +3,6 @@ namespace Delta
 	using System;
 	using System.Runtime.InteropServices;
 
-	using NativeMethods = Delta.Module1;
-
 	public partial class CDmvtMedian
 	{
 		/// <summary>
@@ -13,7 +11,7 @@ namespace Delta
 		/// </summary>
 		unsafe void Initialize()
 		{
-			mParam = NativeMethods.dmvtMedianParamCreate();
+			mParam = Module1.dmvtMedianParamCreate();
 			if (mParam == null)
 			{
 				throw new OutOfMemoryException();
@@ -22,23 +20,23 @@ namespace Delta
 
 		unsafe en_DMVT_FILTER_SCAN_DIR GetScanDir()
 		{
-			return NativeMethods.dmvtMedianParamGetScanDir(mParam);
+			return Module1.dmvtMedianParamGetScanDir(mParam);
 		}
 
 		unsafe en_DMVT_FILTER_MASK_TYPE GetMaskSize()
 		{
-			return NativeMethods.dmvtMedianParamGetMaskType(mParam);
+			return Module1.dmvtMedianParamGetMaskType(mParam);
 		}
 
 		unsafe int GetParamSerializingLen()
 		{
-			return NativeMethods.dmvtMedianParamGetSerializingLen(mParam);
+			return Module1.dmvtMedianParamGetSerializingLen(mParam);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe bool ParamDeSerializing(int len, byte[] input)
 		{
-			return NativeParamBytes.DeSerializing(len, input, (n, buf) => NativeMethods.dmvtMedianParamDeSerializing(mParam, n, buf));
+			return NativeParamBytes.DeSerializing(len, input, (n, buf) => Module1.dmvtMedianParamDeSerializing(mParam, n, buf));
 		}
 	}
 }

@@ -10,7 +10,6 @@ namespace Delta
 	using System.Runtime.InteropServices;
 
 	using Microsoft.VisualC.StlClr;
-	using NativeMethods = Delta.Module1;
 
 
 	[Serializable]
@@ -26,7 +25,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe bool SetScanDir(DMVT_MEDIAN_SCAN_DIR dir)
 		{
-			return (NativeMethods.dmvtMedianParamSetScanDir(mParam, (en_DMVT_FILTER_SCAN_DIR)dir) == 1);
+			return (Module1.dmvtMedianParamSetScanDir(mParam, (en_DMVT_FILTER_SCAN_DIR)dir) == 1);
 		}
 
 
@@ -37,7 +36,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe bool SetMaskSize(DMVT_MEDIAN_MASK_SIZE type)
 		{
-			return (NativeMethods.dmvtMedianParamSetMaskType(mParam, (en_DMVT_FILTER_MASK_TYPE)type) == 1);
+			return (Module1.dmvtMedianParamSetMaskType(mParam, (en_DMVT_FILTER_MASK_TYPE)type) == 1);
 		}
 
 		/// <summary>
@@ -61,7 +60,7 @@ namespace Delta
 				{
 					buf = (sbyte*)ptr.ToPointer();
 					if ((buf != null) &&
-						(NativeMethods.dmvtMedianParamSerializing(mParam, buf) == 1))
+						(Module1.dmvtMedianParamSerializing(mParam, buf) == 1))
 					{
 						ret = true;
 						IntPtr ptr_tmp = new IntPtr(buf);
@@ -229,7 +228,7 @@ namespace Delta
 			mem = mParam;
 			if (mem != null)
 			{
-				NativeMethods.dmvtMedianParamFree(mem);
+				Module1.dmvtMedianParamFree(mem);
 			}
 			mParam = null;
 		}
