@@ -27,12 +27,12 @@ namespace Delta
                 this.SetRefAngle(info.GetSingle("RefAngle"));
                 for (int idx = 0; idx < info.GetInt32("CurrentPosNum"); idx++)
                 {
-                    string i = Convert.ToString(idx);
-                    this.SetCurrentPos(idx, info.GetSingle("CurrentPosX" + i), info.GetSingle("CurrentPosY" + i));
-                    this.SetRefCapturePos(idx, info.GetSingle("RefCapturePosX" + i), info.GetSingle("RefCapturePosY" + i));
-                    this.SetCurCapturePos(idx, info.GetSingle("CurCapturePosX" + i), info.GetSingle("CurCapturePosY" + i));
-                    this.SetRefCaptureAngle(idx, info.GetSingle("RefCaptureAngle" + i));
-                    this.SetCurCaptureAngle(idx, info.GetSingle("CurCaptureAngle" + i));
+                    string suffix = Convert.ToString(idx);
+                    this.SetCurrentPos(idx, info.GetSingle("CurrentPosX" + suffix), info.GetSingle("CurrentPosY" + suffix));
+                    this.SetRefCapturePos(idx, info.GetSingle("RefCapturePosX" + suffix), info.GetSingle("RefCapturePosY" + suffix));
+                    this.SetCurCapturePos(idx, info.GetSingle("CurCapturePosX" + suffix), info.GetSingle("CurCapturePosY" + suffix));
+                    this.SetRefCaptureAngle(idx, info.GetSingle("RefCaptureAngle" + suffix));
+                    this.SetCurCaptureAngle(idx, info.GetSingle("CurCaptureAngle" + suffix));
                 }
                 this.SetCurrentAngle(info.GetSingle("CurrentAngle"));
                 unsafe

@@ -69,8 +69,8 @@ namespace Delta
         {
             int camNum;
             int idx;
-            string str;
-            string str2;
+            string curKey;
+            string refKey;
             // pRefX and pRefY are reused for three different coordinate pairs on each pass.
             float pRefX = 0.0f;
             float pRefY = 0.0f;
@@ -106,10 +106,10 @@ namespace Delta
                 {
                     do
                     {
-                        str2 = ("RefCaptureAngle" + Convert.ToString(idx));
-                        info.AddValue(str2, this.GetRefCaptureAngle(idx));
-                        str = ("CurCaptureAngle" + Convert.ToString(idx));
-                        info.AddValue(str, this.GetCurCaptureAngle(idx));
+                        refKey = ("RefCaptureAngle" + Convert.ToString(idx));
+                        info.AddValue(refKey, this.GetRefCaptureAngle(idx));
+                        curKey = ("CurCaptureAngle" + Convert.ToString(idx));
+                        info.AddValue(curKey, this.GetCurCaptureAngle(idx));
                         idx = (idx + 1);
                     }
                     while (idx < camNum);
@@ -124,28 +124,28 @@ namespace Delta
         private void SerializeReferencePos(SerializationInfo info, StreamingContext context)
         {
             int idx;
-            int num;
-            string str;
-            string str2;
+            int count;
+            string keyY;
+            string keyX;
             float pRefX = 0.0f;
             float pRefY = 0.0f;
             if (info != null)
             {
-                num = this.GetRefPosNum();
-                info.AddValue("RefPosNum", num);
+                count = this.GetRefPosNum();
+                info.AddValue("RefPosNum", count);
                 idx = 0;
-                if (0 < num)
+                if (0 < count)
                 {
                     do
                     {
                         this.GetRefPos(idx, out pRefX, out pRefY);
-                        str2 = ("RefPosX" + Convert.ToString(idx));
-                        info.AddValue(str2, pRefX);
-                        str = ("RefPosY" + Convert.ToString(idx));
-                        info.AddValue(str, pRefY);
+                        keyX = ("RefPosX" + Convert.ToString(idx));
+                        info.AddValue(keyX, pRefX);
+                        keyY = ("RefPosY" + Convert.ToString(idx));
+                        info.AddValue(keyY, pRefY);
                         idx = (idx + 1);
                     }
-                    while (idx < num);
+                    while (idx < count);
                 }
                 info.AddValue("RefAngle", this.GetRefAngle());
             }
@@ -234,17 +234,16 @@ namespace Delta
         {
             set
             {
-                int num;
+                int flagValue;
                 if (!value)
                 {
-                    num = 0;
+                    flagValue = 0;
                 }
                 else
                 {
-                    num = 1;
+                    flagValue = 1;
                 }
-                int num2 = num;
-                if (Module1.dmvtCoorCaliRobotSetCustomRotateCenterFlag(this.mCoordinatorParam, num2) == 1)
+                if (Module1.dmvtCoorCaliRobotSetCustomRotateCenterFlag(this.mCoordinatorParam, flagValue) == 1)
                 {
                     OnPropertyChanged("UseCustomRotateCenter");
                 }

@@ -16,13 +16,13 @@ namespace Delta
             List<string> names = new List<string>();
             foreach (SerializationEntry entry in info)
                 names.Add(entry.Name);
-            int num = names.IndexOf("ModelSize") > -1 ? info.GetInt32("ModelSize") : 0;
-            byte[] buffer = num > 0 && names.IndexOf("Model") > -1 ? info.GetValue("Model", typeof(byte[])) as byte[] : null;
-            if (buffer != null && buffer.Length >= num)
+            int len = names.IndexOf("ModelSize") > -1 ? info.GetInt32("ModelSize") : 0;
+            byte[] buffer = len > 0 && names.IndexOf("Model") > -1 ? info.GetValue("Model", typeof(byte[])) as byte[] : null;
+            if (buffer != null && buffer.Length >= len)
             {
                 fixed (byte* p = buffer)
                 {
-                    this.mModel = Module1.dmvtCurveInspectionModelDeSerializing(num, new IntPtr(p));
+                    this.mModel = Module1.dmvtCurveInspectionModelDeSerializing(len, new IntPtr(p));
                 }
             }
         }

@@ -44,22 +44,21 @@ namespace Delta
         private bool ModelSerializing([Out] byte[] output)
         {
             IntPtr handle;
-            int num = this.GetModelSerializingLen();
+            int len = this.GetModelSerializingLen();
             IntPtr mem;
             bool result = false;
             handle = IntPtr.Zero;
-            if (output != null && num > 0)
+            if (output != null && len > 0)
             {
-                mem = Module1.wi((uint)num);
+                mem = Module1.wi((uint)len);
                 handle = mem;
                 if (mem != IntPtr.Zero)
                 {
-                    IntPtr ptr = handle;
-                    if (ptr != IntPtr.Zero && Module1.dmvtCurveInspectionModelSerializing(this.mModel, ptr) == 1)
+                    if (handle != IntPtr.Zero && Module1.dmvtCurveInspectionModelSerializing(this.mModel, handle) == 1)
                     {
                         result = true;
                         // The copy happens only after the native call has filled the buffer.
-                        Marshal.Copy(ptr, output, 0, num);
+                        Marshal.Copy(handle, output, 0, len);
                     }
                 }
             }
@@ -92,11 +91,11 @@ namespace Delta
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
         {
             byte[] buffer;
-            int num = this.GetModelSerializingLen();
-            if (info != null && num > 0)
+            int len = this.GetModelSerializingLen();
+            if (info != null && len > 0)
             {
-                info.AddValue("ModelSize", num);
-                buffer = new byte[num];
+                info.AddValue("ModelSize", len);
+                buffer = new byte[len];
                 if (buffer != null)
                 {
                     // A model that cannot be serialized fails the write rather than storing zeros.
@@ -130,28 +129,28 @@ namespace Delta
         /// </summary>
         private void ReleaseResources()
         {
-            CDmvtRigidTrans mTrans = this.mTrans;
-            if (mTrans != null)
+            CDmvtRigidTrans trans = this.mTrans;
+            if (trans != null)
             {
-                mTrans.Dispose();
+                trans.Dispose();
                 this.mTrans = null;
             }
-            IntPtr mModel = this.mModel;
-            if (mModel != IntPtr.Zero)
+            IntPtr model = this.mModel;
+            if (model != IntPtr.Zero)
             {
-                Module1.dmvtCurveInspectionModelFree(mModel);
+                Module1.dmvtCurveInspectionModelFree(model);
                 this.mModel = IntPtr.Zero;
             }
-            IntPtr mOutput = this.mOutput;
-            if (mOutput != IntPtr.Zero)
+            IntPtr output = this.mOutput;
+            if (output != IntPtr.Zero)
             {
-                Module1.dmvtCurveInspectionOutputFree(mOutput);
+                Module1.dmvtCurveInspectionOutputFree(output);
                 this.mOutput = IntPtr.Zero;
             }
-            IntPtr mSurfaceDefect = this.mSurfaceDefect;
-            if (mSurfaceDefect != IntPtr.Zero)
+            IntPtr surfaceDefect = this.mSurfaceDefect;
+            if (surfaceDefect != IntPtr.Zero)
             {
-                Module1.dmvtCurveInspectionSurfaceDefectFree(mSurfaceDefect);
+                Module1.dmvtCurveInspectionSurfaceDefectFree(surfaceDefect);
                 this.mSurfaceDefect = IntPtr.Zero;
             }
         }

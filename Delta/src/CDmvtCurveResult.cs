@@ -15,11 +15,11 @@ namespace Delta
         float mPosY;
         bool mAccepted;
 
-        public CDmvtCurvePointInfo(float x, float y, bool flag)
+        public CDmvtCurvePointInfo(float x, float y, bool accepted)
         {
             mPosX = x;
             mPosY = y;
-            mAccepted = flag;
+            mAccepted = accepted;
         }
 
         public float X
@@ -58,7 +58,7 @@ namespace Delta
         float   mScore;
         float   mAngle;
 
-        public CDmvtCurveInspectionOutput(int bx, int by, int bw, int bh, float x, float y, float angle, float score, int flag)
+        public CDmvtCurveInspectionOutput(int bx, int by, int bw, int bh, float x, float y, float angle, float score, int status)
         {
             mBx = bx;
             mBy = by;
@@ -68,7 +68,7 @@ namespace Delta
             mPosY = y;
             mScore = score;
             mAngle = angle;
-            mInspectionStatus = flag;
+            mInspectionStatus = status;
         }
 
         public DMVT_BLOCK_INSPECTION_STATUS BlockInspectionStatus
@@ -78,17 +78,17 @@ namespace Delta
                 // The raw code is clamped on read: zero or negative gives NoDefect, and anything
                 // above 3 is reported as status 3, so for example a code of 7 reads as
                 // (DMVT_BLOCK_INSPECTION_STATUS)3.
-                int nIdx = mInspectionStatus;
+                int code = mInspectionStatus;
 
-                if(nIdx <= 0)
+                if(code <= 0)
                     return DMVT_BLOCK_INSPECTION_STATUS.NoDefect;
 
-                if(nIdx > 3)
-                    nIdx = 3;
+                if(code > 3)
+                    code = 3;
 
                 // Values 1 to 3 are cast directly, so the enum members must keep those numeric
                 // values for the mapping to hold.
-                return  (DMVT_BLOCK_INSPECTION_STATUS)nIdx;
+                return  (DMVT_BLOCK_INSPECTION_STATUS)code;
             }
         }
 
@@ -150,7 +150,7 @@ namespace Delta
         CDmvtImage   mImage;
         byte[]       mProfile;
 
-        public CDmvtCurveSurfaceDefect(int bx,  int by,  int bw, int bh,  float x, float y, float angle, int area, int flag, 
+        public CDmvtCurveSurfaceDefect(int bx,  int by,  int bw, int bh,  float x, float y, float angle, int area, int status, 
                                         CDmvtImage img, byte[] profile)
         {
             mBx = bx;
@@ -163,7 +163,7 @@ namespace Delta
             mAngle = angle;
             mImage = img;
             mProfile = profile;
-            mInspectionStatus = flag;
+            mInspectionStatus = status;
         }
 
         public int Area
@@ -177,15 +177,15 @@ namespace Delta
             {
                 // Same clamping as the curve inspection output: a code of zero or less means
                 // NoDefect, and codes above 3 collapse to 3.
-                int nIdx = mInspectionStatus;
+                int code = mInspectionStatus;
 
-                if (nIdx <= 0)
+                if (code <= 0)
                     return DMVT_BLOCK_INSPECTION_STATUS.NoDefect;
 
-                if (nIdx > 3)
-                    nIdx = 3;
+                if (code > 3)
+                    code = 3;
 
-                return (DMVT_BLOCK_INSPECTION_STATUS)nIdx;
+                return (DMVT_BLOCK_INSPECTION_STATUS)code;
             }
         }
 

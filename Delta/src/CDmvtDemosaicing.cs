@@ -11,7 +11,7 @@ namespace Delta
         public static CDmvtImage CloneOutput(CDMVT_DEMOSAIC_TYPE type, CDmvtImage img)
         {
             CDmvtImage output = new CDmvtImage();
-            if (CloneOutput(type, img, output) == false)
+            if (!CloneOutput(type, img, output))
             {
                 // The image created above is disposed on failure so that it is not left for the
                 // finaliser.

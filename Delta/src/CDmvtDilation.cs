@@ -73,7 +73,7 @@ namespace Delta
             }
             finally
             {
-                if (bInit == false)
+                if (!bInit)
                     base.Dispose(true);
             }
         }
@@ -106,11 +106,11 @@ namespace Delta
                         int n = 0;
                         // Both keys are optional. Streams without them fall back to the defaults
                         // set by Initialize.
-                        int nLen = (int)info.GetValue("ParameterLen", ((object)n).GetType());
+                        int nLen = (int)info.GetValue("ParameterLen", n.GetType());
                         if (nLen > 0)
                         {
                             if (names.IndexOf("Parameters") > -1)
-                                data = info.GetValue("Parameters", ((object)arrBytes).GetType()) as byte[];
+                                data = info.GetValue("Parameters", arrBytes.GetType()) as byte[];
                             if (data != null)
                                 ParamDeSerializing(nLen, data);
                         }
@@ -136,7 +136,7 @@ namespace Delta
             }
             finally
             {
-                if (bInit == false)
+                if (!bInit)
                     Dispose(true);
             }
         }
@@ -218,7 +218,7 @@ namespace Delta
         {
             // The native handle is freed only on explicit disposal. On the finaliser path only the
             // base is disposed.
-            if (disposing == true)
+            if (disposing)
             {
                 try
                 {

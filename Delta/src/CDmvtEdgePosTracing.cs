@@ -270,14 +270,14 @@ namespace Delta
         /// </summary>
         internal static CDmvtRigidTrans Compose(CDmvtRigidTrans cx, CDmvtRigidTrans cy, CDmvtRigidTrans dx, CDmvtRigidTrans dy, CDmvtRigidTrans dtheta)
         {
-            float rx = 0, ry = 0, roi_x = 0, roi_y = 0, ox = 0, oy = 0, angle = 0, unused, unused2;
-            cx?.GetRotateCenter(out rx, out unused);
-            cx?.GetRoiCenter(out roi_x, out unused);
-            cy?.GetRotateCenter(out unused, out ry);
-            cy?.GetRoiCenter(out unused, out roi_y);
-            dx?.GetOffset(out ox, out unused, out unused2);
-            dy?.GetOffset(out unused, out oy, out unused2);
-            dtheta?.GetOffset(out unused, out unused2, out angle);
+            float rx = 0, ry = 0, roi_x = 0, roi_y = 0, ox = 0, oy = 0, angle = 0;
+            cx?.GetRotateCenter(out rx, out _);
+            cx?.GetRoiCenter(out roi_x, out _);
+            cy?.GetRotateCenter(out _, out ry);
+            cy?.GetRoiCenter(out _, out roi_y);
+            dx?.GetOffset(out ox, out _, out _);
+            dy?.GetOffset(out _, out oy, out _);
+            dtheta?.GetOffset(out _, out _, out angle);
             return new CDmvtRigidTrans(dtheta?.GetReferenceMode() ?? DMVT_REF_MODE.SAME_SRC, ox, oy, angle, rx, ry, roi_x, roi_y);
         }
 
@@ -316,8 +316,8 @@ namespace Delta
             if (in_trans != null)
                 SetRigidTrans(in_trans, trans);
             mRunTrans = trans;
-            float dx, dy, angle;
-            trans.GetOffset(out dx, out dy, out angle);
+            float angle;
+            trans.GetOffset(out _, out _, out angle);
             Module1.dmvtEdgePosTracingParamClearRoi(mParam);
             foreach (CDmvtRoi roi in rois)
             {
@@ -389,11 +389,11 @@ namespace Delta
 
         private unsafe T[] CloneValid<T>(Func<float, float, float, T> pick)
         {
-            int num = ValidNumber;
-            if (num <= 0)
+            int count = ValidNumber;
+            if (count <= 0)
                 return null;
-            T[] values = new T[num];
-            for (int i = 0; i < num; i++)
+            T[] values = new T[count];
+            for (int i = 0; i < count; i++)
             {
                 float x, y, dist;
                 Module1.dmvtEdgePosTracingOutputGetValidPoint(mOutput, i, out x, out y, out dist);
@@ -443,9 +443,9 @@ namespace Delta
         /// </summary>
         public unsafe void GetLineFittingOutput(out CDMVT_LINE_EQUATION_TYPE type, out float coeff_a, out float coeff_b, out float angle)
         {
-            int t;
-            Module1.dmvtEdgePosTracingOutputGetLine(mOutput, out t, out coeff_a, out coeff_b, out angle);
-            type = (CDMVT_LINE_EQUATION_TYPE)t;
+            int lineType;
+            Module1.dmvtEdgePosTracingOutputGetLine(mOutput, out lineType, out coeff_a, out coeff_b, out angle);
+            type = (CDMVT_LINE_EQUATION_TYPE)lineType;
         }
 
         /// <summary>
@@ -461,8 +461,7 @@ namespace Delta
         [return: MarshalAs(UnmanagedType.U1)]
         public bool GetCircleXY(out float x, out float y)
         {
-            float radius, error;
-            return GetRadius(out radius, out x, out y, out error);
+            return GetRadius(out _, out x, out y, out _);
         }
 
         [HandleProcessCorruptedStateExceptions]
