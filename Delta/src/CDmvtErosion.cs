@@ -41,7 +41,7 @@ namespace Delta
         public CDmvtErosion()
         {
             //根据参数情况，确定是否初始化类成员
-            bool disposeFlag = false;
+            bool success = false;
 
             // If Initialize throws, the flag stays false and the finally block releases what the
             // base class already holds, so a half-built object does not keep native resources.
@@ -49,12 +49,12 @@ namespace Delta
             {
                 Initialize();
 
-                disposeFlag = true;
+                success = true;
             }
             finally
             {
 
-                if (!disposeFlag)
+                if (!success)
                 {
                     base.Dispose(true);
                 }
@@ -69,8 +69,8 @@ namespace Delta
         protected CDmvtErosion(SerializationInfo info, StreamingContext context) : base()
         {
             // Same guard as the default constructor: any exception while reading the stream leaves
-            // dsp false and triggers base disposal.
-            bool dsp = false;
+            // success false and triggers base disposal.
+            bool success = false;
 
             try
             {
@@ -117,11 +117,11 @@ namespace Delta
                     }
                 } //using
 
-                dsp = true;
+                success = true;
             }
             finally
             {
-                if (!dsp)
+                if (!success)
                 {
                     Dispose(true);
                 }
@@ -157,7 +157,7 @@ namespace Delta
             // The buffer size comes from the engine, and the caller's array must be at least this
             // long because Marshal.Copy copies exactly len bytes.
             int len = GetParamSerializingLen();
-            bool flag = false;
+            bool result = false;
 
             ptr = IntPtr.Zero;
 
@@ -173,7 +173,7 @@ namespace Delta
                         buff = (sbyte*)ptr.ToPointer();
                         if (null != buff && 1 == Module1.dmvtErosionParamSerializing(mParam, buff))
                         {
-                            flag = true;
+                            result = true;
                             IntPtr tp = new IntPtr(buff);
                             // The copy happens only after the engine reports 1, so on failure the
                             // output array keeps whatever it held before.
@@ -192,7 +192,7 @@ namespace Delta
                 }
             }
                 
-            return flag;
+            return result;
         }
 
         #endregion
@@ -214,7 +214,7 @@ namespace Delta
                 byte[] data = null;
                 if (0 < param_len)
                 {
-                    info.AddValue("ParameterLen", (int)param_len);
+                    info.AddValue("ParameterLen", param_len);
                     data = new byte[param_len];
                     if (null != data)
                     {
@@ -308,7 +308,7 @@ namespace Delta
             {
                 Module1.dmvtErosionParamFree(param);
             }
-            mParam = (void*)0;
+            mParam = null;
         }
 
         /// <summary>

@@ -51,7 +51,7 @@ namespace Delta
             // The engine dictates the buffer size; output must hold at least len bytes or
             // Marshal.Copy throws.
             int len = GetParamSerializingLen();
-            bool flag = false;
+            bool result = false;
 
             ptr = IntPtr.Zero;
 
@@ -67,7 +67,7 @@ namespace Delta
                         buff = (sbyte*)ptr.ToPointer();
                         if (null != buff && 1 == Module1.dmvtGaussianParamSerializing(mParam, buff))
                         {
-                            flag = true;
+                            result = true;
                             IntPtr tp = new IntPtr(buff);
                             // Copies only after the engine reports 1, so on failure output keeps
                             // its previous contents.
@@ -84,7 +84,7 @@ namespace Delta
                 }
             }
             
-            return flag;
+            return result;
         }
 
         #endregion
@@ -97,7 +97,7 @@ namespace Delta
         public CDmvtGaussian()
         {
             //根据参数情况，确定是否初始化类成员
-            bool disposeFlag = false;
+            bool success = false;
 
             try
             {
@@ -105,12 +105,12 @@ namespace Delta
                 // nothing leaks.
                 Initialize();
 
-                disposeFlag = true;
+                success = true;
             }
             finally
             {
 
-                if (!disposeFlag)
+                if (!success)
                 {
                     base.Dispose(true);
                 }
@@ -125,7 +125,7 @@ namespace Delta
         protected CDmvtGaussian(SerializationInfo info, StreamingContext context)
             : base()
         {
-            bool dsp = false;
+            bool success = false;
 
             try
             {
@@ -170,11 +170,11 @@ namespace Delta
                     }
                 } //using
 
-                dsp = true;
+                success = true;
             }
             finally
             {
-                if (!dsp)
+                if (!success)
                 {
                     Dispose(true);
                 }
@@ -226,7 +226,7 @@ namespace Delta
                 byte[] data = null;
                 if (0 < param_len)
                 {
-                    info.AddValue("ParameterLen", (int)param_len);
+                    info.AddValue("ParameterLen", param_len);
                     data = new byte[param_len];
                     if (null != data)
                     {
@@ -272,7 +272,7 @@ namespace Delta
                 // Freed once, then the field is cleared so repeated disposal does nothing.
                 Module1.dmvtGaussianParamFree(param);
             }
-            mParam = (void*)0;
+            mParam = null;
         }
 
         [HandleProcessCorruptedStateExceptions]

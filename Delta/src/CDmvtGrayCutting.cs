@@ -51,7 +51,7 @@ namespace Delta
             IntPtr ptr = IntPtr.Zero;
             // The buffer length is supplied by the engine; output must be at least this size.
             int len = GetParamSerializingLen();
-            bool flag = false;
+            bool result = false;
 
             ptr = IntPtr.Zero;
 
@@ -65,7 +65,7 @@ namespace Delta
                         buff = (sbyte*)ptr.ToPointer();
                         if (null != buff && 1 == Module1.dmvtGrayCutParamSerializing(mParam, buff))
                         {
-                            flag = true;
+                            result = true;
                             IntPtr tp = new IntPtr(buff);
                             // Copies only after the engine reports 1, so output keeps its previous
                             // bytes on failure.
@@ -83,7 +83,7 @@ namespace Delta
                 }
             }
             
-            return flag;
+            return result;
         }
 
         //找目标类型
@@ -112,19 +112,19 @@ namespace Delta
         public CDmvtGrayCutting()
         {
             //根据参数情况，确定是否初始化类成员
-            bool disposeFlag = false;
+            bool success = false;
 
             try
             {
                 // If native initialization throws, the finally block disposes the base object.
                 Initialize();
 
-                disposeFlag = true;
+                success = true;
             }
             finally
             {
 
-                if (!disposeFlag)
+                if (!success)
                 {
                     base.Dispose(true);
                 }
@@ -138,7 +138,7 @@ namespace Delta
         /// <param name="context">串行化操作的数据起源或者目的地信息</param>
         protected CDmvtGrayCutting(SerializationInfo info, StreamingContext context) : base()
         {
-            bool dsp = false;
+            bool success = false;
 
             try
             {
@@ -181,11 +181,11 @@ namespace Delta
                     }
                 } //using
 
-                dsp = true;
+                success = true;
             }
             finally
             {
-                if (!dsp)
+                if (!success)
                 {
                     Dispose(true);
                 }
@@ -212,7 +212,7 @@ namespace Delta
                 {
                     // Length and payload are written as a pair, matching the checks in the
                     // deserialization constructor.
-                    info.AddValue("ParameterLen", (int)param_len);
+                    info.AddValue("ParameterLen", param_len);
                     data = new byte[param_len];
                     if (null != data)
                     {
@@ -288,16 +288,14 @@ namespace Delta
             }
             set
             {
-                byte a, l, u = 255;
-                byte mu = 0; 
+                byte upper = 255;
+                byte storedLower = 0; 
                 // Reads the current upper bound so that only the lower bound changes; the stored
-                // lower bound read into mu is discarded.
-                GetThreshold(ref mu, ref u);
-                l = value;
-                a = u;
+                // lower bound read into storedLower is discarded.
+                GetThreshold(ref storedLower, ref upper);
                 // Sends the new lower bound with the current upper bound. For example, with stored
                 // bounds 20 and 200, setting 50 sends 50 and 200.
-                if(SetThreshold(l, a))
+                if(SetThreshold(value, upper))
                 {
                     OnPropertyChanged("GrayLower");
                 }
@@ -311,26 +309,22 @@ namespace Delta
         {
             get
             {
-                byte lower;
                 byte upper = 255;
-                byte ml = 0;
-                // Only the upper bound is kept. The lower bound read into ml is discarded, and the
-                // local named lower actually holds the upper value.
-                GetThreshold(ref ml, ref upper);
-                lower = upper;
-                return lower;
+                byte storedLower = 0;
+                // Only the upper bound is kept. The lower bound read into storedLower is discarded.
+                GetThreshold(ref storedLower, ref upper);
+                return upper;
             }
             set
             {
-                byte a, l = 0;
-                byte mu = 255; 
+                byte lower = 0;
+                byte storedUpper = 255; 
                 // Reads the current lower bound so the setter sends that together with the new
                 // upper bound.
-                GetThreshold(ref l, ref mu);
+                GetThreshold(ref lower, ref storedUpper);
 
-                a = value;
                 // The change event fires only when the engine accepts the new pair.
-                if(SetThreshold(l, a))
+                if(SetThreshold(lower, value))
                 {
                     OnPropertyChanged("GrayUpper");
                 }
@@ -349,7 +343,7 @@ namespace Delta
                 // Freed once; the field is then cleared so a repeated Release does nothing.
                 Module1.dmvtGrayCutParamFree(param);
             }
-            mParam = (void*)0;
+            mParam = null;
         }
 
         [HandleProcessCorruptedStateExceptions]

@@ -212,18 +212,18 @@ namespace Delta
         public CDmvtGrayLevelAssign()
         {
             //根据参数情况，确定是否初始化类成员
-            bool disposeFlag = false;
+            bool success = false;
 
             try
             {
                 Initialize();
 
-                disposeFlag = true;
+                success = true;
             }
             finally
             {
 
-                if (!disposeFlag)
+                if (!success)
                 {
                     base.Dispose(true);
                 }
@@ -237,7 +237,7 @@ namespace Delta
         /// <param name="context">串行化操作的数据起源或者目的地信息</param>
         protected CDmvtGrayLevelAssign(SerializationInfo info, StreamingContext context) : base()
         {
-            bool dsp = false;
+            bool success = false;
 
             try
             {
@@ -294,11 +294,11 @@ namespace Delta
                     }
                 } //using
 
-                dsp = true;
+                success = true;
             }
             finally
             {
-                if (!dsp)
+                if (!success)
                 {
                     Dispose(true);
                 }
