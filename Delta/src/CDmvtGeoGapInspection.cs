@@ -21,11 +21,11 @@ namespace Delta
         /// <summary>
         /// 构造函数
         /// </summary>
-        public CDmvtGapInspectionResult(float distance, int start, int end, [MarshalAs(UnmanagedType.U1)] bool flag)
+        public CDmvtGapInspectionResult(float distance, int start, int end, [MarshalAs(UnmanagedType.U1)] bool gap)
         {
             // The constructor assigns values directly, so negatives passed here are kept. Only the
             // internal setters filter them out.
-            mGap = flag;
+            mGap = gap;
             mEndIdx = end;
             mStartIdx = start;
             mDistance = distance;

@@ -23,23 +23,23 @@ namespace Delta
             {
                 return false;
             }
-            out_pos[0] = (Double)0;
-            out_pos[1] = (Double)0;
-            if (line1_form >= (Int32)2 || line2_form >= (Int32)2)
+            out_pos[0] = 0;
+            out_pos[1] = 0;
+            if (line1_form >= 2 || line2_form >= 2)
             {
                 return false;
             }
             // With a == 0, line 1 is the vertical line x = b (form 0) or the horizontal line y = b
             // (form 1). Line 2 is then solved at that x or y.
-            if ((float)(line1_a) == (float)(0))
+            if (line1_a == 0)
             {
-                if ((float)(line2_a) != (float)(0))
+                if (line2_a != 0)
                 {
-                    if (line1_form == (Int32)0)
+                    if (line1_form == 0)
                     {
-                        y = (Double)0;
+                        y = 0;
                         x = (Double)line1_b;
-                        if (line2_form == (Int32)0)
+                        if (line2_form == 0)
                         {
                             out_pos[0] = x;
                             out_pos[1] = (x - line2_b) / (Double)(line2_a);
@@ -52,9 +52,9 @@ namespace Delta
                     }
                     else
                     {
-                        x = (Double)0;
+                        x = 0;
                         y = (Double)line1_b;
-                        if (line2_form == (Int32)0)
+                        if (line2_form == 0)
                         {
                             out_pos[0] = y * line2_a + line2_b;
                             out_pos[1] = y;
@@ -74,7 +74,7 @@ namespace Delta
                     {
                         return false;
                     }
-                    if (line1_form == (Int32)0)
+                    if (line1_form == 0)
                     {
                         out_pos[0] = (Double)line1_b;
                     }
@@ -82,7 +82,7 @@ namespace Delta
                     {
                         out_pos[1] = (Double)line1_b;
                     }
-                    if (line2_form == (Int32)0)
+                    if (line2_form == 0)
                     {
                         out_pos[0] = (Double)line2_b;
                     }
@@ -92,50 +92,50 @@ namespace Delta
                     }
                 }
             }
-            else if ((float)line2_a != (float)0)
+            else if (line2_a != 0)
             {
                 // General case, both slopes nonzero. Each line is reduced to a pair of terms and
                 // solved with Cramer's rule. Example: y = 2x + 1 and y = -x + 4 give targetx = 2,
                 // targety = -1, y = -1, x = -4 and denom = -3, so the point is (1, 3).
-                if (line1_form == (Int32)1)
+                if (line1_form == 1)
                 {
                     targetx = line1_a;
                     targety = -line1_b;
                 }
                 else
                 {
-                    targetx = (Double)1 / (Double)line1_a;
+                    targetx = 1 / (Double)line1_a;
                     targety = (Double)line1_b / (Double)line1_a;
                 }
-                if (line2_form == (Int32)1)
+                if (line2_form == 1)
                 {
                     y = line2_a;
                     x = -line2_b;
                 }
                 else
                 {
-                    y = (Double)1 / (Double)(line2_a);
+                    y = 1 / (Double)(line2_a);
                     x = (Double)line2_b / (Double)line2_a;
                 }
                 double ratio = targetx / y;
                 // Parallel lines are detected only when the ratio is exactly 1. Nearly parallel
                 // lines give a tiny denom and a far-off point.
-                if (ratio == (Double)1)
+                if (ratio == 1)
                 {
                     return false;
                 }
-                double denom = targetx * (-(Double)1) - (y * (-(Double)1));
-                out_pos[0] = (targety * (-(Double)1) - (x * (-(Double)1))) / denom;
+                double denom = targetx * (-1) - (y * (-1));
+                out_pos[0] = (targety * (-1) - (x * (-1))) / denom;
                 out_pos[1] = (x * targetx - y * targety) / denom;
             }
             else
             {
                 // Line 2 has a == 0 and line 1 does not. Line 2 fixes one coordinate, and line 1
                 // is solved for the other.
-                if (line2_form == (Int32)0)
+                if (line2_form == 0)
                 {
                     out_pos[0] = (Double)line2_b;
-                    if (line1_form == (Int32)0)
+                    if (line1_form == 0)
                     {
                         out_pos[1] = ((Double)line2_b - (Double)line1_b) / (Double)(line1_a);
                     }
@@ -147,9 +147,9 @@ namespace Delta
                 else
                 {
                     out_pos[1] = (Double)line2_b;
-                    if (line1_form == (Int32)0)
+                    if (line1_form == 0)
                     {
-                        out_pos[0] = (Double)((Double)line2_b * line1_a + line1_b);
+                        out_pos[0] = (Double)line2_b * line1_a + line1_b;
                     }
                     else
                     {
@@ -169,7 +169,7 @@ namespace Delta
             PointF[] pos;
             double[] res;
             CDMVT_LINE_EQUATION_TYPE type1, type2;
-            float a1, a2, b1, b2, ang1, ang2;
+            float a1, a2, b1, b2;
 
             pos = null;
 
@@ -177,8 +177,8 @@ namespace Delta
             type2 = CDMVT_LINE_EQUATION_TYPE.LINE_FITTING_IS_FAILURE;
             if (line1 != null && line2 != null)
             {
-                line1.GetLineFittingOutput(out type1, out a1, out b1, out ang1);
-                line2.GetLineFittingOutput(out type2, out a2, out b2, out ang2);
+                line1.GetLineFittingOutput(out type1, out a1, out b1, out _);
+                line2.GetLineFittingOutput(out type2, out a2, out b2, out _);
 
 
                 if (type1 != CDMVT_LINE_EQUATION_TYPE.LINE_FITTING_IS_FAILURE && type2 != CDMVT_LINE_EQUATION_TYPE.LINE_FITTING_IS_FAILURE)
@@ -251,7 +251,7 @@ namespace Delta
             }
             // -1 marks a null circle or a centre that could not be read. A real distance is never
             // negative.
-            return ((float)(-1));
+            return -1;
         }
 
         public static float GetResult(PointF pt1, PointF pt2)
@@ -274,25 +274,25 @@ namespace Delta
             float dx, dy, tmpdx;
             float ret;
 
-            dx = (float)x2 - (float)x1;
-            dy = (float)y2 - (float)y1;
-            tmpdx = (float)System.Math.Abs((float)dx);
-            if (tmpdx < (Double)1e-10 && (float)System.Math.Abs((float)dy) < (Double)1e-10)
+            dx = x2 - x1;
+            dy = y2 - y1;
+            tmpdx = System.Math.Abs(dx);
+            if (tmpdx < 1e-10 && System.Math.Abs(dy) < 1e-10)
             {
                 ret = 0.00000f;
             }
-            else if (tmpdx < (Double)1e-10)
+            else if (tmpdx < 1e-10)
             {
                 ret = dy > 0 ? (float)90 : (float)-90;
             }
-            else if ((float)System.Math.Abs((float)dy) < (Double)1e-10)
+            else if (System.Math.Abs(dy) < 1e-10)
             {
                 ret = dx > 0 ? (float)0 : (float)180;
             }
             else
             {
-                c = (float)((float)(System.Math.Atan2((float)dy, (float)dx)) * (Double)180 / (Double)3.14159f);
-                ret = (float)c;
+                c = (float)((float)(System.Math.Atan2(dy, dx)) * (Double)180 / (Double)3.14159f);
+                ret = c;
             }
             return ret;
         }
@@ -353,7 +353,7 @@ namespace Delta
             double a, b, c, g;
             CDMVT_LINE_EQUATION_TYPE type;
             PointF pos;
-            float coefficient_a = 0.00000f, coefficient_b = 0.00000f, angle = 0.00000f;
+            float coefficient_a = 0.00000f, coefficient_b = 0.00000f;
 
             pos = new PointF();
             type = CDMVT_LINE_EQUATION_TYPE.LINE_FITTING_IS_FAILURE;
@@ -361,9 +361,9 @@ namespace Delta
             pos.Y = -1.00000f;
             if (line != null)
             {
-                line.GetLineFittingOutput(out type, out coefficient_a, out coefficient_b, out angle);
+                line.GetLineFittingOutput(out type, out coefficient_a, out coefficient_b, out _);
                 // Form 0 (x = a*y + b) becomes 1*x - a*y - b = 0.
-                if ((Int32)type == (Int32)0)
+                if (type == CDMVT_LINE_EQUATION_TYPE.X_EQUAL_AY_ADD_B)
                 {
                     coeff_a = 1;
                     coeff_b = -coefficient_a;
@@ -402,19 +402,19 @@ namespace Delta
             float ret;
             double c, d, e;
 
-            float coefficient_a = 0.00000f, coefficient_b = 0.00000f, angle = 0.00000f;
+            float coefficient_a = 0.00000f, coefficient_b = 0.00000f;
 
 
-            ret = (float)-1;
+            ret = -1;
             type = CDMVT_LINE_EQUATION_TYPE.LINE_FITTING_IS_FAILURE;
             if (line != null)
             {
-                line.GetLineFittingOutput(out type, out coefficient_a, out coefficient_b, out angle);
+                line.GetLineFittingOutput(out type, out coefficient_a, out coefficient_b, out _);
                 if (type == CDMVT_LINE_EQUATION_TYPE.LINE_FITTING_IS_FAILURE)
                 {
-                    return (float)-1;
+                    return -1;
                 }
-                if ((Int32)type == (Int32)0)
+                if (type == CDMVT_LINE_EQUATION_TYPE.X_EQUAL_AY_ADD_B)
                 {
                     coeff_a = 1;
                     coeff_b = -coefficient_a;
@@ -429,7 +429,7 @@ namespace Delta
                 e = ((Double)(pt.Y) * coeff_b);
                 d = ((Double)(coeff_b));
                 c = ((Double)(coeff_a));
-                ret = (float)((Double)(System.Math.Abs((Double)(pt.X) * coeff_a + e + coeff_c)) / (Double)(System.Math.Sqrt(c * c + d * d)));
+                ret = (float)(System.Math.Abs((Double)(pt.X) * coeff_a + e + coeff_c) / System.Math.Sqrt(c * c + d * d));
             }
             return ret;
         }

@@ -22,11 +22,11 @@ namespace Delta
         /// <summary>
         /// 构造函数
         /// </summary>
-        public CDmvtRootMeanSquare(float rms, int start, int end, [MarshalAs(UnmanagedType.U1)] bool flag)
+        public CDmvtRootMeanSquare(float rms, int start, int end, [MarshalAs(UnmanagedType.U1)] bool defect)
         {
             // Constructor values are stored unchecked; only the internal setters reject negatives.
             mRms = rms;
-            mDefect = flag;
+            mDefect = defect;
             mEndIdx = end;
             mStartIdx = start;
         }
