@@ -45,30 +45,29 @@ namespace Delta
         [return: MarshalAs(UnmanagedType.U1)]
         private unsafe bool ParamSerializing(byte[] output)
         {
-            sbyte* a = null;
-            IntPtr b = IntPtr.Zero;
+            sbyte* buf = null;
+            IntPtr ptr = IntPtr.Zero;
             // The output array must hold at least this many bytes, or Marshal.Copy throws.
-            int num = GetParamSerializingLen();
+            int len = GetParamSerializingLen();
             bool result = false;
-            if (output != null && num > 0)
+            if (output != null && len > 0)
             {
-                IntPtr intPtr = Module1.wi((uint)num);
-                b = intPtr;
-                if (intPtr != IntPtr.Zero)
+                ptr = Module1.wi((uint)len);
+                if (ptr != IntPtr.Zero)
                 {
-                    a = (sbyte*)((void*)b);
-                    if (a != null && Module1.dmvtImgParamSerializing(mImg, a) == 1)
+                    buf = (sbyte*)((void*)ptr);
+                    if (buf != null && Module1.dmvtImgParamSerializing(mImg, buf) == 1)
                     {
                         result = true;
-                        IntPtr source = new IntPtr(a);
-                        Marshal.Copy(source, output, 0, num);
+                        IntPtr source = new IntPtr(buf);
+                        Marshal.Copy(source, output, 0, len);
                     }
                 }
             }
             // The unmanaged buffer is released on every path, including when the native call
             // fails.
-            if (b != IntPtr.Zero)
-                Marshal.FreeHGlobal(b);
+            if (ptr != IntPtr.Zero)
+                Marshal.FreeHGlobal(ptr);
             return result;
         }
 
@@ -94,11 +93,11 @@ namespace Delta
         {
             if (info != null)
             {
-                var b = GetParamSerializingLen();
-                if (b > 0)
+                var len = GetParamSerializingLen();
+                if (len > 0)
                 {
-                    info.AddValue("ParameterLen", b);
-                    var output = new byte[b];
+                    info.AddValue("ParameterLen", len);
+                    var output = new byte[len];
                     if (output != null)
                     {
                         if (!ParamSerializing(output))
@@ -166,25 +165,25 @@ namespace Delta
             if (string.IsNullOrEmpty(path))
                 return false;
             // The ANSI copy of the path is freed on each return path.
-            var intPtr = Marshal.StringToHGlobalAnsi(path);
-            var str1 = (sbyte*)((void*)intPtr);
+            var pathPtr = Marshal.StringToHGlobalAnsi(path);
+            var ansiPath = (sbyte*)((void*)pathPtr);
             var img = mImg;
             if (img == null)
             {
-                var hglobal = new IntPtr(str1);
+                var hglobal = new IntPtr(ansiPath);
                 Marshal.FreeHGlobal(hglobal);
                 return false;
             }
 
-            if (Module1.dmvtImgSave(img, str1) != 1)
+            if (Module1.dmvtImgSave(img, ansiPath) != 1)
             {
-                var hglobal = new IntPtr(str1);
+                var hglobal = new IntPtr(ansiPath);
                 Marshal.FreeHGlobal(hglobal);
                 return false;
             }
 
-            var str2 = new IntPtr(str1);
-            Marshal.FreeHGlobal(str2);
+            var ansiPathPtr = new IntPtr(ansiPath);
+            Marshal.FreeHGlobal(ansiPathPtr);
             return true;
         }
 
@@ -226,14 +225,14 @@ namespace Delta
         }
 
         [SpecialName]
-        protected virtual void raise_PropertyChanged(object value0, PropertyChangedEventArgs value1)
+        protected virtual void raise_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // The handler is copied to a local first, so a concurrent remove cannot set the field
             // to null between the check and the call.
-            var pc = propertyChangedHandlers;
-            if (pc != null)
+            var handler = propertyChangedHandlers;
+            if (handler != null)
             {
-                pc(value0, value1);
+                handler(sender, e);
             }
         }
 
