@@ -18,7 +18,7 @@ namespace Delta
 			}
 		}
 
-		unsafe float GetSlpoe()
+		unsafe float GetSlope()
 		{
 			return Module1.dmvtIntensityAdjustmentParamGetSlope(mParam);
 		}

@@ -23,7 +23,7 @@ namespace Delta
 		/// notifications only on that result.
 		/// </summary>
 		[return: MarshalAs(UnmanagedType.U1)]
-		unsafe bool SetSlpoe(float slope)
+		unsafe bool SetSlope(float slope)
 		{
 			return (Module1.dmvtIntensityAdjustmentParamSetSlope(mParam, slope) == 1);
 		}
@@ -97,13 +97,13 @@ namespace Delta
 			try
 			{
 				List<string> entryset;
-				byte[] t = new byte[0];
-				byte[] p = null;
+				byte[] ref_bytes = new byte[0];
+				byte[] param_data = null;
 
 				entryset = CloneSerializeInfo(info);
 
 				Initialize();
-				if (t != null)
+				if (ref_bytes != null)
 				{
 					if (entryset == null)
 					{
@@ -113,16 +113,16 @@ namespace Delta
 					if (entryset.IndexOf("ParameterLen") > -1)
 					{
 						int len_value = 0;
-						int tlen = (int)info.GetValue("ParameterLen", len_value.GetType());
-						if (tlen > 0)
+						int param_len = (int)info.GetValue("ParameterLen", len_value.GetType());
+						if (param_len > 0)
 						{
 							if (entryset.IndexOf("Parameters") > -1)
 							{
-								p = info.GetValue("Parameters", t.GetType()) as byte[];
+								param_data = info.GetValue("Parameters", ref_bytes.GetType()) as byte[];
 							}
-							if (p != null)
+							if (param_data != null)
 							{
-								ParamDeSerializing(tlen, p);
+								ParamDeSerializing(param_len, param_data);
 							}
 						}
 					}
@@ -173,11 +173,11 @@ namespace Delta
 		{
 			get
 			{
-				return GetSlpoe();
+				return GetSlope();
 			}
 			set
 			{
-				if (SetSlpoe(value)) { OnPropertyChanged("Slope"); }
+				if (SetSlope(value)) { OnPropertyChanged("Slope"); }
 			}
 		}
 
@@ -191,17 +191,17 @@ namespace Delta
 		{
 			if (info != null)
 			{
-				byte[] p;
-				int tlen = GetParamSerializingLen();
-				if (tlen > 0)
+				byte[] param_data;
+				int param_len = GetParamSerializingLen();
+				if (param_len > 0)
 				{
-					info.AddValue("ParameterLen", tlen);
-					p = new byte[tlen];
-					if (p != null)
+					info.AddValue("ParameterLen", param_len);
+					param_data = new byte[param_len];
+					if (param_data != null)
 					{
-						if (!ParamSerializing(p))
+						if (!ParamSerializing(param_data))
 							throw new SerializationException("the parameters cannot be serialized");
-						info.AddValue("Parameters", p, p.GetType());
+						info.AddValue("Parameters", param_data, param_data.GetType());
 					}
 				}
 				else
