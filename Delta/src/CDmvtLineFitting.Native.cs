@@ -23,7 +23,7 @@ namespace Delta
             }
             finally
             {
-                if (false == constructed)
+                if (!constructed)
                 {
                     Dispose(true);
                 }

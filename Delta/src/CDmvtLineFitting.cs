@@ -32,7 +32,7 @@ namespace Delta
 			}
             finally
             {
-                if (false == constructed)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }
@@ -48,16 +48,16 @@ namespace Delta
         {
             if (mParam != null)
             {
-                List<CDmvtRoi> roi;
+                List<CDmvtRoi> rois;
                 int i;
 
-                roi = CloneSearchROI();
-                if (roi != null)
+                rois = CloneSearchROI();
+                if (rois != null)
                 {
                     mParam.ClearSearchROI();
-                    for (i = 0; i < roi.Count; i++)
+                    for (i = 0; i < rois.Count; i++)
                     {
-                        mParam.AddSearchROI(roi[i]);
+                        mParam.AddSearchROI(rois[i]);
                     }
                     return true;
                 }
@@ -71,20 +71,20 @@ namespace Delta
         /// </summary>
         private bool DeSerializeROI()
         {
-            CDmvtEdgePosTracing temp;
+            CDmvtEdgePosTracing tracer;
             int i;
-            List<CDmvtRoi> roi;
+            List<CDmvtRoi> rois;
 
-            temp = mParam;
-            if (temp != null)
+            tracer = mParam;
+            if (tracer != null)
             {
-                roi = temp.CloneSearchROI();
-                if (roi != null)
+                rois = tracer.CloneSearchROI();
+                if (rois != null)
                 {
                     this.ClearSearchROI();
-                    for (i = 0; i < roi.Count; i++)
+                    for (i = 0; i < rois.Count; i++)
                     {
-                        this.AddSearchROI(roi[i]);
+                        this.AddSearchROI(rois[i]);
                     }
                     return true;
                 }
@@ -98,12 +98,12 @@ namespace Delta
         /// </summary>
         public override void ClearSearchROI()
         {
-            CDmvtEdgePosTracing temp;
+            CDmvtEdgePosTracing tracer;
 
-            temp = mParam;
-            if (temp != null)
+            tracer = mParam;
+            if (tracer != null)
             {
-                temp.ClearSearchROI();
+                tracer.ClearSearchROI();
             }
             base.ClearSearchROI();
         }
@@ -115,14 +115,14 @@ namespace Delta
         /// </summary>
         public override bool AddSearchROI(CDmvtRoi roi)
         {            
-            CDmvtEdgePosTracing temp;
+            CDmvtEdgePosTracing tracer;
 
             if (roi != null)
             {
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    if (temp.IsReadyExecute == true)
+                    if (tracer.IsReadyExecute)
                     {
                         mParam.AddSearchROI(roi);
                         return base.AddSearchROI(roi);
@@ -147,12 +147,12 @@ namespace Delta
         /// </summary>
         public virtual List<CDmvtRoi> CloneRunTimeROI()
         {            
-            CDmvtEdgePosTracing temp;
+            CDmvtEdgePosTracing tracer;
 
-            temp = mParam;
-            if (temp != null)
+            tracer = mParam;
+            if (tracer != null)
             {
-                return temp.CloneRunTimeROI();
+                return tracer.CloneRunTimeROI();
             }
             return null;
         }
@@ -170,7 +170,7 @@ namespace Delta
             {
                 if (mParam != null)
                 {
-                    info.AddValue("Exist", (bool)(true));
+                    info.AddValue("Exist", true);
                     // Only the mask size is used. With no mask the tracer is prepared with 0 x 0.
                     mask = CloneRegImageMask();
                     if (mask != null)
@@ -194,7 +194,7 @@ namespace Delta
                 }
                 else
                 {
-                    info.AddValue("Exist", (bool)(false));
+                    info.AddValue("Exist", false);
                 }
             }
             if (mask != null)
@@ -212,23 +212,23 @@ namespace Delta
         {
             get
             {
-                CDmvtEdgePosTracing temp;
+                CDmvtEdgePosTracing tracer;
 
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    return temp.BlockWidth;
+                    return tracer.BlockWidth;
                 }
-                return ((float)(4));
+                return 4;
             }
             set
             {
-                CDmvtEdgePosTracing temp;
+                CDmvtEdgePosTracing tracer;
 
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    temp.BlockWidth = value;
+                    tracer.BlockWidth = value;
                     OnPropertyChanged("BlockWidth");
                 }
             }
@@ -237,23 +237,23 @@ namespace Delta
         {
             get
             {
-                CDmvtEdgePosTracing temp;
+                CDmvtEdgePosTracing tracer;
 
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    return temp.BlockShift;
+                    return tracer.BlockShift;
                 }
-                return ((float)(1));
+                return 1;
             }
             set
             {
-                CDmvtEdgePosTracing temp;
+                CDmvtEdgePosTracing tracer;
 
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    temp.BlockShift = value;
+                    tracer.BlockShift = value;
                     OnPropertyChanged("BlockShift");
                 }
             }
@@ -262,23 +262,23 @@ namespace Delta
         {
             get
             {
-                CDmvtEdgePosTracing temp;
+                CDmvtEdgePosTracing tracer;
 
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    return temp.NoiseLevel;
+                    return tracer.NoiseLevel;
                 }
-                return ((int)(5));
+                return 5;
             }
             set
             {
-                CDmvtEdgePosTracing temp;
+                CDmvtEdgePosTracing tracer;
 
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    temp.NoiseLevel = value;
+                    tracer.NoiseLevel = value;
                     OnPropertyChanged("NoiseLevel");
                 }
             }
@@ -287,23 +287,23 @@ namespace Delta
         {
             get
             {
-                CDmvtEdgePosTracing temp;
+                CDmvtEdgePosTracing tracer;
 
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    return temp.SmoothLevel;
+                    return tracer.SmoothLevel;
                 }
-                return ((int)(3));
+                return 3;
             }
             set
             {
-                CDmvtEdgePosTracing temp;
+                CDmvtEdgePosTracing tracer;
 
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    temp.SmoothLevel = value;
+                    tracer.SmoothLevel = value;
                     OnPropertyChanged("SmoothLevel");
                 }
             }
@@ -312,23 +312,23 @@ namespace Delta
         {
             get
             {
-                CDmvtEdgePosTracing temp;
+                CDmvtEdgePosTracing tracer;
 
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    return temp.EdgeStrength;
+                    return tracer.EdgeStrength;
                 }
-                return ((int)(50));
+                return 50;
             }
             set
             {
-                CDmvtEdgePosTracing temp;
+                CDmvtEdgePosTracing tracer;
 
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    temp.EdgeStrength = value;
+                    tracer.EdgeStrength = value;
                     OnPropertyChanged("EdgeStrength");
                 }
             }
@@ -337,23 +337,23 @@ namespace Delta
         {
             get
             {
-                CDmvtEdgePosTracing temp;
+                CDmvtEdgePosTracing tracer;
 
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    return temp.FindThinLine;
+                    return tracer.FindThinLine;
                 }
-                return ((bool)(false));
+                return false;
             }
             set
             {
-                CDmvtEdgePosTracing temp;
+                CDmvtEdgePosTracing tracer;
 
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    temp.FindThinLine = value;
+                    tracer.FindThinLine = value;
                     OnPropertyChanged("FindThinLine");
                 }
             }
@@ -362,23 +362,23 @@ namespace Delta
         {
             get
             {
-                CDmvtEdgePosTracing temp;
+                CDmvtEdgePosTracing tracer;
 
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    return temp.EdgeType;
+                    return tracer.EdgeType;
                 }
-                return ((CDMVT_EDGE_TRACE_DIR)(CDMVT_EDGE_TRACE_DIR.LIGHT_TO_DARK));
+                return CDMVT_EDGE_TRACE_DIR.LIGHT_TO_DARK;
             }
             set
             {
-                CDmvtEdgePosTracing temp;
+                CDmvtEdgePosTracing tracer;
 
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    temp.EdgeType = value;
+                    tracer.EdgeType = value;
                     OnPropertyChanged("EdgeType");
                 }
             }
@@ -391,23 +391,23 @@ namespace Delta
         {
             get
             {
-                CDmvtEdgePosTracing temp;
+                CDmvtEdgePosTracing tracer;
 
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    return (CDMVT_LINE_SCAN_DIR)(temp.ScanDir);
+                    return (CDMVT_LINE_SCAN_DIR)(tracer.ScanDir);
                 }
-                return ((CDMVT_LINE_SCAN_DIR)(CDMVT_LINE_SCAN_DIR.LEFT_TO_RIGHT));
+                return CDMVT_LINE_SCAN_DIR.LEFT_TO_RIGHT;
             }
             set
             {
-                CDmvtEdgePosTracing temp;
+                CDmvtEdgePosTracing tracer;
 
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    temp.ScanDir = (CDMVT_EDGE_SCAN_DIR)value;
+                    tracer.ScanDir = (CDMVT_EDGE_SCAN_DIR)value;
                     OnPropertyChanged("ScanDir");
                 }
             }
@@ -416,12 +416,12 @@ namespace Delta
         {
             get
             {
-                CDmvtEdgePosTracing temp;
+                CDmvtEdgePosTracing tracer;
 
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    return temp.ValidNumber;
+                    return tracer.ValidNumber;
                 }
                 return 0;
             }
@@ -430,23 +430,23 @@ namespace Delta
         {
             get
             {
-                CDmvtEdgePosTracing temp;
+                CDmvtEdgePosTracing tracer;
 
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    return temp.ProfileID;
+                    return tracer.ProfileID;
                 }
                 return 0;
             }
             set
             {
-                CDmvtEdgePosTracing temp;
+                CDmvtEdgePosTracing tracer;
 
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    temp.ProfileID = value;
+                    tracer.ProfileID = value;
                     OnPropertyChanged("ProfileID");
                 }
             }
@@ -455,12 +455,12 @@ namespace Delta
         {
             get
             {
-                CDmvtEdgePosTracing temp;
+                CDmvtEdgePosTracing tracer;
 
-                temp = mParam;
-                if (temp != null)
+                tracer = mParam;
+                if (tracer != null)
                 {
-                    return temp.ProfileNumber;
+                    return tracer.ProfileNumber;
                 }
                 return 0;
             }
@@ -474,36 +474,36 @@ namespace Delta
 
         public PointF[] CloneValidPoint()
         {
-            CDmvtEdgePosTracing temp;
+            CDmvtEdgePosTracing tracer;
 
-            temp = mParam;
-            if (temp != null)
+            tracer = mParam;
+            if (tracer != null)
             {
-                return temp.CloneValidPoint();
+                return tracer.CloneValidPoint();
             }
             return null;
         }
 
         public byte[] CloneValidPointProfile()
         {
-            CDmvtEdgePosTracing temp;
+            CDmvtEdgePosTracing tracer;
 
-            temp = mParam;
-            if (temp != null)
+            tracer = mParam;
+            if (tracer != null)
             {
-                return temp.CloneValidPointProfile();
+                return tracer.CloneValidPointProfile();
             }
             return null;
         }
 
         public float[] CloneValidPointToRefPointDistance()
         {
-            CDmvtEdgePosTracing temp;
+            CDmvtEdgePosTracing tracer;
 
-            temp = mParam;
-            if (temp != null)
+            tracer = mParam;
+            if (tracer != null)
             {
-                return temp.CloneValidPointToRefPointDistance();
+                return tracer.CloneValidPointToRefPointDistance();
             }
             return null;
         }
@@ -515,11 +515,11 @@ namespace Delta
         /// </summary>
         public bool Execute(CDmvtImage gray, CDmvtRigidTrans cx, CDmvtRigidTrans cy, CDmvtRigidTrans dx, CDmvtRigidTrans dy, CDmvtRigidTrans dtheta)
         {
-            CDmvtEdgePosTracing temp;
+            CDmvtEdgePosTracing tracer;
             bool ret = false;
 
-            temp = mParam;
-            if (temp != null)
+            tracer = mParam;
+            if (tracer != null)
             {
                 mParam.InspectFlag = true;
                 ret = mParam.Execute(gray, cx, cy, dx, dy, dtheta);
@@ -532,11 +532,11 @@ namespace Delta
 
         public bool Execute(CDmvtImage gray, CDmvtRigidTrans in_trans)
         {
-            CDmvtEdgePosTracing temp;
+            CDmvtEdgePosTracing tracer;
             bool ret = false;
 
-            temp = mParam;
-            if (temp != null)
+            tracer = mParam;
+            if (tracer != null)
             {
                 mParam.InspectFlag = true;
                 ret = mParam.Execute(gray, in_trans);
@@ -553,16 +553,16 @@ namespace Delta
         /// </summary>
         public void GetLineFittingOutput(out CDMVT_LINE_EQUATION_TYPE type, out float coeff_a, out float coeff_b, out float angle)
         {
-            CDmvtEdgePosTracing temp;
-            CDMVT_LINE_EQUATION_TYPE t = CDMVT_LINE_EQUATION_TYPE.LINE_FITTING_IS_FAILURE;
+            CDmvtEdgePosTracing tracer;
+            CDMVT_LINE_EQUATION_TYPE lineType = CDMVT_LINE_EQUATION_TYPE.LINE_FITTING_IS_FAILURE;
             float a = 0.00000f, b = 0.00000f, ang = 0.00000f;
 
-            temp = mParam;
-            if (temp != null)
+            tracer = mParam;
+            if (tracer != null)
             {
-                mParam.GetLineFittingOutput(out t, out a, out b, out ang);
+                mParam.GetLineFittingOutput(out lineType, out a, out b, out ang);
             }
-            type = t;
+            type = lineType;
             angle = ang;
             coeff_a = a;
             coeff_b = b;
