@@ -34,15 +34,15 @@ namespace Delta {
     /// Disposes each region and then the list. Callers must not use the list or its regions
     /// afterwards.
     /// </summary>
-    private void ReleaseModelROI(List<CDmvtRoi> roi) {
-      if (roi != null ) {
-        for (int _0 = 0; _0 < roi.Count; _0 ++) {
-          IDisposable _item = roi[_0];
+    private void ReleaseModelROI(List<CDmvtRoi> rois) {
+      if (rois != null ) {
+        for (int i = 0; i < rois.Count; i ++) {
+          IDisposable _item = rois[i];
           if (_item != null) {
             _item.Dispose();
           }
         }
-        IDisposable _disposable = roi as IDisposable;
+        IDisposable _disposable = rois as IDisposable;
         if (_disposable != null) {
           _disposable.Dispose();
         }
@@ -65,7 +65,7 @@ namespace Delta {
         // The mask is stored before generation, so it stays assigned even when GenerateImage or
         // DrawMask fails.
         mModelMaskImage = _mask_image;
-        if (_mask_image.GenerateImage(w, h, 8)) {
+        if (_mask_image.GenerateImage(w, h, CDmvtPixel.PIXEL_FORMAT.PIXEL_FORMAT_GRAY)) {
           _trans = new CDmvtRigidTrans();
           _trans.SetRefSource(DMVT_REF_MODE.SAME_SRC, 0F, 0F, 0F, 0F, 0F);
           _success = DrawMask(mModelMaskImage, _trans, _ref_rois);
@@ -95,8 +95,8 @@ namespace Delta {
         List<CDmvtRoi> _model_roi_list = mModelRoiList;
         if (_model_roi_list != null) {
           info.AddValue("ModelRoiListCount", _model_roi_list.Count);
-          for (int _0 = 0; _0 < mModelRoiList.Count; _0 ++) {
-            info.AddValue("Model_ROI_" + Convert.ToString(_0), mModelRoiList[_0], mModelRoiList[_0].GetType());
+          for (int i = 0; i < mModelRoiList.Count; i ++) {
+            info.AddValue("Model_ROI_" + Convert.ToString(i), mModelRoiList[i], mModelRoiList[i].GetType());
           }
         } else {
           info.AddValue("ModelRoiListCount", 0);
@@ -137,9 +137,9 @@ namespace Delta {
           }
           // Missing indices are skipped, so the count is an upper bound rather than an exact
           // match.
-          for (int _0 = 0; _0 < _roi_count; _0 ++) {
-            if (_serializeInfo.IndexOf("Model_ROI_" + Convert.ToString(_0)) > -1) {
-              AddModelROI(info.GetValue("Model_ROI_" + Convert.ToString(_0), _test_roi.GetType()) as CDmvtRoi);
+          for (int i = 0; i < _roi_count; i ++) {
+            if (_serializeInfo.IndexOf("Model_ROI_" + Convert.ToString(i)) > -1) {
+              AddModelROI(info.GetValue("Model_ROI_" + Convert.ToString(i), _test_roi.GetType()) as CDmvtRoi);
             }
           }
           // Runs after all regions are added, because AddModelROI releases the mask each time.
@@ -166,19 +166,15 @@ namespace Delta {
       _roi_list = null;
       int _min_x = 0;
       int _min_y = 0;
-      int _max_max_x = 0;
-      int _max_max_y = 0;
-      int _max_min_x = 0;
-      int _max_min_y = 0;
-      int _out_x;
-      int _out_y;
-      int _out_w;
-      int _out_h;
+      int _max_x = 0;
+      int _max_y = 0;
+      int _width = 0;
+      int _height = 0;
       bool _success;
-      int _min_x_src = 99999;
-      int _min_y_src = 99999;
-      int _max_max_x_src = -99999;
-      int _max_max_y_src = -99999;
+      int _union_min_x = 99999;
+      int _union_min_y = 99999;
+      int _union_max_x = -99999;
+      int _union_max_y = -99999;
       _roi_list = CloneModelROI();
       out_x = 0;
       out_y = 0;
@@ -186,34 +182,30 @@ namespace Delta {
       out_h = 0;
       if (trans != null && _roi_list != null) {
         _success = true;
-        for (int _0 = 0; _0 < _roi_list.Count; _0 ++) {
-          if (_roi_list[_0] != null && _roi_list[_0].GetBoundaryBox(trans, out _min_x, out _min_y, out _max_min_x, out _max_min_y)) {
-            if (_min_x < _min_x_src) {
-              _min_x_src = _min_x;
+        for (int i = 0; i < _roi_list.Count; i ++) {
+          if (_roi_list[i] != null && _roi_list[i].GetBoundaryBox(trans, out _min_x, out _min_y, out _width, out _height)) {
+            if (_min_x < _union_min_x) {
+              _union_min_x = _min_x;
             }
-            if (_min_y < _min_y_src) {
-              _min_y_src = _min_y;
+            if (_min_y < _union_min_y) {
+              _union_min_y = _min_y;
             }
             // Converts width and height into an inclusive right or bottom edge: an edge of x+w-1.
-            _max_max_x = _max_min_x + _min_x - 1;
-            if (_max_max_x >= _max_max_x_src) {
-              _max_max_x_src = _max_max_x;
+            _max_x = _width + _min_x - 1;
+            if (_max_x >= _union_max_x) {
+              _union_max_x = _max_x;
             }
-            _max_max_y = _max_min_y + _min_y - 1;
-            if (_max_max_y >= _max_max_y_src) {
-              _max_max_y_src = _max_max_y;
+            _max_y = _height + _min_y - 1;
+            if (_max_y >= _union_max_y) {
+              _union_max_y = _max_y;
             }
           }
         }
-        _out_x = _min_x_src;
-        _out_y = _min_y_src;
+        out_x = _union_min_x;
+        out_y = _union_min_y;
         // Abs plus 1 turns the inclusive edges back into a width.
-        _out_w = Math.Abs(_max_max_x_src - _min_x_src) + 1;
-        _out_h = Math.Abs(_max_max_y_src - _min_y_src) + 1;
-        out_x = _out_x;
-        out_y = _out_y;
-        out_w = _out_w;
-        out_h = _out_h;
+        out_w = Math.Abs(_union_max_x - _union_min_x) + 1;
+        out_h = Math.Abs(_union_max_y - _union_min_y) + 1;
       } else {
         _success = false;
       }
@@ -310,8 +302,8 @@ namespace Delta {
     /// Releases the mask and regions first; base disposal runs in finally even if that throws.
     /// </summary>
     [HandleProcessCorruptedStateExceptions]
-    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0) {
-      if (A_0) {
+    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+      if (disposing) {
         try {
           ReleaseModelMaskImage();
           ReleaseModelROI(mModelRoiList);
