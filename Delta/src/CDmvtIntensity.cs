@@ -86,9 +86,9 @@ namespace Delta
 			CDmvtImage mask;
 			float ref_cx, ref_cy, center_x, center_y;
 			float dx_v, dy_v, theta_v, dummy;
-			int startLine, width, height, stride;
+			int bbox_x, bbox_y, bbox_w, bbox_h;
 
-			startLine = width = height = stride = 0;
+			bbox_x = bbox_y = bbox_w = bbox_h = 0;
 			ref_cx = ref_cy = center_x = center_y = dummy = 0.0f;
 			roi_hd = null;
 
@@ -148,10 +148,10 @@ namespace Delta
 				// The mask is built before the bounding box and the ROI check, but any failure
 				// after this point still ends with false.
 				mask = GetMaskHandle(gray, mTrans);
-				if (GetBBox(mTrans, ref startLine, ref width, ref height, ref stride))
+				if (GetBBox(mTrans, ref bbox_x, ref bbox_y, ref bbox_w, ref bbox_h))
 				{
 					// The box values are narrowed to short, so values outside -32768..32767 wrap.
-					ret = SetBBox((short)startLine, (short)width, (short)height, (short)stride);
+					ret = SetBBox((short)bbox_x, (short)bbox_y, (short)bbox_w, (short)bbox_h);
 				}
 				else
 				{
@@ -199,9 +199,9 @@ namespace Delta
 			CDmvtRigidTrans tmp, trans;
 			List<CDmvtRoi> roi_hd;
 			CDmvtImage mask;
-			int startLine, width, height, stride;
+			int bbox_x, bbox_y, bbox_w, bbox_h;
 
-			startLine = width = height = stride = 0;
+			bbox_x = bbox_y = bbox_w = bbox_h = 0;
 			roi_hd = null;
 
 			if (gray != null)
@@ -227,9 +227,9 @@ namespace Delta
 					}
 
 					mask = GetMaskHandle(gray, trans);
-					if (GetBBox(trans, ref startLine, ref width, ref height, ref stride))
+					if (GetBBox(trans, ref bbox_x, ref bbox_y, ref bbox_w, ref bbox_h))
 					{
-						ret = SetBBox((short)startLine, (short)width, (short)height, (short)stride);
+						ret = SetBBox((short)bbox_x, (short)bbox_y, (short)bbox_w, (short)bbox_h);
 					}
 					else
 					{

@@ -71,13 +71,11 @@ namespace Delta {
                     // rotate center instead. Only the X coordinate is taken from cx.
                     if (cx.GetReferenceMode() == DMVT_REF_MODE.DIFFERENCE_SRC)
                     {
-                        cx.GetRoiCenter(out float rot_ref_x, out float _);
-                        roi_ref_x = rot_ref_x;
+                        cx.GetRoiCenter(out roi_ref_x, out float _);
                     }
                     else
                     {
-                        cx.GetRotateCenter(out float rot_ref_x, out float _);
-                        roi_ref_x = rot_ref_x;
+                        cx.GetRotateCenter(out roi_ref_x, out float _);
                     }
                 }
 
@@ -87,13 +85,11 @@ namespace Delta {
                     // different sources.
                     if (cy.GetReferenceMode() == DMVT_REF_MODE.DIFFERENCE_SRC)
                     {
-                        cy.GetRoiCenter(out float _, out float rot_ref_y);
-                        roi_ref_y = rot_ref_y;
+                        cy.GetRoiCenter(out float _, out roi_ref_y);
                     }
                     else
                     {
-                        cy.GetRotateCenter(out float _, out float rot_ref_y);
-                        roi_ref_y = rot_ref_y;
+                        cy.GetRotateCenter(out float _, out roi_ref_y);
                     }
                 }
 
@@ -102,17 +98,17 @@ namespace Delta {
                 // dy, and only the angle from dtheta.
                 dx.GetOffset(out x_align, out y_align, out theta_align);
 
-                float x_align1 = x_align;
+                float x_offset = x_align;
 
                 dy.GetOffset(out x_align, out y_align, out theta_align);
 
-                float y_align1 = y_align;
+                float y_offset = y_align;
 
                 dtheta.GetOffset(out x_align, out y_align, out theta_align);
 
                 // The combined offsets are written into the owned transform, which is then passed
                 // to the two-argument overload.
-                mTrans.SetRefSource(DMVT_REF_MODE.DIFFERENCE_SRC, x_align1, y_align1, theta_align, roi_ref_x, roi_ref_y);
+                mTrans.SetRefSource(DMVT_REF_MODE.DIFFERENCE_SRC, x_offset, y_offset, theta_align, roi_ref_x, roi_ref_y);
 
                 return Execute(img, mTrans);
             }
@@ -123,7 +119,7 @@ namespace Delta {
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         public bool Execute(CDmvtImage img, CDmvtRigidTrans in_trans)
         {
-            int uint_bbox_y_min = 0, uint_bbox_x_min = 0, uint_bbox_y_max = 0, uint_bbox_x_max = 0;
+            int bbox_x = 0, bbox_y = 0, bbox_w = 0, bbox_h = 0;
 
             if (mOutput != null && mOutput.Count > 0)
             {
@@ -148,49 +144,49 @@ namespace Delta {
 
                     // The mask is built before the bounding box is read, so GetBBox sees the
                     // transform that was just set.
-                    var mask_result = this.GetMaskHandle(img, mTrans);
+                    var mask = this.GetMaskHandle(img, mTrans);
 
-                    bool bbox_result;
+                    bool result;
 
-                    if (this.GetBBox(mTrans, ref uint_bbox_y_min, ref uint_bbox_x_min, ref uint_bbox_y_max, ref uint_bbox_x_max))
+                    if (this.GetBBox(mTrans, ref bbox_x, ref bbox_y, ref bbox_w, ref bbox_h))
                     {
                         // The box edges are narrowed from int to short before being stored; values
                         // outside the short range wrap.
-                        bbox_result = this.SetBBox((short)uint_bbox_y_min, (short)uint_bbox_x_min, (short)uint_bbox_y_max, (short)uint_bbox_x_max);
+                        result = this.SetBBox((short)bbox_x, (short)bbox_y, (short)bbox_w, (short)bbox_h);
                     }
                     else
                     {
-                        bbox_result = false;
+                        result = false;
                     }
 
                     List<CDmvtRoi> roi_list = null;
 
                     // A missing mask forces failure even if the bounding box succeeded, and the
                     // search ROIs are fetched only after both steps pass.
-                    if (mask_result != null && bbox_result)
+                    if (mask != null && result)
                     {
                         roi_list = this.GetSearchRoiHandle();
                     }
                     else
                     {
-                        bbox_result = false;
+                        result = false;
                     }
 
-                    if (roi_list != null && bbox_result)
+                    if (roi_list != null && result)
                     {
                         // An empty ROI list counts as a failure, not as a success with no output.
                         if (roi_list.Count > 0)
                         {
-                            bbox_result = Execute(img, mask_result);
+                            result = Execute(img, mask);
                         }
                         else
                         {
-                            bbox_result = false;
+                            result = false;
                         }
                     }
 
-                    // When roi_list is null this returns the bbox_result computed above.
-                    return bbox_result;
+                    // When roi_list is null this returns the result computed above.
+                    return result;
                 }
             }
 
@@ -300,11 +296,11 @@ namespace Delta {
         #region Standard IDisposable Pattern
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        override protected void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+        override protected void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
-            // A_0 is true for an explicit Dispose. Owned objects are released only then, and the
+            // disposing is true for an explicit Dispose. Owned objects are released only then, and the
             // base is disposed even if releasing throws.
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

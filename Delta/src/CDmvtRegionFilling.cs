@@ -123,9 +123,9 @@ namespace Delta {
         #region Standard IDisposable Pattern
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        override protected void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+        override protected void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

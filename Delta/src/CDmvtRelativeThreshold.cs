@@ -267,13 +267,11 @@ namespace Delta {
                 {
                     if (cx.GetReferenceMode() == DMVT_REF_MODE.DIFFERENCE_SRC)
                     {
-                        cx.GetRoiCenter(out float x, out float y);
-                        ref_x = x;
+                        cx.GetRoiCenter(out ref_x, out float _);
                     }
                     else
                     {
-                        cx.GetRotateCenter(out float x, out float y);
-                        ref_x = x;
+                        cx.GetRotateCenter(out ref_x, out float _);
                     }
                 }
 
@@ -281,13 +279,11 @@ namespace Delta {
                 {
                     if (cy.GetReferenceMode() == DMVT_REF_MODE.DIFFERENCE_SRC)
                     {
-                        cy.GetRoiCenter(out float x, out float y);
-                        ref_y = y;
+                        cy.GetRoiCenter(out float _, out ref_y);
                     }
                     else
                     {
-                        cy.GetRotateCenter(out float x, out float y);
-                        ref_y = y;
+                        cy.GetRotateCenter(out float _, out ref_y);
                     }
                 }
 
@@ -331,9 +327,9 @@ namespace Delta {
         #region Standard IDisposable Pattern
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        override protected void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+        override protected void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {
