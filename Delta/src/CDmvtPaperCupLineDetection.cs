@@ -43,10 +43,10 @@ namespace Delta
         {
             get
             {
-                Point offset = new Point();
-                offset.X = mLineRoiX;
-                offset.Y = mLineRoiY;
-                return offset;
+                Point center = new Point();
+                center.X = mLineRoiX;
+                center.Y = mLineRoiY;
+                return center;
             }
         }
 
@@ -54,10 +54,10 @@ namespace Delta
         {
             get
             {
-                Point offset = new Point();
-                offset.X = mLineMaskRoiX;
-                offset.Y = mLineMaskRoiY;
-                return offset;
+                Point center = new Point();
+                center.X = mLineMaskRoiX;
+                center.Y = mLineMaskRoiY;
+                return center;
             }
         }
     }

@@ -19,7 +19,7 @@ namespace Delta
         /// <summary>
         /// PropertyChanged is raised only after SetRoi returns normally.
         /// </summary>
-        public int X { get { return mCx; } set {; this.SetRoi(value, mCy, mInner_radius, mOuter_radius); OnPropertyChanged("X"); } }
+        public int X { get { return mCx; } set { this.SetRoi(value, mCy, mInner_radius, mOuter_radius); OnPropertyChanged("X"); } }
         public int Y { get { return mCy; } set { this.SetRoi(mCx, value, mInner_radius, mOuter_radius); OnPropertyChanged("Y"); } }
         /// <summary>
         /// The inner and outer radii are set independently, so a single set can pass SetRoi an
