@@ -196,7 +196,7 @@ namespace Delta
 		public bool Execute(CDmvtImage gray, CDmvtRigidTrans in_trans)
 		{
 			bool ret;
-			CDmvtRigidTrans tmp, trans;
+			CDmvtRigidTrans trans_handle, trans;
 			List<CDmvtRoi> roi_hd;
 			CDmvtImage mask;
 			int bbox_x, bbox_y, bbox_w, bbox_h;
@@ -206,14 +206,14 @@ namespace Delta
 
 			if (gray != null)
 			{
-				tmp = mTrans;
-				if (tmp != null)
+				trans_handle = mTrans;
+				if (trans_handle != null)
 				{
 					if (in_trans != null)
 					{
 						// The values of in_trans are applied into mTrans, so later calls without
 						// in_trans reset to SAME_SRC instead of reusing them.
-						if (!SetRigidTrans(in_trans, tmp))
+						if (!SetRigidTrans(in_trans, trans_handle))
 						{
 							return false;
 						}
@@ -222,7 +222,7 @@ namespace Delta
 					}
 					else
 					{
-						tmp.SetRefSource(DMVT_REF_MODE.SAME_SRC, 0.0f, 0.0f, 0.0f, 0.0f, 0.0f);
+						trans_handle.SetRefSource(DMVT_REF_MODE.SAME_SRC, 0.0f, 0.0f, 0.0f, 0.0f, 0.0f);
 						trans = mTrans;
 					}
 
