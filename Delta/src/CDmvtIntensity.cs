@@ -10,7 +10,6 @@ namespace Delta
 	using System.Runtime.InteropServices;
 
 	using Microsoft.VisualC.StlClr;
-	using NativeMethods = Delta.Module1;
 
 
 	[Serializable]
@@ -51,7 +50,7 @@ namespace Delta
 				{
 					buf = (sbyte*)ptr.ToPointer();
 					if ((buf != null) &&
-						(NativeMethods.dmvtIntensityParamSerializing(mParam, buf) == 1))
+						(Module1.dmvtIntensityParamSerializing(mParam, buf) == 1))
 					{
 						ret = true;
 
@@ -87,9 +86,9 @@ namespace Delta
 			CDmvtImage mask;
 			float ref_cx, ref_cy, center_x, center_y;
 			float dx_v, dy_v, theta_v, dummy;
-			int startLine, width, height, stride;
+			int bbox_x, bbox_y, bbox_w, bbox_h;
 
-			startLine = width = height = stride = 0;
+			bbox_x = bbox_y = bbox_w = bbox_h = 0;
 			ref_cx = ref_cy = center_x = center_y = dummy = 0.0f;
 			roi_hd = null;
 
@@ -149,10 +148,10 @@ namespace Delta
 				// The mask is built before the bounding box and the ROI check, but any failure
 				// after this point still ends with false.
 				mask = GetMaskHandle(gray, mTrans);
-				if (GetBBox(mTrans, ref startLine, ref width, ref height, ref stride))
+				if (GetBBox(mTrans, ref bbox_x, ref bbox_y, ref bbox_w, ref bbox_h))
 				{
 					// The box values are narrowed to short, so values outside -32768..32767 wrap.
-					ret = SetBBox((short)startLine, (short)width, (short)height, (short)stride);
+					ret = SetBBox((short)bbox_x, (short)bbox_y, (short)bbox_w, (short)bbox_h);
 				}
 				else
 				{
@@ -197,24 +196,24 @@ namespace Delta
 		public bool Execute(CDmvtImage gray, CDmvtRigidTrans in_trans)
 		{
 			bool ret;
-			CDmvtRigidTrans tmp, trans;
+			CDmvtRigidTrans trans_handle, trans;
 			List<CDmvtRoi> roi_hd;
 			CDmvtImage mask;
-			int startLine, width, height, stride;
+			int bbox_x, bbox_y, bbox_w, bbox_h;
 
-			startLine = width = height = stride = 0;
+			bbox_x = bbox_y = bbox_w = bbox_h = 0;
 			roi_hd = null;
 
 			if (gray != null)
 			{
-				tmp = mTrans;
-				if (tmp != null)
+				trans_handle = mTrans;
+				if (trans_handle != null)
 				{
 					if (in_trans != null)
 					{
 						// The values of in_trans are applied into mTrans, so later calls without
 						// in_trans reset to SAME_SRC instead of reusing them.
-						if (!SetRigidTrans(in_trans, tmp))
+						if (!SetRigidTrans(in_trans, trans_handle))
 						{
 							return false;
 						}
@@ -223,14 +222,14 @@ namespace Delta
 					}
 					else
 					{
-						tmp.SetRefSource(DMVT_REF_MODE.SAME_SRC, 0.0f, 0.0f, 0.0f, 0.0f, 0.0f);
+						trans_handle.SetRefSource(DMVT_REF_MODE.SAME_SRC, 0.0f, 0.0f, 0.0f, 0.0f, 0.0f);
 						trans = mTrans;
 					}
 
 					mask = GetMaskHandle(gray, trans);
-					if (GetBBox(trans, ref startLine, ref width, ref height, ref stride))
+					if (GetBBox(trans, ref bbox_x, ref bbox_y, ref bbox_w, ref bbox_h))
 					{
-						ret = SetBBox((short)startLine, (short)width, (short)height, (short)stride);
+						ret = SetBBox((short)bbox_x, (short)bbox_y, (short)bbox_w, (short)bbox_h);
 					}
 					else
 					{
@@ -300,13 +299,13 @@ namespace Delta
 			try
 			{
 				List<string> entryset;
-				byte[] t = new byte[0];
-				byte[] p = null;
+				byte[] ref_bytes = new byte[0];
+				byte[] param_data = null;
 
 				entryset = CloneSerializeInfo(info);
 
 				Initialize();
-				if (t != null)
+				if (ref_bytes != null)
 				{
 					if (entryset == null)
 					{
@@ -318,16 +317,16 @@ namespace Delta
 					if (entryset.IndexOf("ParameterLen") > -1)
 					{
 						int len_value = 0;
-						int tlen = (int)info.GetValue("ParameterLen", len_value.GetType());
-						if (tlen > 0)
+						int param_len = (int)info.GetValue("ParameterLen", len_value.GetType());
+						if (param_len > 0)
 						{
 							if (entryset.IndexOf("Parameters") > -1)
 							{
-								p = info.GetValue("Parameters", t.GetType()) as byte[];
+								param_data = info.GetValue("Parameters", ref_bytes.GetType()) as byte[];
 							}
-							if (p != null)
+							if (param_data != null)
 							{
-								ParamDeSerializing(tlen, p);
+								ParamDeSerializing(param_len, param_data);
 							}
 						}
 					}
@@ -364,18 +363,18 @@ namespace Delta
 		{
 			if (info != null)
 			{
-				byte[] p;
-				int tlen = GetParamSerializingLen();
-				if (tlen > 0)
+				byte[] param_data;
+				int param_len = GetParamSerializingLen();
+				if (param_len > 0)
 				{
-					info.AddValue("ParameterLen", tlen);
-					p = new byte[tlen];
-					if (p != null)
+					info.AddValue("ParameterLen", param_len);
+					param_data = new byte[param_len];
+					if (param_data != null)
 					{
 						// A block that cannot be serialized fails the write rather than storing zeros.
-						if (!ParamSerializing(p))
+						if (!ParamSerializing(param_data))
 							throw new SerializationException("the parameters cannot be serialized");
-						info.AddValue("Parameters", p, p.GetType());
+						info.AddValue("Parameters", param_data, param_data.GetType());
 					}
 				}
 				else
@@ -398,13 +397,13 @@ namespace Delta
 			mem = mBbox;
 			if (mem != null)
 			{
-				NativeMethods.dmvtBBoxFree(mem);
+				Module1.dmvtBBoxFree(mem);
 				mBbox = null;
 			}
 			mem = mParam;
 			if (mem != null)
 			{
-				NativeMethods.dmvtIntensityParamFree(mem);
+				Module1.dmvtIntensityParamFree(mem);
 				mParam = null;
 			}
 
@@ -418,7 +417,7 @@ namespace Delta
 			mem_output = mOutput;
 			if (mem_output != null)
 			{
-				NativeMethods.dmvtIntensityOutputFree(mem_output);
+				Module1.dmvtIntensityOutputFree(mem_output);
 				mOutput = null;
 			}
 		}

@@ -10,7 +10,6 @@ namespace Delta
 	using System.Runtime.InteropServices;
 
 	using Microsoft.VisualC.StlClr;
-	using NativeMethods = Delta.Module1;
 
 
 	[Serializable]
@@ -26,7 +25,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe bool SetScanDir(DMVT_MEDIAN_SCAN_DIR dir)
 		{
-			return (NativeMethods.dmvtMedianParamSetScanDir(mParam, (en_DMVT_FILTER_SCAN_DIR)dir) == 1);
+			return (Module1.dmvtMedianParamSetScanDir(mParam, (en_DMVT_FILTER_SCAN_DIR)dir) == 1);
 		}
 
 
@@ -37,7 +36,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe bool SetMaskSize(DMVT_MEDIAN_MASK_SIZE type)
 		{
-			return (NativeMethods.dmvtMedianParamSetMaskType(mParam, (en_DMVT_FILTER_MASK_TYPE)type) == 1);
+			return (Module1.dmvtMedianParamSetMaskType(mParam, (en_DMVT_FILTER_MASK_TYPE)type) == 1);
 		}
 
 		/// <summary>
@@ -61,7 +60,7 @@ namespace Delta
 				{
 					buf = (sbyte*)ptr.ToPointer();
 					if ((buf != null) &&
-						(NativeMethods.dmvtMedianParamSerializing(mParam, buf) == 1))
+						(Module1.dmvtMedianParamSerializing(mParam, buf) == 1))
 					{
 						ret = true;
 						IntPtr ptr_tmp = new IntPtr(buf);
@@ -102,13 +101,13 @@ namespace Delta
 			try
 			{
 				List<string> entryset;
-				byte[] t = new byte[0];
-				byte[] p = null;
+				byte[] ref_bytes = new byte[0];
+				byte[] param_data = null;
 
 				entryset = CloneSerializeInfo(info);
 
 				Initialize();
-				if (t != null)
+				if (ref_bytes != null)
 				{
 					if (entryset == null)
 					{
@@ -118,16 +117,16 @@ namespace Delta
 					if (entryset.IndexOf("ParameterLen") > -1)
 					{
 						int len_value = 0;
-						int tlen = (int)info.GetValue("ParameterLen", len_value.GetType());
-						if (tlen > 0)
+						int param_len = (int)info.GetValue("ParameterLen", len_value.GetType());
+						if (param_len > 0)
 						{
 							if (entryset.IndexOf("Parameters") > -1)
 							{
-								p = info.GetValue("Parameters", t.GetType()) as byte[];
+								param_data = info.GetValue("Parameters", ref_bytes.GetType()) as byte[];
 							}
-							if (p != null)
+							if (param_data != null)
 							{
-								ParamDeSerializing(tlen, p);
+								ParamDeSerializing(param_len, param_data);
 							}
 						}
 					}
@@ -192,17 +191,17 @@ namespace Delta
 		{
 			if (info != null)
 			{
-				byte[] p;
-				int tlen = GetParamSerializingLen();
-				if (tlen > 0)
+				byte[] param_data;
+				int param_len = GetParamSerializingLen();
+				if (param_len > 0)
 				{
-					info.AddValue("ParameterLen", tlen);
-					p = new byte[tlen];
-					if (p != null)
+					info.AddValue("ParameterLen", param_len);
+					param_data = new byte[param_len];
+					if (param_data != null)
 					{
-						if (!ParamSerializing(p))
+						if (!ParamSerializing(param_data))
 							throw new SerializationException("the parameters cannot be serialized");
-						info.AddValue("Parameters", p, p.GetType());
+						info.AddValue("Parameters", param_data, param_data.GetType());
 					}
 				}
 				else
@@ -229,7 +228,7 @@ namespace Delta
 			mem = mParam;
 			if (mem != null)
 			{
-				NativeMethods.dmvtMedianParamFree(mem);
+				Module1.dmvtMedianParamFree(mem);
 			}
 			mParam = null;
 		}
