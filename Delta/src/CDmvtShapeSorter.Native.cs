@@ -1,5 +1,4 @@
 using System;
-using MainDmvt = Delta.Module1;
 
 namespace Delta
 {
@@ -12,9 +11,9 @@ namespace Delta
 		/// </summary>
 		unsafe private void Initialize()
 		{
-			mParam = MainDmvt.dmvtShapeSorterParamCreate();
-			mBbox = MainDmvt.dmvtBBoxCreate();
-			mOutput = MainDmvt.dmvtShapeSorterOutputCreate();
+			mParam = Module1.dmvtShapeSorterParamCreate();
+			mBbox = Module1.dmvtBBoxCreate();
+			mOutput = Module1.dmvtShapeSorterOutputCreate();
 			mModel = null;
 			mTrans = new CDmvtRigidTrans();
 
@@ -26,12 +25,12 @@ namespace Delta
 
 		unsafe private bool SetBBox(short x, short y, short w, short h)
 		{
-			return (MainDmvt.dmvtBBoxSet(mBbox, x, y, w, h) == 1 ? true : false);
+			return (Module1.dmvtBBoxSet(mBbox, x, y, w, h) == 1 ? true : false);
 		}
 
 		unsafe private int GetParamSerializingLen()
 		{
-			return MainDmvt.dmvtShapeSorterParamGetSerializingLen(mParam);
+			return Module1.dmvtShapeSorterParamGetSerializingLen(mParam);
 		}
 
 		unsafe private bool ParamDeSerializing(int len, Byte[] input)
@@ -43,13 +42,13 @@ namespace Delta
 
 			fixed (byte* buf = input)
 			{
-				return (MainDmvt.dmvtShapeSorterParamDeSerializing(mParam, len, (sbyte*)buf) == 1 ? true : false);
+				return (Module1.dmvtShapeSorterParamDeSerializing(mParam, len, (sbyte*)buf) == 1 ? true : false);
 			}
 		}
 
 		unsafe private int GetModelSerializingLen()
 		{
-			return MainDmvt.dmvtShapeSorterModelGetSerializingLen(mModel);
+			return Module1.dmvtShapeSorterModelGetSerializingLen(mModel);
 		}
 
 		unsafe private bool ModelSerializing(Byte[] output)
@@ -63,7 +62,7 @@ namespace Delta
 
 			fixed (byte* buf = output)
 			{
-				return (MainDmvt.dmvtShapeSorterModelSerializing(mModel, (sbyte*)buf) == 1 ? true : false);
+				return (Module1.dmvtShapeSorterModelSerializing(mModel, (sbyte*)buf) == 1 ? true : false);
 			}
 		}
 
@@ -75,7 +74,7 @@ namespace Delta
 			{
 				fixed (byte* buf = input)
 				{
-					model = MainDmvt.dmvtShapeSorterModelDeSerializing(len, (sbyte*)buf);
+					model = Module1.dmvtShapeSorterModelDeSerializing(len, (sbyte*)buf);
 				}
 			}
 
@@ -91,12 +90,12 @@ namespace Delta
 
 		unsafe private en_DMVT_RSF_SORTING_CRITERIA GetSortCriteria()
 		{
-			return MainDmvt.dmvtShapeSorterParamGetSortCriteria(mParam);
+			return Module1.dmvtShapeSorterParamGetSortCriteria(mParam);
 		}
 
 		unsafe private int GetParamListNum()
 		{
-			return MainDmvt.dmvtShapeSorterParamGetListNum(mParam);
+			return Module1.dmvtShapeSorterParamGetListNum(mParam);
 		}
 
 		/// <summary>
@@ -107,10 +106,10 @@ namespace Delta
 		{
 			if (mModel == null)
 			{
-				mModel = MainDmvt.dmvtShapeSorterModelCreate();
+				mModel = Module1.dmvtShapeSorterModelCreate();
 			}
 
-			return (MainDmvt.dmvtShapeSorterModelModify(mModel, idx, (int)task, (finder != null) ? finder.GetModelPtr() : null) == 1 ? true : false);
+			return (Module1.dmvtShapeSorterModelModify(mModel, idx, (int)task, (finder != null) ? finder.GetModelPtr() : null) == 1 ? true : false);
 		}
 
 		/// <summary>
@@ -118,12 +117,12 @@ namespace Delta
 		/// </summary>
 		unsafe private bool Execute(CDmvtImage gray, CDmvtImage mask)
 		{
-			return (MainDmvt.dmvtRunShapeSorter(gray.GetHandle(), mask.GetHandle(), mBbox, mParam, mModel, mOutput) == 1 ? true : false);
+			return (Module1.dmvtRunShapeSorter(gray.GetHandle(), mask.GetHandle(), mBbox, mParam, mModel, mOutput) == 1 ? true : false);
 		}
 
 		unsafe public int GetElemNum()
 		{
-			return MainDmvt.dmvtShapeSorterOutputGetNum(mOutput);
+			return Module1.dmvtShapeSorterOutputGetNum(mOutput);
 		}
 
 		unsafe public CDmvtShapeSorterOutput GetOutputElem(int idx)
@@ -132,7 +131,7 @@ namespace Delta
 
 			x = y = angle = scale = scale_x = scale_y = score = dist = model_id = ox = oy = 0.0f;
 
-			if (MainDmvt.dmvtShapeSorterOutputGetElem(mOutput, idx, ref x, ref y, ref angle, ref scale, ref scale_x, ref scale_y,
+			if (Module1.dmvtShapeSorterOutputGetElem(mOutput, idx, ref x, ref y, ref angle, ref scale, ref scale_x, ref scale_y,
 				ref score, ref dist, ref model_id, ref ox, ref oy) == 1)
 			{
 				return new CDmvtShapeSorterOutput(x, y, angle, scale, scale_x, scale_y, score, dist, model_id, ox, oy);

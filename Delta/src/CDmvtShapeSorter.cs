@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
-using MainDmvt = Delta.Module1;
 
 namespace Delta
 {
@@ -156,7 +155,7 @@ namespace Delta
 
 			if (_Param != null)
 			{ 
-				MainDmvt.dmvtShapeSorterModelFree(_Param);
+				Module1.dmvtShapeSorterModelFree(_Param);
 			}
 
 			mModel = null;
@@ -164,7 +163,7 @@ namespace Delta
 
 		unsafe private bool ParamDelete(int idx)
 		{
-			return (MainDmvt.dmvtShapeSorterParamDelete(idx, mParam) == 1 ? true : false);
+			return (Module1.dmvtShapeSorterParamDelete(idx, mParam) == 1 ? true : false);
 		}
 
 		private void ReleaseRegisterResult()
@@ -221,7 +220,7 @@ namespace Delta
 		{
 			if (shape != null)
 			{ 
-				if (MainDmvt.dmvtShapeSorterParamAdd(shape.GetParamPtr(), mParam) == 1)
+				if (Module1.dmvtShapeSorterParamAdd(shape.GetParamPtr(), mParam) == 1)
 				{ 
 					return true;
 				}
@@ -445,7 +444,7 @@ namespace Delta
 
 			if ((output != null) && (size > 0))
 			{ 
-				pDataString = (IntPtr)MainDmvt.wi((uint)size);
+				pDataString = (IntPtr)Module1.wi((uint)size);
 				buf = (System.IntPtr)pDataString;
 
 				if (pDataString != System.IntPtr.Zero)
@@ -454,7 +453,7 @@ namespace Delta
 
 					if (pDest != null)
 					{ 
-						if (MainDmvt.dmvtShapeSorterParamSerializing(mParam, pDest) == 1)
+						if (Module1.dmvtShapeSorterParamSerializing(mParam, pDest) == 1)
 						{ 
 							ret = true;
 							System.IntPtr Source = new IntPtr(pDest);
@@ -474,7 +473,7 @@ namespace Delta
 
 		unsafe private bool SetSortCriteria(CDMVT_SHAPE_SORTING_CRITERIA type)
 		{
-			return (MainDmvt.dmvtShapeSorterParamSetSortCriteria(mParam, (en_DMVT_RSF_SORTING_CRITERIA)type) == 1 ? true : false);
+			return (Module1.dmvtShapeSorterParamSetSortCriteria(mParam, (en_DMVT_RSF_SORTING_CRITERIA)type) == 1 ? true : false);
 		}
 
 		private void SerializingShapeFinderClass(CDmvtShapeFinder dll, string name)
@@ -759,7 +758,7 @@ namespace Delta
 		{
 			set
 			{
-				if (MainDmvt.dmvtShapeSorterParamSetObjectDistance(mParam, value) == 1)
+				if (Module1.dmvtShapeSorterParamSetObjectDistance(mParam, value) == 1)
 				{
 					OnPropertyChanged("ObjectDistance");
 				}
@@ -940,7 +939,7 @@ namespace Delta
 
 			if (data != null)
 			{
-				MainDmvt.dmvtBBoxFree(data);
+				Module1.dmvtBBoxFree(data);
 				mBbox = null;
 			}
 
@@ -948,7 +947,7 @@ namespace Delta
 
 			if (data != null)
 			{ 
-				MainDmvt.dmvtShapeSorterParamFree(data);
+				Module1.dmvtShapeSorterParamFree(data);
 				mParam = null;
 			}
 
@@ -964,7 +963,7 @@ namespace Delta
 
 			if (data != null)
 			{ 
-				MainDmvt.dmvtShapeSorterOutputFree(data);
+				Module1.dmvtShapeSorterOutputFree(data);
 				mOutput = null;
 			}
 

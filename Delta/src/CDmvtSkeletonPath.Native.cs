@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using MainDmvt = Delta.Module1;
 
 namespace Delta
 {
@@ -12,7 +11,7 @@ namespace Delta
 		/// </summary>
 		unsafe private void Initialize()
 		{
-			mParam = MainDmvt.dmvtSkeletonPathParamCreate();
+			mParam = Module1.dmvtSkeletonPathParamCreate();
 			if (mParam == null)
 			{
 				throw new OutOfMemoryException();
@@ -21,13 +20,13 @@ namespace Delta
 
 		unsafe private int GetParamSerializingLen()
 		{
-			return MainDmvt.dmvtSkeletonPathParamGetSerializingLen(mParam);
+			return Module1.dmvtSkeletonPathParamGetSerializingLen(mParam);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe private bool ParamDeSerializing(int len, Byte[] input)
 		{
-			return NativeParamBytes.DeSerializing(len, input, (n, buf) => MainDmvt.dmvtSkeletonPathParamDeSerializing(mParam, n, buf));
+			return NativeParamBytes.DeSerializing(len, input, (n, buf) => Module1.dmvtSkeletonPathParamDeSerializing(mParam, n, buf));
 		}
 
 		/// <summary>

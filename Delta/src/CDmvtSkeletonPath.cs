@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
-using MainDmvt = Delta.Module1;
 
 
 
@@ -31,7 +30,7 @@ namespace Delta
 
 			if ((output != null) && (size > 0))
 			{ 
-				pDataString = (IntPtr)MainDmvt.wi((uint)size);
+				pDataString = (IntPtr)Module1.wi((uint)size);
 				buf = (System.IntPtr)pDataString;
 
 				if (pDataString != System.IntPtr.Zero)
@@ -40,7 +39,7 @@ namespace Delta
 
 					if (pDest != null)
 					{
-						if (MainDmvt.dmvtSkeletonPathParamSerializing(mParam, pDest) == 1)
+						if (Module1.dmvtSkeletonPathParamSerializing(mParam, pDest) == 1)
 						{ 
 							ret = true;
 							System.IntPtr Source = new IntPtr(pDest);
@@ -176,7 +175,7 @@ namespace Delta
 		{
 			set
 			{
-				if (MainDmvt.dmvtSkeletonPathParamSetDistThresh(mParam, value) == 1)
+				if (Module1.dmvtSkeletonPathParamSetDistThresh(mParam, value) == 1)
 				{
 					OnPropertyChanged("DistanceThreshold");
 				}
@@ -187,7 +186,7 @@ namespace Delta
 		{
 			set
 			{
-				if (MainDmvt.dmvtSkeletonPathParamSetLinkThresh(mParam, value) == 1)
+				if (Module1.dmvtSkeletonPathParamSetLinkThresh(mParam, value) == 1)
 				{
 					OnPropertyChanged("LinkThreshold");
 				}
@@ -201,7 +200,7 @@ namespace Delta
 
 			if (data != null)
 			{ 
-				MainDmvt.dmvtSkeletonPathParamFree(data);
+				Module1.dmvtSkeletonPathParamFree(data);
 			}
 
 			mParam = null;
@@ -209,7 +208,7 @@ namespace Delta
 
 			if (data != null)
 			{ 
-				MainDmvt.dmvtSkeletonPathOutputFree(data);
+				Module1.dmvtSkeletonPathOutputFree(data);
 			}
 
 			mOutput = null;

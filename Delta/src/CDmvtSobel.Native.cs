@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using MainDmvt = Delta.Module1;
 
 namespace Delta
 {
@@ -12,7 +11,7 @@ namespace Delta
 		/// </summary>
 		unsafe void Initialize()
 		{
-			mParam = MainDmvt.dmvtSobelParamCreate();
+			mParam = Module1.dmvtSobelParamCreate();
 			if (mParam == null)
 			{
 				throw new OutOfMemoryException();
@@ -21,23 +20,23 @@ namespace Delta
 
 		unsafe en_DMVT_FILTER_SCAN_DIR GetScanDir()
 		{
-			return MainDmvt.dmvtSobelParamGetScanDir(mParam);
+			return Module1.dmvtSobelParamGetScanDir(mParam);
 		}
 
 		unsafe en_DMVT_FILTER_MASK_TYPE GetMaskSize()
 		{
-			return MainDmvt.dmvtSobelParamGetMaskType(mParam);
+			return Module1.dmvtSobelParamGetMaskType(mParam);
 		}
 
 		unsafe int GetParamSerializingLen()
 		{
-			return MainDmvt.dmvtSobelParamGetSerializingLen(mParam);
+			return Module1.dmvtSobelParamGetSerializingLen(mParam);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe bool ParamDeSerializing(int len, byte[] input)
 		{
-			return NativeParamBytes.DeSerializing(len, input, (n, buf) => MainDmvt.dmvtSobelParamDeSerializing(mParam, n, buf));
+			return NativeParamBytes.DeSerializing(len, input, (n, buf) => Module1.dmvtSobelParamDeSerializing(mParam, n, buf));
 		}
 	}
 }

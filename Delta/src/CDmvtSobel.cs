@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
-using MainDmvt = Delta.Module1;
 
 namespace Delta
 {
@@ -18,13 +17,13 @@ namespace Delta
 		
 		unsafe private bool SetScanDir(DMVT_SOBEL_SCAN_DIR dir)
 		{
-			return (MainDmvt.dmvtSobelParamSetScanDir(mParam, (en_DMVT_FILTER_SCAN_DIR)dir) == 1 ? true : false);
+			return (Module1.dmvtSobelParamSetScanDir(mParam, (en_DMVT_FILTER_SCAN_DIR)dir) == 1 ? true : false);
 		}
 
 		
 		unsafe private bool SetMaskSize(DMVT_SOBEL_MASK_SIZE type)
 		{
-			return (MainDmvt.dmvtSobelParamSetMaskType(mParam, (en_DMVT_FILTER_MASK_TYPE)type) == 1 ? true : false);
+			return (Module1.dmvtSobelParamSetMaskType(mParam, (en_DMVT_FILTER_MASK_TYPE)type) == 1 ? true : false);
 		}
 
 		unsafe private bool ParamSerializing(Byte[] output)
@@ -39,7 +38,7 @@ namespace Delta
 
 			if ((output != null) && (size > 0))
 			{ 
-				pDataString = (IntPtr)MainDmvt.wi((uint)size);
+				pDataString = (IntPtr)Module1.wi((uint)size);
 				buf = (System.IntPtr)pDataString;
 							
 				if (pDataString != System.IntPtr.Zero)
@@ -48,7 +47,7 @@ namespace Delta
 
 					if (pDest != null)
 					{											
-						if (MainDmvt.dmvtSobelParamSerializing(mParam, pDest) == 1)
+						if (Module1.dmvtSobelParamSerializing(mParam, pDest) == 1)
 						{ 
 							ret = true;
 							System.IntPtr Source = new IntPtr(pDest);
@@ -218,7 +217,7 @@ namespace Delta
 
 			if (data != null)
 			{ 
-				MainDmvt.dmvtSobelParamFree(data);
+				Module1.dmvtSobelParamFree(data);
 			}
 
 			mParam = null;

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using static Delta.Module1;
 
 namespace Delta
 {
@@ -12,8 +11,8 @@ namespace Delta
         /// </summary>
         private unsafe void Initialize()
         {
-            mParam = dmvtStainParamCreate();
-            mOutput = dmvtStainOutputCreate();
+            mParam = Module1.dmvtStainParamCreate();
+            mOutput = Module1.dmvtStainOutputCreate();
             mTrans = new CDmvtRigidTrans();
             if (mParam == null || mOutput == null)
             {
@@ -23,50 +22,50 @@ namespace Delta
 
         private unsafe int GetSortCriteria()
         {
-            return dmvtStainParamGetSortCriteria(mParam);
+            return Module1.dmvtStainParamGetSortCriteria(mParam);
         }
 
         private unsafe int GetScanType()
         {
-            return dmvtStainParamGetScanType(mParam);
+            return Module1.dmvtStainParamGetScanType(mParam);
         }
 
         private unsafe byte GetThreshold()
         {
-            return dmvtStainParamGetThreshold(mParam);
+            return Module1.dmvtStainParamGetThreshold(mParam);
         }
 
         private unsafe bool GetBlockSize(ref int width, ref int length)
         {
             fixed (int* w = &width, h = &length)
             {
-                return dmvtStainParamGetBlockSize(mParam, w, h) == 1;
+                return Module1.dmvtStainParamGetBlockSize(mParam, w, h) == 1;
             }
         }
 
         private unsafe int GetBlockShift()
         {
-            return dmvtStainParamGetBlockShift(mParam);
+            return Module1.dmvtStainParamGetBlockShift(mParam);
         }
 
         private unsafe int GetTargetCnt()
         {
-            return dmvtStainParamGetTargetCnt(mParam);
+            return Module1.dmvtStainParamGetTargetCnt(mParam);
         }
 
         private unsafe int GetMinArea()
         {
-            return dmvtStainParamGetMinArea(mParam);
+            return Module1.dmvtStainParamGetMinArea(mParam);
         }
 
         private unsafe Int32 GetParamSerializingLen()
         {
-            return dmvtStainParamGetSerializingLen(mParam);
+            return Module1.dmvtStainParamGetSerializingLen(mParam);
         }
 
         private unsafe bool ParamDeSerializing(Int32 length, byte[] input)
         {
-            return NativeParamBytes.DeSerializing(length, input, (n, buf) => dmvtStainParamDeSerializing(mParam, n, buf));
+            return NativeParamBytes.DeSerializing(length, input, (n, buf) => Module1.dmvtStainParamDeSerializing(mParam, n, buf));
         }
 
         /// <summary>
@@ -76,9 +75,9 @@ namespace Delta
         {
             if (mBbox == null)
             {
-                mBbox = dmvtBBoxCreate();
+                mBbox = Module1.dmvtBBoxCreate();
             }
-            return dmvtBBoxSet(mBbox, x, y, w, h) == 1;
+            return Module1.dmvtBBoxSet(mBbox, x, y, w, h) == 1;
         }
 
         /// <summary>
@@ -87,12 +86,12 @@ namespace Delta
         /// </summary>
         private unsafe bool Execute(CDmvtImage gray, CDmvtImage mask, CDmvtRoi roi, CDmvtRigidTrans trans)
         {
-            return dmvtRunStain(gray.GetHandle(), mask.GetHandle(), mBbox, mParam, mOutput) == 1;
+            return Module1.dmvtRunStain(gray.GetHandle(), mask.GetHandle(), mBbox, mParam, mOutput) == 1;
         }
 
         private unsafe Int32 GetElemSize()
         {
-            return dmvtStainOutputGetSize(mOutput);
+            return Module1.dmvtStainOutputGetSize(mOutput);
         }
 
         /// <summary>
@@ -102,7 +101,7 @@ namespace Delta
         {
             float x = 0, y = 0;
             int area = 0, total = 0, target = 0;
-            dmvtStainOutputGetElem(mOutput, idx, &x, &y, &area, &total, &target);
+            Module1.dmvtStainOutputGetElem(mOutput, idx, &x, &y, &area, &total, &target);
             return new CDmvtStainElem(x, y, area, total, target);
         }
     }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Runtime.ExceptionServices;
-using static Delta.Module1;
 
 namespace Delta
 {
@@ -21,32 +20,32 @@ namespace Delta
 
         private unsafe bool SetMinArea(int value)
         {
-            return dmvtStainParamSetMinArea(mParam, value) == 1;
+            return Module1.dmvtStainParamSetMinArea(mParam, value) == 1;
         }
 
         private unsafe bool SetTargetCnt(int cnt)
         {
-            return dmvtStainParamSetTargetCnt(mParam, cnt) == 1;
+            return Module1.dmvtStainParamSetTargetCnt(mParam, cnt) == 1;
         }
 
         private unsafe bool SetBlockShift(int shift)
         {
-            return dmvtStainParamSetBlockShift(mParam, shift) == 1;
+            return Module1.dmvtStainParamSetBlockShift(mParam, shift) == 1;
         }
 
         private unsafe bool SetBlockSize(int width, int length)
         {
-            return dmvtStainParamSetBlockSize(mParam, width, length) == 1;
+            return Module1.dmvtStainParamSetBlockSize(mParam, width, length) == 1;
         }
 
         private unsafe bool SetThreshold(byte strength)
         {
-            return dmvtStainParamSetThreshold(mParam, strength) == 1;
+            return Module1.dmvtStainParamSetThreshold(mParam, strength) == 1;
         }
 
         private unsafe bool SetScanType(DMVT_ALGO_STAIN_SCAN_TYPE type)
         {
-            return dmvtStainParamSetScanType(mParam, (en_DMVT_ALGO_STAIN_SCAN_TYPE)(int)type) == 1;
+            return Module1.dmvtStainParamSetScanType(mParam, (en_DMVT_ALGO_STAIN_SCAN_TYPE)(int)type) == 1;
         }
 
         /// <summary>
@@ -67,13 +66,13 @@ namespace Delta
                 {
                     if (length > 0)
                     {
-                        mem = wi((UInt32)length);
+                        mem = Module1.wi((UInt32)length);
                         if (mem != IntPtr.Zero)
                         {
                             buf = (sbyte*)mem.ToPointer();
                             if (buf != null)
                             {
-                                if (dmvtStainParamSerializing(mParam, buf) == 1)
+                                if (Module1.dmvtStainParamSerializing(mParam, buf) == 1)
                                 {
                                     result = true;
                                     IntPtr cp = new IntPtr(buf);
@@ -95,7 +94,7 @@ namespace Delta
 
         private unsafe bool SetSortCriteria(DMVT_ALGO_STAIN_SORTING_CRITERIA type)
         {
-            return dmvtStainParamSetSortCriteria(mParam, (en_DMVT_ALGO_STAIN_SORTING_CRITERIA)(int)type) == 1;
+            return Module1.dmvtStainParamSetSortCriteria(mParam, (en_DMVT_ALGO_STAIN_SORTING_CRITERIA)(int)type) == 1;
         }
 
         /// <summary>
@@ -436,7 +435,7 @@ namespace Delta
                 unsafe
                 {
                     Int32 flag = (value) ? (1) : (0);
-                    if (dmvtStainParamSetProcessBoundaryFlag(mParam, flag) == 1) OnPropertyChanged("ProcessBoundary");
+                    if (Module1.dmvtStainParamSetProcessBoundaryFlag(mParam, flag) == 1) OnPropertyChanged("ProcessBoundary");
                 }
             }
         }
@@ -475,14 +474,14 @@ namespace Delta
             item = mBbox;
             if (item != null)
             {
-                dmvtBBoxFree(item);
+                Module1.dmvtBBoxFree(item);
                 mBbox = null;
             }
 
             item = mParam;
             if (item != null)
             {
-                dmvtStainParamFree(item);
+                Module1.dmvtStainParamFree(item);
                 mParam = null;
             }
 
@@ -496,7 +495,7 @@ namespace Delta
             item = mOutput;
             if (item != null)
             {
-                dmvtStainOutputFree(item);
+                Module1.dmvtStainOutputFree(item);
                 mOutput = null;
             }
         }

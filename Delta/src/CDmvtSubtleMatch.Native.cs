@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
-using DmvtNative = Delta.Module1;
 
 namespace Delta
 {
@@ -52,8 +51,8 @@ namespace Delta
 		/// </summary>
 		private unsafe void Initialize()
 		{
-			this.mParam = DmvtNative.dmvtSubtleMatchParamCreate();
-			this.mOutput = DmvtNative.dmvtSubtleMatchOutputCreate();
+			this.mParam = Module1.dmvtSubtleMatchParamCreate();
+			this.mOutput = Module1.dmvtSubtleMatchOutputCreate();
 			this.mTrans = new CDmvtRigidTrans();
 			if (this.mParam == null || this.mOutput == null)
 			{
@@ -63,18 +62,18 @@ namespace Delta
 
 		private unsafe int GetParamSerializingLen()
 		{
-			return DmvtNative.dmvtSubtleMatchParamGetSerializingLen(this.mParam);
+			return Module1.dmvtSubtleMatchParamGetSerializingLen(this.mParam);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool ParamDeSerializing(int len, byte[] input)
 		{
-			return NativeParamBytes.DeSerializing(len, input, (n, buf) => DmvtNative.dmvtSubtleMatchParamDeSerializing(this.mParam, n, buf));
+			return NativeParamBytes.DeSerializing(len, input, (n, buf) => Module1.dmvtSubtleMatchParamDeSerializing(this.mParam, n, buf));
 		}
 
 		private unsafe int GetModelSerializingLen()
 		{
-			return DmvtNative.dmvtSubtleMatchModelGetSerializingLen(this.mModel);
+			return Module1.dmvtSubtleMatchModelGetSerializingLen(this.mModel);
 		}
 
 		/// <summary>
@@ -90,7 +89,7 @@ namespace Delta
 			}
 			fixed (byte* buf = output)
 			{
-				return DmvtNative.dmvtSubtleMatchModelSerializing(this.mModel, (sbyte*)buf) == 1;
+				return Module1.dmvtSubtleMatchModelSerializing(this.mModel, (sbyte*)buf) == 1;
 			}
 		}
 
@@ -103,7 +102,7 @@ namespace Delta
 			}
 			fixed (byte* buf = input)
 			{
-				this.mModel = DmvtNative.dmvtSubtleMatchModelDeSerializing(len, (sbyte*)buf);
+				this.mModel = Module1.dmvtSubtleMatchModelDeSerializing(len, (sbyte*)buf);
 			}
 			base.ModelIsValid = this.mModel != null;
 			return base.ModelIsValid;
@@ -120,7 +119,7 @@ namespace Delta
 			{
 				return false;
 			}
-			this.mModel = DmvtNative.dmvtSubtleMatchTrain(img.GetHandle(), mask.GetHandle(), edge_mask.GetHandle(), this.mBbox);
+			this.mModel = Module1.dmvtSubtleMatchTrain(img.GetHandle(), mask.GetHandle(), edge_mask.GetHandle(), this.mBbox);
 			base.ModelIsValid = this.mModel != null;
 			return base.ModelIsValid;
 		}
@@ -134,7 +133,7 @@ namespace Delta
 		{
 			trans.GetOffset(out float dx, out float dy, out float angle);
 			trans.GetRotateCenter(out float cx, out float cy);
-			return DmvtNative.dmvtRunSubtleMatch(gray.GetHandle(), mask.GetHandle(), this.mBbox, this.mParam, this.mModel, this.mOutput,
+			return Module1.dmvtRunSubtleMatch(gray.GetHandle(), mask.GetHandle(), this.mBbox, this.mParam, this.mModel, this.mOutput,
 				dx, dy, angle, cx, cy) == 1;
 		}
 
@@ -146,9 +145,9 @@ namespace Delta
 		{
 			if (this.mBbox == null)
 			{
-				this.mBbox = DmvtNative.dmvtBBoxCreate();
+				this.mBbox = Module1.dmvtBBoxCreate();
 			}
-			return DmvtNative.dmvtBBoxSet(this.mBbox, x, y, w, h) == 1;
+			return Module1.dmvtBBoxSet(this.mBbox, x, y, w, h) == 1;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -156,7 +155,7 @@ namespace Delta
 		{
 			fixed (byte* l = &lower, u = &upper)
 			{
-				return DmvtNative.dmvtSubtleMatchParamGetGrayRange(this.mParam, l, u) == 1;
+				return Module1.dmvtSubtleMatchParamGetGrayRange(this.mParam, l, u) == 1;
 			}
 		}
 
@@ -165,23 +164,23 @@ namespace Delta
 		{
 			fixed (uint* l = &lower, u = &upper)
 			{
-				return DmvtNative.dmvtSubtleMatchParamGetAreaRange(this.mParam, l, u) == 1;
+				return Module1.dmvtSubtleMatchParamGetAreaRange(this.mParam, l, u) == 1;
 			}
 		}
 
 		private unsafe int GetDefectType()
 		{
-			return DmvtNative.dmvtSubtleMatchParamGetDefectType(this.mParam);
+			return Module1.dmvtSubtleMatchParamGetDefectType(this.mParam);
 		}
 
 		private unsafe int GetDefectCount()
 		{
-			return DmvtNative.dmvtSubtleMatchParamGetDefectCount(this.mParam);
+			return Module1.dmvtSubtleMatchParamGetDefectCount(this.mParam);
 		}
 
 		private unsafe byte GetIgnoreEdgeDistance()
 		{
-			return DmvtNative.dmvtSubtleMatchParamGetIgnoreEdgeDist(this.mParam);
+			return Module1.dmvtSubtleMatchParamGetIgnoreEdgeDist(this.mParam);
 		}
 
 		/// <summary>
@@ -191,7 +190,7 @@ namespace Delta
 		private unsafe bool GetBoundaryBox(out int x, out int y, out int w, out int h)
 		{
 			int bx = 0, by = 0, bw = 0, bh = 0;
-			bool flag = DmvtNative.dmvtSubtleMatchOutputGetBoundaryBox(this.mOutput, &bx, &by, &bw, &bh) == 1;
+			bool flag = Module1.dmvtSubtleMatchOutputGetBoundaryBox(this.mOutput, &bx, &by, &bw, &bh) == 1;
 			x = bx;
 			y = by;
 			w = bw;
@@ -212,13 +211,13 @@ namespace Delta
 			}
 			fixed (byte* buf = array)
 			{
-				return DmvtNative.dmvtSubtleMatchOutputGetFeatureImage(this.mOutput, array.Length, (sbyte*)buf) == 1;
+				return Module1.dmvtSubtleMatchOutputGetFeatureImage(this.mOutput, array.Length, (sbyte*)buf) == 1;
 			}
 		}
 
 		private unsafe int GetElemSize()
 		{
-			return DmvtNative.dmvtSubtleMatchOutputGetSize(this.mOutput);
+			return Module1.dmvtSubtleMatchOutputGetSize(this.mOutput);
 		}
 
 		/// <summary>
@@ -227,7 +226,7 @@ namespace Delta
 		public unsafe CDmvtSubtleMatchElem GetElem(int idx)
 		{
 			int* v = stackalloc int[7];
-			if (DmvtNative.dmvtSubtleMatchOutputGetElem(this.mOutput, idx, v) != 1)
+			if (Module1.dmvtSubtleMatchOutputGetElem(this.mOutput, idx, v) != 1)
 			{
 				return default(CDmvtSubtleMatchElem);
 			}

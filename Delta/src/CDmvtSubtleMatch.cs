@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
-using DmvtNative = Delta.Module1;
 
 namespace Delta
 {
@@ -31,7 +30,7 @@ namespace Delta
 		{
 			set
 			{
-				if (DmvtNative.dmvtSubtleMatchParamSetSortType(this.mParam, (en_DMVT_SUBTLE_DIFF_SORT_CRITERIA)value) == 1u)
+				if (Module1.dmvtSubtleMatchParamSetSortType(this.mParam, (en_DMVT_SUBTLE_DIFF_SORT_CRITERIA)value) == 1u)
 				{
 					base.OnPropertyChanged("SortType");
 				}
@@ -56,7 +55,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetDefectType(CDMVT_SUBTLE_DIFF_DEFECT_TYPE type)
 		{
-			return DmvtNative.dmvtSubtleMatchParamSetDefectType(this.mParam, (en_DMVT_SUBTLE_DIFF_DEFECT_TYPE)type) == 1u;
+			return Module1.dmvtSubtleMatchParamSetDefectType(this.mParam, (en_DMVT_SUBTLE_DIFF_DEFECT_TYPE)type) == 1u;
 		}
 
 		public int DefectCount
@@ -77,7 +76,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetDefectCount(int cnt)
 		{
-			return DmvtNative.dmvtSubtleMatchParamSetDefectCount(this.mParam, cnt) == 1u;
+			return Module1.dmvtSubtleMatchParamSetDefectCount(this.mParam, cnt) == 1u;
 		}
 
 		public byte IgnoreEdgeDistance
@@ -98,7 +97,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetIgnoreEdgeDistance(byte dist)
 		{
-			return DmvtNative.dmvtSubtleMatchParamSetIgnoreEdgeDist(this.mParam, dist) == 1u;
+			return Module1.dmvtSubtleMatchParamSetIgnoreEdgeDist(this.mParam, dist) == 1u;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -109,11 +108,11 @@ namespace Delta
 			bool result = false;
 			if (output != null && paramSerializingLen > 0)
 			{
-				intPtr = DmvtNative.AllocateBuffer((uint)paramSerializingLen);
+				intPtr = Module1.AllocateBuffer((uint)paramSerializingLen);
 				if (intPtr != IntPtr.Zero)
 				{
 					sbyte* ptr2;
-					if ((ptr2 = (sbyte*)intPtr.ToPointer()) != null && DmvtNative.dmvtSubtleMatchParamSerializing(this.mParam, ptr2) == 1u)
+					if ((ptr2 = (sbyte*)intPtr.ToPointer()) != null && Module1.dmvtSubtleMatchParamSerializing(this.mParam, ptr2) == 1u)
 					{
 						result = true;
 						IntPtr source = new IntPtr((void*)ptr2);
@@ -162,7 +161,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetAreaRange(uint lower, uint upper)
 		{
-			return DmvtNative.dmvtSubtleMatchParamSetAreaRange(this.mParam, lower, upper) == 1u;
+			return Module1.dmvtSubtleMatchParamSetAreaRange(this.mParam, lower, upper) == 1u;
 		}
 
 		public uint AreaLower
@@ -230,7 +229,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetThreshold(byte lower, byte upper)
 		{
-			return DmvtNative.dmvtSubtleMatchParamSetGrayRange(this.mParam, lower, upper) == 1u;
+			return Module1.dmvtSubtleMatchParamSetGrayRange(this.mParam, lower, upper) == 1u;
 		}
 
 		public byte GrayLower
@@ -379,7 +378,7 @@ namespace Delta
 			void* ptr = this.mModel;
 			if (ptr != null)
 			{
-				DmvtNative.dmvtSubtleMatchModelFree(ptr);
+				Module1.dmvtSubtleMatchModelFree(ptr);
 				this.mModel = null;
 			}
 			if (img != null && mask != null && edge_mask != null)
@@ -430,7 +429,7 @@ namespace Delta
 			void* ptr = this.mModel;
 			if (ptr != null)
 			{
-				DmvtNative.dmvtSubtleMatchModelFree(ptr);
+				Module1.dmvtSubtleMatchModelFree(ptr);
 				this.mModel = null;
 			}
 			if (img != null && mask != null)
@@ -482,7 +481,7 @@ namespace Delta
 			void* ptr = this.mModel;
 			if (ptr != null)
 			{
-				DmvtNative.dmvtSubtleMatchModelFree(ptr);
+				Module1.dmvtSubtleMatchModelFree(ptr);
 				this.mModel = null;
 			}
 			if (img == null)
@@ -707,19 +706,19 @@ namespace Delta
 			void* bbox = this.mBbox;
 			if (bbox != null)
 			{
-				DmvtNative.dmvtBBoxFree(bbox);
+				Module1.dmvtBBoxFree(bbox);
 				this.mBbox = null;
 			}
 			void* model = this.mModel;
 			if (model != null)
 			{
-				DmvtNative.dmvtSubtleMatchModelFree(model);
+				Module1.dmvtSubtleMatchModelFree(model);
 				this.mModel = null;
 			}
 			void* param = this.mParam;
 			if (param != null)
 			{
-				DmvtNative.dmvtSubtleMatchParamFree(param);
+				Module1.dmvtSubtleMatchParamFree(param);
 				this.mParam = null;
 			}
 			CDmvtRigidTrans trans = this.mTrans;
@@ -731,7 +730,7 @@ namespace Delta
 			void* output = this.mOutput;
 			if (output != null)
 			{
-				DmvtNative.dmvtSubtleMatchOutputFree(output);
+				Module1.dmvtSubtleMatchOutputFree(output);
 				this.mOutput = null;
 			}
 		}

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using DmvtNative = Delta.Module1;
 
 namespace Delta
 {
@@ -12,8 +11,8 @@ namespace Delta
 		/// </summary>
 		private unsafe void Initialize()
 		{
-			this.mParam = DmvtNative.dmvtSubtractionParamCreate();
-			this.mBbox = DmvtNative.dmvtBBoxCreate();
+			this.mParam = Module1.dmvtSubtractionParamCreate();
+			this.mBbox = Module1.dmvtBBoxCreate();
 			this.mOutputImage = new CDmvtImage();
 			this.mOutputImageMask = new CDmvtImage();
 			if (this.mParam == null || this.mBbox == null)
@@ -25,40 +24,40 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool GetXY(ref float x, ref float y)
 		{
-			return DmvtNative.dmvtSubtractionParamGetXY(this.mParam, ref x, ref y) == 1u;
+			return Module1.dmvtSubtractionParamGetXY(this.mParam, ref x, ref y) == 1u;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool GetOffset(ref float x, ref float y, ref float theta)
 		{
-			return DmvtNative.dmvtSubtractionParamGetOffset(this.mParam, ref x, ref y, ref theta) == 1u;
+			return Module1.dmvtSubtractionParamGetOffset(this.mParam, ref x, ref y, ref theta) == 1u;
 		}
 
 		private unsafe en_DMVT_SUBTRACTION_METHOD GetMethod()
 		{
-			return DmvtNative.dmvtSubtractionParamGetMethod(this.mParam);
+			return Module1.dmvtSubtractionParamGetMethod(this.mParam);
 		}
 
 		private unsafe int GetFilterCnt()
 		{
-			return DmvtNative.dmvtSubtractionParamGetOpeningCnt(this.mParam);
+			return Module1.dmvtSubtractionParamGetOpeningCnt(this.mParam);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetBBox(short x, short y, short w, short h)
 		{
-			return DmvtNative.dmvtBBoxSet(this.mBbox, x, y, w, h) == 1u;
+			return Module1.dmvtBBoxSet(this.mBbox, x, y, w, h) == 1u;
 		}
 
 		private unsafe int GetParamSerializingLen()
 		{
-			return DmvtNative.dmvtSubtractionParamGetSerializingLen(this.mParam);
+			return Module1.dmvtSubtractionParamGetSerializingLen(this.mParam);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool ParamDeSerializing(int len, byte[] input)
 		{
-			return NativeParamBytes.DeSerializing(len, input, (n, buf) => DmvtNative.dmvtSubtractionParamDeSerializing(this.mParam, n, buf));
+			return NativeParamBytes.DeSerializing(len, input, (n, buf) => Module1.dmvtSubtractionParamDeSerializing(this.mParam, n, buf));
 		}
 	}
 }

@@ -6,7 +6,6 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
-using DmvtNative = Delta.Module1;
 
 namespace Delta
 {
@@ -73,13 +72,13 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetFilterCnt(int cnt)
 		{
-			return DmvtNative.dmvtSubtractionParamSetOpeningCnt(this.mParam, cnt) == 1u;
+			return Module1.dmvtSubtractionParamSetOpeningCnt(this.mParam, cnt) == 1u;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetXY(float x, float y)
 		{
-			return DmvtNative.dmvtSubtractionParamSetXY(this.mParam, x, y) == 1u;
+			return Module1.dmvtSubtractionParamSetXY(this.mParam, x, y) == 1u;
 		}
 
 		private float OffsetX
@@ -154,7 +153,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetOffset(float x, float y, float theta)
 		{
-			return DmvtNative.dmvtSubtractionParamSetOffset(this.mParam, x, y, theta) == 1u;
+			return Module1.dmvtSubtractionParamSetOffset(this.mParam, x, y, theta) == 1u;
 		}
 
 		public CDMVT_SUBTRACTION_METHOD Method
@@ -175,7 +174,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetMethod(CDMVT_SUBTRACTION_METHOD method)
 		{
-			return DmvtNative.dmvtSubtractionParamSetMethod(this.mParam, (en_DMVT_SUBTRACTION_METHOD)method) == 1u;
+			return Module1.dmvtSubtractionParamSetMethod(this.mParam, (en_DMVT_SUBTRACTION_METHOD)method) == 1u;
 		}
 
 		private byte[] ObjectToByteArray(object _Object)
@@ -214,7 +213,7 @@ namespace Delta
 				}
 				this.mOutputImageMask.Fill(255);
 				this.SetBBox(0, 0, (short)src2.Width, (short)src2.Height);
-				if (DmvtNative.dmvtRunSubtraction(src1.GetHandle(), src2.GetHandle(), this.mOutputImageMask.GetHandle(), this.mBbox, this.mParam, this.mOutputImage.GetHandle()) == 1u)
+				if (Module1.dmvtRunSubtraction(src1.GetHandle(), src2.GetHandle(), this.mOutputImageMask.GetHandle(), this.mBbox, this.mParam, this.mOutputImage.GetHandle()) == 1u)
 				{
 					return true;
 				}
@@ -230,11 +229,11 @@ namespace Delta
 			bool result = false;
 			if (output != null && paramSerializingLen > 0)
 			{
-				intPtr = DmvtNative.AllocateBuffer((uint)paramSerializingLen);
+				intPtr = Module1.AllocateBuffer((uint)paramSerializingLen);
 				if (intPtr != IntPtr.Zero)
 				{
 					sbyte* ptr2;
-					if ((ptr2 = (sbyte*)intPtr.ToPointer()) != null && DmvtNative.dmvtSubtractionParamSerializing(this.mParam, ptr2) == 1u)
+					if ((ptr2 = (sbyte*)intPtr.ToPointer()) != null && Module1.dmvtSubtractionParamSerializing(this.mParam, ptr2) == 1u)
 					{
 						result = true;
 						IntPtr source = new IntPtr((void*)ptr2);
@@ -477,13 +476,13 @@ namespace Delta
 			void* bbox = this.mBbox;
 			if (bbox != null)
 			{
-				DmvtNative.dmvtBBoxFree(bbox);
+				Module1.dmvtBBoxFree(bbox);
 				this.mBbox = null;
 			}
 			void* param = this.mParam;
 			if (param != null)
 			{
-				DmvtNative.dmvtSubtractionParamFree(param);
+				Module1.dmvtSubtractionParamFree(param);
 				this.mParam = null;
 			}
 			CDmvtImage outputImage = this.mOutputImage;
