@@ -50,9 +50,9 @@ namespace Delta {
         private System.ValueType mOutput;
 
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-        unsafe private bool SetEyesOnHand([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool flag)
+        unsafe private bool SetEyesOnHand([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool eyesOnHand)
         {
-            int val = flag ? 1 : 0;
+            int val = eyesOnHand ? 1 : 0;
             // Native calls report success as 1; any other return value is treated as failure.
             return Module1.dmvtRobotAlignSetEyesOnHand(mParam, val) == 1;
         }
@@ -158,7 +158,7 @@ namespace Delta {
             {
                 // All three offsets live together in the native object, so each property reads the
                 // current triple and writes it back with one value changed.
-                GetOffset(out int x, out int y, out int angle);
+                GetOffset(out int x, out int _, out int _);
 
                 return x;
             }
@@ -177,13 +177,13 @@ namespace Delta {
         {
             get
             {
-                GetOffset(out int x, out int y, out int angle);
+                GetOffset(out int _, out int y, out int _);
 
                 return y;
             }
             set
             {
-                GetOffset(out int x, out int y, out int angle);
+                GetOffset(out int x, out int _, out int angle);
                 if (SetOffset(x, value, angle))
                 {
                     OnPropertyChanged("DeltaY");
@@ -195,13 +195,13 @@ namespace Delta {
         {
             get
             {
-                GetOffset(out int x, out int y, out int angle);
+                GetOffset(out int _, out int _, out int angle);
 
                 return angle;
             }
             set
             {
-                GetOffset(out int x, out int y, out int angle);
+                GetOffset(out int x, out int y, out int _);
 
                 if (SetOffset(x, y, value))
                 {
@@ -272,9 +272,9 @@ namespace Delta {
         #region Standard IDisposable Pattern
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        override protected void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+        override protected void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

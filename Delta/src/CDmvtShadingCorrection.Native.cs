@@ -20,38 +20,38 @@ namespace Delta
 
         private int GetLevel()
         {
-            return Module1.dmvtShadeCorrectionParamGetLevel(@mParam);
+            return Module1.dmvtShadeCorrectionParamGetLevel(mParam);
         }
 
         private byte GetNoise()
         {
-            return Module1.dmvtShadeCorrectionParamGetNoise(@mParam);
+            return Module1.dmvtShadeCorrectionParamGetNoise(mParam);
         }
 
         private CDMVT_FLAW_COLOR GetFlawType()
         {
-            return (CDMVT_FLAW_COLOR)Module1.dmvtShadeCorrectionParamGetFlawType(@mParam);
+            return (CDMVT_FLAW_COLOR)Module1.dmvtShadeCorrectionParamGetFlawType(mParam);
         }
 
         private CDMVT_CORRECT_MODE GetMode()
         {
-            return (CDMVT_CORRECT_MODE)Module1.dmvtShadeCorrectionParamGetMode(@mParam);
+            return (CDMVT_CORRECT_MODE)Module1.dmvtShadeCorrectionParamGetMode(mParam);
         }
 
         private DMVT_SHADE_MASK_SIZE GetMaskSize()
         {
-            return (DMVT_SHADE_MASK_SIZE)Module1.dmvtShadeCorrectionParamGetMaskSize(@mParam);
+            return (DMVT_SHADE_MASK_SIZE)Module1.dmvtShadeCorrectionParamGetMaskSize(mParam);
         }
 
         private int GetParamSerializingLen()
         {
-            return Module1.dmvtShadeCorrectionParamGetSerializingLen(@mParam);
+            return Module1.dmvtShadeCorrectionParamGetSerializingLen(mParam);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         private bool ParamDeSerializing(int len, byte[] input)
         {
-            return NativeParamBytes.DeSerializing(len, input, (n, buf) => Module1.dmvtShadeCorrectionParamDeSerializing(@mParam, n, buf));
+            return NativeParamBytes.DeSerializing(len, input, (n, buf) => Module1.dmvtShadeCorrectionParamDeSerializing(mParam, n, buf));
         }
     }
 }

@@ -21,30 +21,30 @@ namespace Delta
         [return : MarshalAs(UnmanagedType.U1)]
         private bool SetLevel(int level)
         {
-            int num;
+            int clampedLevel;
             // Level is clamped to 1..10 before it reaches the native block, so 0 is stored as 1
             // and 15 as 10; the property getter then reports the clamped value.
             if (level < 1)
             {
-                num = 1;
+                clampedLevel = 1;
             }
             else if (level > 10)
             {
-                num = 10;
+                clampedLevel = 10;
             }
             else
             {
-                num = level;
+                clampedLevel = level;
             }
             // Only a native return of 1 counts as success; anything else leaves the property
             // unchanged and raises no change notification.
-            return Module1.dmvtShadeCorrectionParamSetLevel(@mParam, num) == 1;
+            return Module1.dmvtShadeCorrectionParamSetLevel(mParam, clampedLevel) == 1;
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         private bool SetNoise(byte value)
         {
-            return Module1.dmvtShadeCorrectionParamSetNoise(@mParam, value) == 1;
+            return Module1.dmvtShadeCorrectionParamSetNoise(mParam, value) == 1;
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
@@ -52,19 +52,19 @@ namespace Delta
         {
             // The managed enum is cast straight to the native enum, so both must keep the same
             // numeric values.
-            return Module1.dmvtShadeCorrectionParamSetMode(@mParam, (en_DMVT_SHADING_CORRECT_MODE) mode) == 1;
+            return Module1.dmvtShadeCorrectionParamSetMode(mParam, (en_DMVT_SHADING_CORRECT_MODE) mode) == 1;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         private bool SetFlawType(CDMVT_FLAW_COLOR type)
         {
-            return Module1.dmvtShadeCorrectionParamSetFlawType(@mParam, (en_DMVT_FLAW_COLOR)type) == 1;
+            return Module1.dmvtShadeCorrectionParamSetFlawType(mParam, (en_DMVT_FLAW_COLOR)type) == 1;
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         private bool SetMaskSize(DMVT_SHADE_MASK_SIZE size)
         {
-            return Module1.dmvtShadeCorrectionParamSetMaskSize(@mParam, (en_DMVT_FILTER_MASK_TYPE) size) == 1;
+            return Module1.dmvtShadeCorrectionParamSetMaskSize(mParam, (en_DMVT_FILTER_MASK_TYPE) size) == 1;
         }
 
         /// <summary>
@@ -76,32 +76,31 @@ namespace Delta
         private bool ParamSerializing(byte[] output)
         {
             int paramSerializingLen = GetParamSerializingLen();
-            bool flag = false;
-            IntPtr zero = IntPtr.Zero;
+            bool result = false;
+            IntPtr buffer = IntPtr.Zero;
             if ((output != null) && (paramSerializingLen > 0))
             {
                 // Scratch buffer for the native serializer; it is released with FreeHGlobal below
                 // on every path, so it must come from the same heap.
-                IntPtr ptr2 = @Module1.wi((uint) paramSerializingLen);
-                zero = ptr2;
-                if (ptr2 != IntPtr.Zero)
+                buffer = Module1.wi((uint) paramSerializingLen);
+                if (buffer != IntPtr.Zero)
                 {
-                    sbyte* toPointer = (sbyte*) zero.ToPointer();
-                    if ((toPointer != null) && (Module1.dmvtShadeCorrectionParamSerializing(@mParam, toPointer) == 1))
+                    sbyte* bufferAddr = (sbyte*) buffer.ToPointer();
+                    if ((bufferAddr != null) && (Module1.dmvtShadeCorrectionParamSerializing(mParam, bufferAddr) == 1))
                     {
-                        flag = true;
-                        IntPtr source = new IntPtr(toPointer);
+                        result = true;
+                        IntPtr source = new IntPtr(bufferAddr);
                         // Bytes are copied only after the native call reports success, so on
                         // failure output keeps its previous contents.
                         Marshal.Copy(source, output, 0, paramSerializingLen);
                     }
                 }
             }
-            if (zero != IntPtr.Zero)
+            if (buffer != IntPtr.Zero)
             {
-                Marshal.FreeHGlobal(zero);
+                Marshal.FreeHGlobal(buffer);
             }
-            return flag;
+            return result;
         }
 
         /// <summary>
@@ -111,7 +110,7 @@ namespace Delta
         /// </summary>
         protected CDmvtShadingCorrection(SerializationInfo info, StreamingContext context)
         {
-            bool disposing = false;
+            bool success = false;
             try
             {
                 byte[] buffer = new byte[0];
@@ -124,13 +123,12 @@ namespace Delta
                 {
                     if (serializedItems == null)
                     {
-                        disposing = true;
+                        success = true;
                         return;
                     }
                     if (serializedItems.IndexOf("ParameterLen") > -1)
                     {
-                        int num = 0;
-                        int paramDataLen = (int) info.GetValue("ParameterLen", num.GetType());
+                        int paramDataLen = (int) info.GetValue("ParameterLen", typeof(int));
                         // A stored length of 0 means the parameters were not saved, so the
                         // defaults from Initialize are kept.
                         if (paramDataLen > 0)
@@ -149,26 +147,26 @@ namespace Delta
                 }
                 if (serializedItems == null)
                 {
-                    disposing = true;
+                    success = true;
                 }
                 else
                 {
                     IDisposable disposable = serializedItems as IDisposable;
                     if (disposable == null)
                     {
-                        disposing = true;
+                        success = true;
                     }
                     else
                     {
                         disposable.Dispose();
-                        disposing = true;
+                        success = true;
                     }
                 }
             }
             finally
             {
-                // disposing stays false only when an exception escaped the try block.
-                if (!disposing)
+                // success stays false only when an exception escaped the try block.
+                if (!success)
                 {
                     Dispose(true);
                 }
@@ -177,15 +175,15 @@ namespace Delta
 
         public CDmvtShadingCorrection()
         {
-            bool flag = false;
+            bool success = false;
             try
             {
                 this.Initialize();
-                flag = true;
+                success = true;
             }
             finally
             {
-                if (!flag)
+                if (!success)
                 {
                     base.Dispose(true);
                 }
@@ -301,26 +299,25 @@ namespace Delta
         public bool Execute(CDmvtImage img)
         {
             // Runs the filter on img using the current native parameter block.
-            return FilterProcess(img, GetLocateSource(), @mParam);
+            return FilterProcess(img, GetLocateSource(), mParam);
         }
 
         private void FreeParameter()
         {
-            void* ptr1 = mParam;
-            if (ptr1 != null)
+            if (mParam != null)
             {
-                Module1.dmvtShadeCorrectionParamFree(ptr1);
+                Module1.dmvtShadeCorrectionParamFree(mParam);
             }
             // Reset to null so a second Dispose does not free the block twice.
             mParam = null;
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // The native block is freed only on an explicit Dispose(true); the base dispose still
             // runs even if freeing throws.
-            if (A_0)
+            if (disposing)
             {
                 try
                 {
@@ -328,12 +325,12 @@ namespace Delta
                 }
                 finally
                 {
-                    base.Dispose(A_0);
+                    base.Dispose(disposing);
                 }
             }
             else
             {
-                base.Dispose(A_0);
+                base.Dispose(disposing);
             }
         }
     }

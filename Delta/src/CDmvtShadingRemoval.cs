@@ -29,15 +29,15 @@ namespace Delta
 
         public CDmvtShadingRemoval()
         {
-            bool flag = false;
+            bool success = false;
             try
             {
                 this.Initialize();
-                flag = true;
+                success = true;
             }
             finally
             {
-                if (!flag)
+                if (!success)
                 {
                     base.Dispose(true);
                 }
@@ -50,7 +50,7 @@ namespace Delta
         /// </summary>
         protected CDmvtShadingRemoval(SerializationInfo info, StreamingContext context)
         {
-            bool disposing = false;
+            bool success = false;
             try
             {
                 List<string> serializedItems = CloneSerializeInfo(info);
@@ -59,53 +59,45 @@ namespace Delta
                 {
                     if (serializedItems == null)
                     {
-                        disposing = true;
+                        success = true;
                         return;
                     }
-                    int num;
                     if (serializedItems.IndexOf("Mode") > -1)
                     {
-                        num = this.mMode;
-                        this.mMode = (int)info.GetValue("Mode", num.GetType());
+                        this.mMode = (int)info.GetValue("Mode", typeof(int));
                     }
-                    int num2;
                     if (serializedItems.IndexOf("Gain") > -1)
                     {
-                        num2 = this.mGain;
-                        this.mGain = (int)info.GetValue("Gain", num2.GetType());
+                        this.mGain = (int)info.GetValue("Gain", typeof(int));
                     }
-                    int num3;
                     if (serializedItems.IndexOf("FlawType") > -1)
                     {
-                        num3 = this.mFlawType;
-                        this.mFlawType = (int)info.GetValue("FlawType", num3.GetType());
+                        this.mFlawType = (int)info.GetValue("FlawType", typeof(int));
                     }
-                    byte b;
                     if (serializedItems.IndexOf("Noise") > -1)
                     {
-                        b = this.mNoise;
-                        this.mNoise = (byte)info.GetValue("Noise", b.GetType());
+                        this.mNoise = (byte)info.GetValue("Noise", typeof(byte));
                     }
                     DeSerializeAlgoBaseData(info, context);
                 }
                 if (serializedItems == null)
                 {
-                    disposing = true;
+                    success = true;
                     return;
                 }
                 IDisposable disposable = serializedItems as IDisposable;
                 if (disposable == null)
                 {
-                    disposing = true;
+                    success = true;
                     return;
                 }
                 disposable.Dispose();
-                disposing = true;
+                success = true;
             }
             finally
             {
                 // Disposes the object only when the constructor body exited by an exception.
-                if (!disposing)
+                if (!success)
                 {
                     Dispose(true);
                 }
@@ -200,9 +192,9 @@ namespace Delta
         }
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+        protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {
@@ -210,12 +202,12 @@ namespace Delta
                 }
                 finally
                 {
-                    base.Dispose(A_0);
+                    base.Dispose(disposing);
                 }
             }
             else
             {
-                base.Dispose(A_0);
+                base.Dispose(disposing);
             }
         }
     }
