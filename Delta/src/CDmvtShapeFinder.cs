@@ -51,10 +51,10 @@ namespace Delta
 						disposable_obj.Dispose();
 					} 
 				}
-				IDisposable obj = mRegOutput as IDisposable;
-				if (obj != null)
+				IDisposable disposable_list = mRegOutput as IDisposable;
+				if (disposable_list != null)
 				{
-					obj.Dispose();
+					disposable_list.Dispose();
 				}               
 			}
 			mRegOutput = null;
@@ -585,8 +585,8 @@ RET_LABEL:
 				if (Module1.dmvtRSFParamSerializing(mParam, pointer) == 1)
 				{
 					ft = true;
-					IntPtr len_bin = new IntPtr((void*)pointer);
-					System.Runtime.InteropServices.Marshal.Copy(len_bin, output, 0, len);
+					IntPtr source = new IntPtr(pointer);
+					System.Runtime.InteropServices.Marshal.Copy(source, output, 0, len);
 					goto RET_CLEAN;
 				}
 				else
@@ -1028,9 +1028,9 @@ RET_CLEAN:
 				Boolean enable = false;
 				float x = 0.0f;
 				float y = 0.0f;
-				if (this.GetRotateCenter(ref enable,ref y,ref x))
+				if (this.GetRotateCenter(ref enable,ref x,ref y))
 				{
-					if (this.SetRotateCenter(enable,value,x))
+					if (this.SetRotateCenter(enable,value,y))
 					{
 						this.OnPropertyChanged("RotateCx");
 					}
@@ -1065,8 +1065,8 @@ RET_CLEAN:
 				Boolean enable = false;
 				float x = 0.0f;
 				float y = 0.0f;
-				this.GetRotateCenter(ref enable, ref y, ref x);
-				return x;
+				this.GetRotateCenter(ref enable, ref x, ref y);
+				return y;
 			}
 		}
 		public Boolean RotateCen
@@ -1438,7 +1438,7 @@ RET_CLEAN:
 		/// Every handle is set to null after it is freed, so a second call frees nothing twice. The
 		/// model is also marked invalid.
 		/// </summary>
-		private unsafe void Dispose2()
+		private unsafe void FreeHandles()
 		{
 			void* my_handle;
 			//release bbox
@@ -1498,7 +1498,7 @@ RET_CLEAN:
 			{
 				try
 				{
-					Dispose2();
+					FreeHandles();
 				}
 				finally
 				{

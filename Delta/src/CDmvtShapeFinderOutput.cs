@@ -158,13 +158,13 @@ namespace Delta
         private bool mExist;
 
         /// <summary>
-        /// flag is marshalled as a one-byte bool to match the native side and is stored as Exist.
+        /// exist is marshalled as a one-byte bool to match the native side and is stored as Exist.
         /// </summary>
-        public CDmvtContourInfo(int x, int y, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool flag)
+        public CDmvtContourInfo(int x, int y, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool exist)
         {
             this.mPosX = x;
             this.mPosY = y;
-            this.mExist = flag;
+            this.mExist = exist;
         }
 
         public CDmvtContourInfo()

@@ -25,7 +25,7 @@ namespace Delta
 
 		unsafe private bool SetBBox(short x, short y, short w, short h)
 		{
-			return (Module1.dmvtBBoxSet(mBbox, x, y, w, h) == 1 ? true : false);
+			return (Module1.dmvtBBoxSet(mBbox, x, y, w, h) == 1);
 		}
 
 		unsafe private int GetParamSerializingLen()
@@ -42,7 +42,7 @@ namespace Delta
 
 			fixed (byte* buf = input)
 			{
-				return (Module1.dmvtShapeSorterParamDeSerializing(mParam, len, (sbyte*)buf) == 1 ? true : false);
+				return (Module1.dmvtShapeSorterParamDeSerializing(mParam, len, (sbyte*)buf) == 1);
 			}
 		}
 
@@ -62,7 +62,7 @@ namespace Delta
 
 			fixed (byte* buf = output)
 			{
-				return (Module1.dmvtShapeSorterModelSerializing(mModel, (sbyte*)buf) == 1 ? true : false);
+				return (Module1.dmvtShapeSorterModelSerializing(mModel, (sbyte*)buf) == 1);
 			}
 		}
 
@@ -109,7 +109,7 @@ namespace Delta
 				mModel = Module1.dmvtShapeSorterModelCreate();
 			}
 
-			return (Module1.dmvtShapeSorterModelModify(mModel, idx, (int)task, (finder != null) ? finder.GetModelPtr() : null) == 1 ? true : false);
+			return (Module1.dmvtShapeSorterModelModify(mModel, idx, (int)task, (finder != null) ? finder.GetModelPtr() : null) == 1);
 		}
 
 		/// <summary>
@@ -117,7 +117,7 @@ namespace Delta
 		/// </summary>
 		unsafe private bool Execute(CDmvtImage gray, CDmvtImage mask)
 		{
-			return (Module1.dmvtRunShapeSorter(gray.GetHandle(), mask.GetHandle(), mBbox, mParam, mModel, mOutput) == 1 ? true : false);
+			return (Module1.dmvtRunShapeSorter(gray.GetHandle(), mask.GetHandle(), mBbox, mParam, mModel, mOutput) == 1);
 		}
 
 		unsafe public int GetElemNum()

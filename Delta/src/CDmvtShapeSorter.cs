@@ -151,11 +151,9 @@ namespace Delta
 
 		unsafe private void ReleaseModel()
 		{
-			void* _Param = mModel;
-
-			if (_Param != null)
+			if (mModel != null)
 			{ 
-				Module1.dmvtShapeSorterModelFree(_Param);
+				Module1.dmvtShapeSorterModelFree(mModel);
 			}
 
 			mModel = null;
@@ -163,7 +161,7 @@ namespace Delta
 
 		unsafe private bool ParamDelete(int idx)
 		{
-			return (Module1.dmvtShapeSorterParamDelete(idx, mParam) == 1 ? true : false);
+			return (Module1.dmvtShapeSorterParamDelete(idx, mParam) == 1);
 		}
 
 		private void ReleaseRegisterResult()
@@ -174,19 +172,19 @@ namespace Delta
 
 				for (i=0; i<mShapeFinderList.Count; i++)
 				{  
-					IDisposable obj = mShapeFinderList[i] as IDisposable;
+					IDisposable disposable = mShapeFinderList[i] as IDisposable;
 
-					if (obj != null)
+					if (disposable != null)
 					{ 
-						obj.Dispose();
+						disposable.Dispose();
 					}
 				}
 
-				IDisposable obj2 = mShapeFinderList as IDisposable;
+				IDisposable disposableList = mShapeFinderList as IDisposable;
 
-				if (obj2 != null)
+				if (disposableList != null)
 				{ 
-					obj2.Dispose();
+					disposableList.Dispose();
 				}
 			}
 
@@ -199,7 +197,7 @@ namespace Delta
 			BinaryReader binaryReader;
 			Byte[]  data = null;
 
-			if (File.Exists(name) == true)
+			if (File.Exists(name))
 			{ 
 				fileStream = new FileStream(name, FileMode.Open, FileAccess.Read);
 				binaryReader = new BinaryReader(fileStream);
@@ -261,9 +259,9 @@ namespace Delta
 		{
 			FileStream fileStream = new FileStream(name, FileMode.Open);
 			BinaryFormatter binaryFormatter = new BinaryFormatter();
-			CDmvtShapeFinder _dll = (CDmvtShapeFinder)binaryFormatter.Deserialize(fileStream);
+			CDmvtShapeFinder finder = (CDmvtShapeFinder)binaryFormatter.Deserialize(fileStream);
 			fileStream.Close();
-			return _dll;
+			return finder;
 		}
 
 		public bool Execute(CDmvtImage gray, CDmvtRigidTrans cx, CDmvtRigidTrans cy, CDmvtRigidTrans dx, CDmvtRigidTrans dy, CDmvtRigidTrans dtheta)
@@ -325,16 +323,16 @@ namespace Delta
 				mTrans.SetRefSource(DMVT_REF_MODE.DIFFERENCE_SRC, _dx, _dy, _dth, _cx, _cy);
 				mask = GetMaskHandle(gray, mTrans);
 
-				if (GetBBox(mTrans, ref _col, ref _w, ref _h, ref _row) == true)
+				if (GetBBox(mTrans, ref _col, ref _row, ref _w, ref _h))
 				{
-					_ret = SetBBox((short)_col, (short)_w, (short)_h, (short)_row);
+					_ret = SetBBox((short)_col, (short)_row, (short)_w, (short)_h);
 				}
 				else
 				{
 					_ret = false;
 				}
 
-				if ((mask != null) && (_ret == true))
+				if ((mask != null) && (_ret))
 				{
 					roiList = GetSearchRoiHandle();
 				}
@@ -343,7 +341,7 @@ namespace Delta
 					_ret = false;
 				}
 
-				if ((roiList != null) && (_ret == true))
+				if ((roiList != null) && (_ret))
 				{
 					if (roiList.Count > 0)
 					{
@@ -396,16 +394,16 @@ namespace Delta
 
 					mask = GetMaskHandle(gray, _trans);
 
-					if (GetBBox(_trans, ref _col, ref _w, ref _h, ref _row) == true)
+					if (GetBBox(_trans, ref _col, ref _row, ref _w, ref _h))
 					{
-						_ret = SetBBox((short)_col, (short)_w, (short)_h, (short)_row);
+						_ret = SetBBox((short)_col, (short)_row, (short)_w, (short)_h);
 					}
 					else
 					{
 						_ret = false;
 					}
 
-					if ((mask != null) && (_ret == true))
+					if ((mask != null) && (_ret))
 					{
 						roiList = GetSearchRoiHandle();
 					}
@@ -414,7 +412,7 @@ namespace Delta
 						_ret = false;
 					}
 
-					if ((roiList != null) && (_ret == true))
+					if ((roiList != null) && (_ret))
 					{
 						if (roiList.Count > 0)
 						{
@@ -438,16 +436,14 @@ namespace Delta
 			sbyte* pDest;
 			System.IntPtr buf;
 			int size = GetParamSerializingLen();
-			IntPtr pDataString;
 			bool ret = false;
 			buf = System.IntPtr.Zero;
 
 			if ((output != null) && (size > 0))
 			{ 
-				pDataString = (IntPtr)Module1.wi((uint)size);
-				buf = (System.IntPtr)pDataString;
+				buf = Module1.wi((uint)size);
 
-				if (pDataString != System.IntPtr.Zero)
+				if (buf != System.IntPtr.Zero)
 				{ 
 					pDest = (sbyte*)buf.ToPointer();
 
@@ -473,14 +469,14 @@ namespace Delta
 
 		unsafe private bool SetSortCriteria(CDMVT_SHAPE_SORTING_CRITERIA type)
 		{
-			return (Module1.dmvtShapeSorterParamSetSortCriteria(mParam, (en_DMVT_RSF_SORTING_CRITERIA)type) == 1 ? true : false);
+			return (Module1.dmvtShapeSorterParamSetSortCriteria(mParam, (en_DMVT_RSF_SORTING_CRITERIA)type) == 1);
 		}
 
-		private void SerializingShapeFinderClass(CDmvtShapeFinder dll, string name)
+		private void SerializingShapeFinderClass(CDmvtShapeFinder finder, string name)
 		{
 			FileStream fileStream = new FileStream(name, FileMode.Create);
 			BinaryFormatter binaryFormatter = new BinaryFormatter();
-			binaryFormatter.Serialize(fileStream, dll);
+			binaryFormatter.Serialize(fileStream, finder);
 			fileStream.Flush();
 			fileStream.Close();
 			fileStream.Dispose();
@@ -628,11 +624,11 @@ namespace Delta
 
 				if (SerializeMemberList != null)
 				{ 
-					IDisposable obj = SerializeMemberList as IDisposable;
+					IDisposable disposable = SerializeMemberList as IDisposable;
 
-					if (obj != null)
+					if (disposable != null)
 					{ 
-						obj.Dispose();
+						disposable.Dispose();
 					}
 				}
 
@@ -651,7 +647,7 @@ namespace Delta
 		{
 			get
 			{
-				if ((ModelIsValid == true) && (this.PrepareExecuteIsReady() == true))
+				if ((ModelIsValid) && (this.PrepareExecuteIsReady()))
 				{
 					return true;
 				}
@@ -666,16 +662,16 @@ namespace Delta
 		{ 
 			get
 			{ 
-				int i, _num;
+				int i, _count;
 				CDmvtShapeFinder objShapeFinder;
 
 				if (mShapeFinderList != null)
 				{ 
-					_num = mShapeFinderList.Count;
+					_count = mShapeFinderList.Count;
 
-					if (_num > 0)
+					if (_count > 0)
 					{
-						for (i=0; i<_num; i++)
+						for (i=0; i<_count; i++)
 						{
 							objShapeFinder = GetShapeFinder(i);
 
@@ -773,7 +769,7 @@ namespace Delta
 			get { return (Delta.CDMVT_SHAPE_SORTING_CRITERIA)GetSortCriteria(); }
 			set
 			{
-				if (SetSortCriteria(value) == true)
+				if (SetSortCriteria(value))
 				{
 					OnPropertyChanged("SortType");
 				}
@@ -830,9 +826,9 @@ namespace Delta
 			{
 				for (i=0; i<numOfShapeFinder; i++)
 				{
-					if (ParamAdd(GetShapeFinder(i)) == true)
+					if (ParamAdd(GetShapeFinder(i)))
 					{
-						if (ModifyModel(j, CDMVT_ALGO_RSF_SORT_TASK_TYPE.ADD, GetShapeFinder(i)) == true)
+						if (ModifyModel(j, CDMVT_ALGO_RSF_SORT_TASK_TYPE.ADD, GetShapeFinder(i)))
 						{
 							j++;
 						}
@@ -972,9 +968,9 @@ namespace Delta
 		}
 
 		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{
