@@ -893,10 +893,9 @@ RET_CLEAN:
 				// Zero or negative counts are raised to 1, so at least one target is always
 				// searched for.
 				int target_cnt = ((value <= 0) ? 1 : value);
-				void* handle = mParam;
-				if (handle != (void*)0)
+				if (mParam != (void*)0)
 				{
-					Module1.dmvtRSFParamSetTargetCnt(handle, target_cnt);
+					Module1.dmvtRSFParamSetTargetCnt(mParam, target_cnt);
 					this.OnPropertyChanged("TargetCnt");
 				}
 			}
@@ -926,12 +925,11 @@ RET_CLEAN:
 			set
 			{
 				int policy_val = (value ? 1 : 0);
-				void* handle = mParam;
 				// Nothing is set and no change is raised while the native parameter handle is
 				// absent.
-				if (handle != (void*)0)
+				if (mParam != (void*)0)
 				{
-					Module1.dmvtRSFParamSetPolarity(handle, policy_val);
+					Module1.dmvtRSFParamSetPolarity(mParam, policy_val);
                     OnPropertyChanged("IgnorePolarity");
 				}
 			}
@@ -1440,47 +1438,40 @@ RET_CLEAN:
 		/// </summary>
 		private unsafe void FreeHandles()
 		{
-			void* my_handle;
 			//release bbox
-			my_handle = this.mBbox;
-			if (my_handle != (void*)0)
+			if (this.mBbox != (void*)0)
 			{
-				Module1.dmvtBBoxFree(my_handle);
+				Module1.dmvtBBoxFree(this.mBbox);
 				this.mBbox = (void*)0;
 			}
 			//release model parameter
-			my_handle = this.mParam;
-			if (my_handle != (void*)0)
+			if (this.mParam != (void*)0)
 			{
-				Module1.dmvtRSFParamFree(my_handle);
+				Module1.dmvtRSFParamFree(this.mParam);
 				mParam = (void*)0;
 			}
 			//release model
-			my_handle = this.mModel;
-			if (my_handle != (void*)0)
+			if (this.mModel != (void*)0)
 			{
-				Module1.dmvtRSFModelFree(my_handle);
+				Module1.dmvtRSFModelFree(this.mModel);
 				this.mModel = (void*)0;
 			}
 			//release tmp trans
-			CDmvtRigidTrans my_trans = this.mTrans;
-			if (my_trans != null)
+			if (this.mTrans != null)
 			{
-				my_trans.Dispose();
+				this.mTrans.Dispose();
 				this.mTrans = null;
 			}
 			//release output 
-			my_handle = this.mOutput;
-			if (my_handle != (void*)0)
+			if (this.mOutput != (void*)0)
 			{
-				Module1.dmvtRSFOutputFree(my_handle);
+				Module1.dmvtRSFOutputFree(this.mOutput);
 				this.mOutput = (void*)0;
 			}
 			//release contour inspection output 
-			my_handle = this.mContourInspectionOutput;
-			if (my_handle != (void*)0)
+			if (this.mContourInspectionOutput != (void*)0)
 			{
-				Module1.dmvtRSFContourInspectionFreeOutput(my_handle);
+				Module1.dmvtRSFContourInspectionFreeOutput(this.mContourInspectionOutput);
 				this.mContourInspectionOutput = (void*)0;
 			}
             

@@ -929,37 +929,27 @@ namespace Delta
 
 		unsafe private void ReleaseAllResource()
 		{
-			void* data;
-			CDmvtRigidTrans inst;
-			data = mBbox;
-
-			if (data != null)
+			if (mBbox != null)
 			{
-				Module1.dmvtBBoxFree(data);
+				Module1.dmvtBBoxFree(mBbox);
 				mBbox = null;
 			}
 
-			data = mParam;
-
-			if (data != null)
+			if (mParam != null)
 			{ 
-				Module1.dmvtShapeSorterParamFree(data);
+				Module1.dmvtShapeSorterParamFree(mParam);
 				mParam = null;
 			}
 
-			inst = mTrans;
-
-			if (inst != null)
+			if (mTrans != null)
 			{ 
-				inst.Dispose();
+				mTrans.Dispose();
 				mTrans = null;
 			}
 
-			data = mOutput;
-
-			if (data != null)
+			if (mOutput != null)
 			{ 
-				Module1.dmvtShapeSorterOutputFree(data);
+				Module1.dmvtShapeSorterOutputFree(mOutput);
 				mOutput = null;
 			}
 

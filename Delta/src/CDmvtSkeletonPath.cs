@@ -24,16 +24,14 @@ namespace Delta
 			System.IntPtr buf;
 			int size = GetParamSerializingLen();
 
-			IntPtr pDataString;
 			bool ret = false;
 			buf = System.IntPtr.Zero;
 
 			if ((output != null) && (size > 0))
 			{ 
-				pDataString = (IntPtr)Module1.wi((uint)size);
-				buf = (System.IntPtr)pDataString;
+				buf = Module1.wi((uint)size);
 
-				if (pDataString != System.IntPtr.Zero)
+				if (buf != System.IntPtr.Zero)
 				{ 
 					pDest = (sbyte*)buf.ToPointer();
 
@@ -85,8 +83,8 @@ namespace Delta
 			{ 
 				List<string>  SerializeMemberList;
 				Byte[] result;
-				System.IDisposable obj;
-				int paraMeterSize;
+				System.IDisposable disposable;
+				int parameterSize;
 				Byte[] d = new Byte[0];
 				result = null;
 
@@ -100,9 +98,9 @@ namespace Delta
 					{
 						if (SerializeMemberList.IndexOf("ParameterLen") > -1)
 						{
-							paraMeterSize = (int)info.GetValue("ParameterLen", 0.GetType());
+							parameterSize = (int)info.GetValue("ParameterLen", 0.GetType());
 
-							if (paraMeterSize > 0)
+							if (parameterSize > 0)
 							{
 								if (SerializeMemberList.IndexOf("Parameters") > -1)
 								{
@@ -111,7 +109,7 @@ namespace Delta
 
 								if (result != null)
 								{ 
-									ParamDeSerializing(paraMeterSize, result);
+									ParamDeSerializing(parameterSize, result);
 								}
 							}
 						}
@@ -122,11 +120,11 @@ namespace Delta
 
 				if (SerializeMemberList != null)
 				{ 
-					obj = SerializeMemberList as System.IDisposable;
+					disposable = SerializeMemberList as System.IDisposable;
 
-					if (obj != null)
+					if (disposable != null)
 					{ 
-						obj.Dispose();
+						disposable.Dispose();
 					}
 				}
 
@@ -195,29 +193,25 @@ namespace Delta
 
 		unsafe private void ReleaseAllResource()
 		{
-			void* data;
-			data = mParam;
-
-			if (data != null)
+			if (mParam != null)
 			{ 
-				Module1.dmvtSkeletonPathParamFree(data);
+				Module1.dmvtSkeletonPathParamFree(mParam);
 			}
 
 			mParam = null;
-			data = mOutput;
 
-			if (data != null)
+			if (mOutput != null)
 			{ 
-				Module1.dmvtSkeletonPathOutputFree(data);
+				Module1.dmvtSkeletonPathOutputFree(mOutput);
 			}
 
 			mOutput = null;
 		}
 
 		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{

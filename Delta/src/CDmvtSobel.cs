@@ -17,13 +17,13 @@ namespace Delta
 		
 		unsafe private bool SetScanDir(DMVT_SOBEL_SCAN_DIR dir)
 		{
-			return (Module1.dmvtSobelParamSetScanDir(mParam, (en_DMVT_FILTER_SCAN_DIR)dir) == 1 ? true : false);
+			return (Module1.dmvtSobelParamSetScanDir(mParam, (en_DMVT_FILTER_SCAN_DIR)dir) == 1);
 		}
 
 		
 		unsafe private bool SetMaskSize(DMVT_SOBEL_MASK_SIZE type)
 		{
-			return (Module1.dmvtSobelParamSetMaskType(mParam, (en_DMVT_FILTER_MASK_TYPE)type) == 1 ? true : false);
+			return (Module1.dmvtSobelParamSetMaskType(mParam, (en_DMVT_FILTER_MASK_TYPE)type) == 1);
 		}
 
 		unsafe private bool ParamSerializing(Byte[] output)
@@ -32,16 +32,14 @@ namespace Delta
 			System.IntPtr buf;
 			int size = GetParamSerializingLen();
 
-			IntPtr pDataString;
 			bool ret = false;
 			buf = System.IntPtr.Zero;
 
 			if ((output != null) && (size > 0))
 			{ 
-				pDataString = (IntPtr)Module1.wi((uint)size);
-				buf = (System.IntPtr)pDataString;
+				buf = Module1.wi((uint)size);
 							
-				if (pDataString != System.IntPtr.Zero)
+				if (buf != System.IntPtr.Zero)
 				{ 
 					pDest = (sbyte*)buf.ToPointer();
 
@@ -93,8 +91,8 @@ namespace Delta
 			{ 
 				List<string>  SerializeMemberList;
 				Byte[] result;
-				System.IDisposable obj;
-				int paraMeterSize;
+				System.IDisposable disposable;
+				int parameterSize;
 				Byte[] d = new Byte[0];
 				result = null;
 
@@ -108,9 +106,9 @@ namespace Delta
 					{
 						if (SerializeMemberList.IndexOf("ParameterLen") > -1)
 						{
-							paraMeterSize = (int)info.GetValue("ParameterLen", 0.GetType());
+							parameterSize = (int)info.GetValue("ParameterLen", 0.GetType());
 
-							if (paraMeterSize > 0)
+							if (parameterSize > 0)
 							{
 								if (SerializeMemberList.IndexOf("Parameters") > -1)
 								{
@@ -119,7 +117,7 @@ namespace Delta
 
 								if (result != null)
 								{
-									ParamDeSerializing(paraMeterSize, result);
+									ParamDeSerializing(parameterSize, result);
 								}
 							}
 						}
@@ -130,11 +128,11 @@ namespace Delta
 
 				if (SerializeMemberList != null)
 				{ 
-					obj = SerializeMemberList as System.IDisposable;
+					disposable = SerializeMemberList as System.IDisposable;
 
-					if (obj != null)
+					if (disposable != null)
 					{ 
-						obj.Dispose();
+						disposable.Dispose();
 					}
 				}
 
@@ -154,7 +152,7 @@ namespace Delta
 			get { return (Delta.DMVT_SOBEL_SCAN_DIR)GetScanDir(); }
 			set
 			{
-				if (SetScanDir(value) == true)
+				if (SetScanDir(value))
 				{
 					OnPropertyChanged("ScanDir");
 				}
@@ -166,7 +164,7 @@ namespace Delta
 			get { return (Delta.DMVT_SOBEL_MASK_SIZE)GetMaskSize(); }
 			set
 			{
-				if (SetMaskSize(value) == true)
+				if (SetMaskSize(value))
 				{
 					OnPropertyChanged("MaskSize");
 				}
@@ -212,21 +210,18 @@ namespace Delta
 
 		unsafe private void FinalRelease()
 		{
-			void* data;
-			data = mParam;
-
-			if (data != null)
+			if (mParam != null)
 			{ 
-				Module1.dmvtSobelParamFree(data);
+				Module1.dmvtSobelParamFree(mParam);
 			}
 
 			mParam = null;
 		}
 
 		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{
