@@ -82,9 +82,9 @@ namespace Delta
             {
                 switch(mType)
                 {
-                    case (int)0:
+                    case 0:
                         return CDMVT_LINE_EQUATION.X_EQUAL_AY_ADD_B;
-                    case (int)1:
+                    case 1:
                         return CDMVT_LINE_EQUATION.Y_EQUAL_AX_ADD_B;
                     default:
                         return CDMVT_LINE_EQUATION.FAILURE;

@@ -67,19 +67,19 @@ namespace Delta
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        private unsafe bool GetFirstPeakParam(out CDMVT_SPRING_IGNORE_POS dir, out ushort num)
+        private unsafe bool GetFirstPeakParam(out CDMVT_SPRING_IGNORE_POS dir, out ushort count)
         {
             en_DMVT_SPRING_PEAK_IGNORE_DIR pos;
-            bool ok = Module1.dmvtSpringInspectionParamGetFirstPeak(mParam, out pos, out num) == 1;
+            bool ok = Module1.dmvtSpringInspectionParamGetFirstPeak(mParam, out pos, out count) == 1;
             dir = (CDMVT_SPRING_IGNORE_POS)pos;
             return ok;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        private unsafe bool GetSecondPeakParam(out CDMVT_SPRING_IGNORE_POS dir, out ushort num)
+        private unsafe bool GetSecondPeakParam(out CDMVT_SPRING_IGNORE_POS dir, out ushort count)
         {
             en_DMVT_SPRING_PEAK_IGNORE_DIR pos;
-            bool ok = Module1.dmvtSpringInspectionParamGetSecondPeak(mParam, out pos, out num) == 1;
+            bool ok = Module1.dmvtSpringInspectionParamGetSecondPeak(mParam, out pos, out count) == 1;
             dir = (CDMVT_SPRING_IGNORE_POS)pos;
             return ok;
         }
@@ -100,14 +100,14 @@ namespace Delta
 
         private unsafe List<T> GetElem<T>(int kind, Func<float[], T> make)
         {
-            int num = Module1.dmvtSpringInspectionOutputGetNum(mOutput, kind);
-            if (num <= 0)
+            int count = Module1.dmvtSpringInspectionOutputGetNum(mOutput, kind);
+            if (count <= 0)
                 return null;
             List<T> list = new List<T>();
             float[] values = new float[10];
             fixed (float* p = values)
             {
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < count; i++)
                 {
                     Module1.dmvtSpringInspectionOutputGetElem(mOutput, kind, i, p);
                     list.Add(make(values));

@@ -40,22 +40,22 @@ namespace Delta
             get
             {
                 CDMVT_SPRING_IGNORE_POS dir = CDMVT_SPRING_IGNORE_POS.Start;
-                ushort num = 0;
+                ushort count = 0;
 
-                GetFirstPeakParam(out dir, out num);
+                GetFirstPeakParam(out dir, out count);
                 return dir;
             }
             set
             {
                 CDMVT_SPRING_IGNORE_POS dir = CDMVT_SPRING_IGNORE_POS.Start;
-                ushort num = 0;
+                ushort count = 0;
 
                 // The native setter takes position and count together, so the stored count is read
                 // back first and passed unchanged. Otherwise changing the position would overwrite
                 // the count.
-                GetFirstPeakParam(out dir, out num);
+                GetFirstPeakParam(out dir, out count);
                 dir = value;
-                if (SetFirstPeakParam(value, num))
+                if (SetFirstPeakParam(value, count))
                     OnPropertyChanged("FirstPeakIgnorePos");
             }
         }
@@ -63,20 +63,20 @@ namespace Delta
         {
             get
             {
-                ushort num = 0;
+                ushort count = 0;
                 CDMVT_SPRING_IGNORE_POS dir = CDMVT_SPRING_IGNORE_POS.Start;
-                GetFirstPeakParam(out dir, out num);
-                return num;
+                GetFirstPeakParam(out dir, out count);
+                return count;
             }
             set
             {
                 CDMVT_SPRING_IGNORE_POS dir = CDMVT_SPRING_IGNORE_POS.Start;
-                ushort num = 0;
+                ushort count = 0;
 
                 // Reads the stored position so it is written back unchanged when only the count
                 // changes.
-                GetFirstPeakParam(out dir, out num);
-                num = value;
+                GetFirstPeakParam(out dir, out count);
+                count = value;
                 if (SetFirstPeakParam(dir, value))
                     OnPropertyChanged("FirstPeakIgnoreNum");
             }
@@ -86,20 +86,20 @@ namespace Delta
             get
             {
                 CDMVT_SPRING_IGNORE_POS dir = CDMVT_SPRING_IGNORE_POS.Start;
-                ushort num = 0;
+                ushort count = 0;
 
-                GetSecondPeakParam(out dir, out num);
+                GetSecondPeakParam(out dir, out count);
                 return dir;
             }
             set
             {
                 CDMVT_SPRING_IGNORE_POS dir = CDMVT_SPRING_IGNORE_POS.Start;
-                ushort num = 0;
+                ushort count = 0;
                 // Same read-back as for the first peak: the stored count is kept when only the
                 // position changes.
-                GetSecondPeakParam(out dir, out num);
+                GetSecondPeakParam(out dir, out count);
                 dir = value;
-                if (SetSecondPeakParam(value, num))
+                if (SetSecondPeakParam(value, count))
                     OnPropertyChanged("SecondPeakIgnorePos");
             }
         }
@@ -107,18 +107,18 @@ namespace Delta
         {
             get
             {
-                ushort num = 0;
+                ushort count = 0;
                 CDMVT_SPRING_IGNORE_POS dir = CDMVT_SPRING_IGNORE_POS.Start;
-                GetSecondPeakParam(out dir, out num);
-                return num;
+                GetSecondPeakParam(out dir, out count);
+                return count;
             }
             set
             {
                 CDMVT_SPRING_IGNORE_POS dir = CDMVT_SPRING_IGNORE_POS.Start;
-                ushort num = 0;
+                ushort count = 0;
                 // The stored position is kept when only the second-peak count changes.
-                GetSecondPeakParam(out dir, out num);
-                num = value;
+                GetSecondPeakParam(out dir, out count);
+                count = value;
                 if (SetSecondPeakParam(dir, value))
                     OnPropertyChanged("SecondPeakIgnoreNum");
             }
@@ -132,7 +132,6 @@ namespace Delta
             sbyte* pMemory;
             IntPtr pMem;
             int len = GetParamSerializingLen();
-            IntPtr ptr;
 
             Boolean bRet = false;
             pMem = IntPtr.Zero;
@@ -141,17 +140,16 @@ namespace Delta
             // hold at least len bytes, since len bytes are copied into it.
             if (output != null && len > 0)
             {
-                ptr = Module1.wi((uint)len);
-                pMem = ptr;
-                if (ptr != IntPtr.Zero)
+                pMem = Module1.wi((uint)len);
+                if (pMem != IntPtr.Zero)
                 {
                     pMemory = (sbyte*)pMem.ToPointer();
                     if ((pMemory != null) && Module1.dmvtSpringInspectionParamSerializing(mParam, pMemory) == 1)
                     {
 
                         bRet = true;
-                        IntPtr dest = new IntPtr((void*)pMemory);
-                        Marshal.Copy(dest, output, 0, len);
+                        IntPtr source = new IntPtr(pMemory);
+                        Marshal.Copy(source, output, 0, len);
                     }
                 }
             }
@@ -163,14 +161,14 @@ namespace Delta
             return bRet;
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        private unsafe Boolean SetFirstPeakParam(CDMVT_SPRING_IGNORE_POS dir, ushort num)
+        private unsafe Boolean SetFirstPeakParam(CDMVT_SPRING_IGNORE_POS dir, ushort count)
         {
-            return Module1.dmvtSpringInspectionParamSetFirstPeak(mParam, (en_DMVT_SPRING_PEAK_IGNORE_DIR)dir, num) == 1;
+            return Module1.dmvtSpringInspectionParamSetFirstPeak(mParam, (en_DMVT_SPRING_PEAK_IGNORE_DIR)dir, count) == 1;
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        private unsafe Boolean SetSecondPeakParam(CDMVT_SPRING_IGNORE_POS dir, ushort num)
+        private unsafe Boolean SetSecondPeakParam(CDMVT_SPRING_IGNORE_POS dir, ushort count)
         {
-            return Module1.dmvtSpringInspectionParamSetSecondPeak(mParam, (en_DMVT_SPRING_PEAK_IGNORE_DIR)dir, num) == 1;
+            return Module1.dmvtSpringInspectionParamSetSecondPeak(mParam, (en_DMVT_SPRING_PEAK_IGNORE_DIR)dir, count) == 1;
         }
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
         {
@@ -202,16 +200,14 @@ namespace Delta
         /// </summary>
         private unsafe void ExplicitDispose()
         {
-            void* mParam = this.mParam;
-            if (mParam != null)
+            if (this.mParam != null)
             {
-                Module1.dmvtSpringInspectionParamFree(mParam);
+                Module1.dmvtSpringInspectionParamFree(this.mParam);
             }
             this.mParam = null;
-            void* mOutput = this.mOutput;
-            if (mOutput != null)
+            if (this.mOutput != null)
             {
-                Module1.dmvtSpringInspectionOutputFree(mOutput);
+                Module1.dmvtSpringInspectionOutputFree(this.mOutput);
             }
             this.mOutput = null;
         }
