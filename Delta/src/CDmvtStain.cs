@@ -45,7 +45,7 @@ namespace Delta
 
         private unsafe bool SetScanType(DMVT_ALGO_STAIN_SCAN_TYPE type)
         {
-            return Module1.dmvtStainParamSetScanType(mParam, (en_DMVT_ALGO_STAIN_SCAN_TYPE)(int)type) == 1;
+            return Module1.dmvtStainParamSetScanType(mParam, (en_DMVT_ALGO_STAIN_SCAN_TYPE)type) == 1;
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace Delta
         {
             unsafe
             {
-                sbyte* buf = (sbyte*)0;
+                sbyte* buf = null;
 
                 Int32 length = GetParamSerializingLen();
                 IntPtr mem = IntPtr.Zero;
@@ -75,8 +75,8 @@ namespace Delta
                                 if (Module1.dmvtStainParamSerializing(mParam, buf) == 1)
                                 {
                                     result = true;
-                                    IntPtr cp = new IntPtr(buf);
-                                    Marshal.Copy(cp, output, 0, length);
+                                    IntPtr source = new IntPtr(buf);
+                                    Marshal.Copy(source, output, 0, length);
                                 }
                             }
                         }
@@ -94,7 +94,7 @@ namespace Delta
 
         private unsafe bool SetSortCriteria(DMVT_ALGO_STAIN_SORTING_CRITERIA type)
         {
-            return Module1.dmvtStainParamSetSortCriteria(mParam, (en_DMVT_ALGO_STAIN_SORTING_CRITERIA)(int)type) == 1;
+            return Module1.dmvtStainParamSetSortCriteria(mParam, (en_DMVT_ALGO_STAIN_SORTING_CRITERIA)type) == 1;
         }
 
         /// <summary>
@@ -105,11 +105,11 @@ namespace Delta
             CDmvtRigidTrans dx, CDmvtRigidTrans dy, CDmvtRigidTrans dtheta)
         {
             bool result = false;
-            int bx = 0, bw = 0, bh = 0, bt = 0;
+            int bx = 0, by = 0, bw = 0, bh = 0;
             List<CDmvtRoi> roilist = null;
             CDmvtImage view_img = null;
-            Single cx1, cx2, cy1, tx, ty, center_x, center_y;
-            tx = ty = center_x = center_y = cx2 = cy1 = cx1 = 0;
+            Single cx1, angle, cy1, tx, ty, center_x, center_y;
+            tx = ty = center_x = center_y = angle = cy1 = cx1 = 0;
             if (dx != null && dy != null && gray != null && mTrans != null && dtheta != null)
             {
                 GetSearchROICenter(ref center_x, ref center_y);
@@ -139,18 +139,18 @@ namespace Delta
                 }
                 // Only one output of each offset call is used: x from dx, y from dy and the third
                 // value, used as the angle, from dtheta.
-                dx.GetOffset(out cx1, out cy1, out cx2);
+                dx.GetOffset(out cx1, out cy1, out angle);
                 tx = cx1;
-                dy.GetOffset(out cx1, out cy1, out cx2);
+                dy.GetOffset(out cx1, out cy1, out angle);
                 ty = cy1;
-                dtheta.GetOffset(out cx1, out cy1, out cx2);
-                mTrans.SetRefSource(DMVT_REF_MODE.DIFFERENCE_SRC, tx, ty, cx2, center_x, center_y);
+                dtheta.GetOffset(out cx1, out cy1, out angle);
+                mTrans.SetRefSource(DMVT_REF_MODE.DIFFERENCE_SRC, tx, ty, angle, center_x, center_y);
                 view_img = GetMaskHandle(gray, mTrans);
                 // The bounding box is narrowed to Int16, so each of its values must fit in
                 // -32768..32767.
-                if (GetBBox(mTrans, ref bx, ref bw, ref bh, ref bt))
+                if (GetBBox(mTrans, ref bx, ref by, ref bw, ref bh))
                 {
-                    result = SetBBox((Int16)bx, (Int16)bw, (Int16)bh, (Int16)bt);
+                    result = SetBBox((Int16)bx, (Int16)by, (Int16)bw, (Int16)bh);
                 }
                 else
                 {
@@ -187,9 +187,9 @@ namespace Delta
         public bool Execute(CDmvtImage gray, CDmvtRigidTrans in_trans)
         {
             bool result = false;
-            int bx = 0, bw = 0, bh = 0, bt = 0;
+            int bx = 0, by = 0, bw = 0, bh = 0;
             List<CDmvtRoi> roilist = null;
-            CDmvtRigidTrans o = null, tmp = null;
+            CDmvtRigidTrans trans = null, tmp = null;
             CDmvtImage view_img = null;
             if (gray != null)
             {
@@ -202,17 +202,17 @@ namespace Delta
                         {
                             return false;
                         }
-                        o = mTrans;
+                        trans = mTrans;
                     }
                     else
                     {
                         tmp.SetRefSource(DMVT_REF_MODE.SAME_SRC, 0, 0, 0, 0, 0);
-                        o = mTrans;
+                        trans = mTrans;
                     }
-                    view_img = GetMaskHandle(gray, o);
-                    if (GetBBox(o, ref bx, ref bw, ref bh, ref bt))
+                    view_img = GetMaskHandle(gray, trans);
+                    if (GetBBox(trans, ref bx, ref by, ref bw, ref bh))
                     {
-                        result = SetBBox((Int16)bx, (Int16)bw, (Int16)bh, (Int16)bt);
+                        result = SetBBox((Int16)bx, (Int16)by, (Int16)bw, (Int16)bh);
                     }
                     else
                     {
@@ -230,7 +230,7 @@ namespace Delta
                     {
                         if (roilist.Count > 0)
                         {
-                            result = Execute(gray, view_img, roilist[0], o);
+                            result = Execute(gray, view_img, roilist[0], trans);
                         }
                         else
                         {
@@ -468,20 +468,17 @@ namespace Delta
         /// </summary>
         unsafe private void ReleaseResources()
         {
-            void* item;
             IDisposable drt;
 
-            item = mBbox;
-            if (item != null)
+            if (mBbox != null)
             {
-                Module1.dmvtBBoxFree(item);
+                Module1.dmvtBBoxFree(mBbox);
                 mBbox = null;
             }
 
-            item = mParam;
-            if (item != null)
+            if (mParam != null)
             {
-                Module1.dmvtStainParamFree(item);
+                Module1.dmvtStainParamFree(mParam);
                 mParam = null;
             }
 
@@ -492,10 +489,9 @@ namespace Delta
                 mTrans = null;
             }
 
-            item = mOutput;
-            if (item != null)
+            if (mOutput != null)
             {
-                Module1.dmvtStainOutputFree(item);
+                Module1.dmvtStainOutputFree(mOutput);
                 mOutput = null;
             }
         }
@@ -505,9 +501,9 @@ namespace Delta
         /// makes sure base disposal still runs.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool io_free)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (io_free)
+            if (disposing)
             {
                 try
                 {

@@ -14,7 +14,7 @@ namespace Delta
 		/// </summary>
 		protected CDmvtSubtleMatch(SerializationInfo info, StreamingContext context)
 		{
-			bool flag = false;
+			bool success = false;
 			try
 			{
 				List<string> names = base.CloneSerializeInfo(info);
@@ -34,11 +34,11 @@ namespace Delta
 					base.DeSerializeAlgoBaseData(info, context);
 					base.DeSerializeModelBaseData(info, context);
 				}
-				flag = true;
+				success = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!success)
 				{
 					Dispose(true);
 				}
@@ -190,12 +190,12 @@ namespace Delta
 		private unsafe bool GetBoundaryBox(out int x, out int y, out int w, out int h)
 		{
 			int bx = 0, by = 0, bw = 0, bh = 0;
-			bool flag = Module1.dmvtSubtleMatchOutputGetBoundaryBox(this.mOutput, &bx, &by, &bw, &bh) == 1;
+			bool result = Module1.dmvtSubtleMatchOutputGetBoundaryBox(this.mOutput, &bx, &by, &bw, &bh) == 1;
 			x = bx;
 			y = by;
 			w = bw;
 			h = bh;
-			return flag;
+			return result;
 		}
 
 		/// <summary>

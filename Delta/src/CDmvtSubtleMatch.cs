@@ -30,7 +30,7 @@ namespace Delta
 		{
 			set
 			{
-				if (Module1.dmvtSubtleMatchParamSetSortType(this.mParam, (en_DMVT_SUBTLE_DIFF_SORT_CRITERIA)value) == 1u)
+				if (Module1.dmvtSubtleMatchParamSetSortType(this.mParam, (en_DMVT_SUBTLE_DIFF_SORT_CRITERIA)value) == 1)
 				{
 					base.OnPropertyChanged("SortType");
 				}
@@ -55,7 +55,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetDefectType(CDMVT_SUBTLE_DIFF_DEFECT_TYPE type)
 		{
-			return Module1.dmvtSubtleMatchParamSetDefectType(this.mParam, (en_DMVT_SUBTLE_DIFF_DEFECT_TYPE)type) == 1u;
+			return Module1.dmvtSubtleMatchParamSetDefectType(this.mParam, (en_DMVT_SUBTLE_DIFF_DEFECT_TYPE)type) == 1;
 		}
 
 		public int DefectCount
@@ -76,7 +76,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetDefectCount(int cnt)
 		{
-			return Module1.dmvtSubtleMatchParamSetDefectCount(this.mParam, cnt) == 1u;
+			return Module1.dmvtSubtleMatchParamSetDefectCount(this.mParam, cnt) == 1;
 		}
 
 		public byte IgnoreEdgeDistance
@@ -97,32 +97,32 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetIgnoreEdgeDistance(byte dist)
 		{
-			return Module1.dmvtSubtleMatchParamSetIgnoreEdgeDist(this.mParam, dist) == 1u;
+			return Module1.dmvtSubtleMatchParamSetIgnoreEdgeDist(this.mParam, dist) == 1;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool ParamSerializing(byte[] output)
 		{
-			IntPtr intPtr = IntPtr.Zero;
+			IntPtr buffer = IntPtr.Zero;
 			int paramSerializingLen = this.GetParamSerializingLen();
 			bool result = false;
 			if (output != null && paramSerializingLen > 0)
 			{
-				intPtr = Module1.AllocateBuffer((uint)paramSerializingLen);
-				if (intPtr != IntPtr.Zero)
+				buffer = Module1.AllocateBuffer((uint)paramSerializingLen);
+				if (buffer != IntPtr.Zero)
 				{
-					sbyte* ptr2;
-					if ((ptr2 = (sbyte*)intPtr.ToPointer()) != null && Module1.dmvtSubtleMatchParamSerializing(this.mParam, ptr2) == 1u)
+					sbyte* bufferAddr;
+					if ((bufferAddr = (sbyte*)buffer.ToPointer()) != null && Module1.dmvtSubtleMatchParamSerializing(this.mParam, bufferAddr) == 1)
 					{
 						result = true;
-						IntPtr source = new IntPtr((void*)ptr2);
+						IntPtr source = new IntPtr(bufferAddr);
 						Marshal.Copy(source, output, 0, paramSerializingLen);
 					}
 				}
 			}
-			if (intPtr != IntPtr.Zero)
+			if (buffer != IntPtr.Zero)
 			{
-				Marshal.FreeHGlobal(intPtr);
+				Marshal.FreeHGlobal(buffer);
 			}
 			return result;
 		}
@@ -131,27 +131,27 @@ namespace Delta
 		{
 			get
 			{
-				uint num = 0u;
-				uint result = 999999u;
-				this.GetAreaRange(ref num, ref result);
-				return result;
+				uint lower = 0u;
+				uint upper = 999999u;
+				this.GetAreaRange(ref lower, ref upper);
+				return upper;
 			}
 			set
 			{
-				uint num = 0u;
-				uint num2 = 255u;
-				this.GetAreaRange(ref num, ref num2);
-				uint num3;
-				if (value < num)
+				uint lower = 0u;
+				uint upper = 255u;
+				this.GetAreaRange(ref lower, ref upper);
+				uint newUpper;
+				if (value < lower)
 				{
-					num3 = num;
+					newUpper = lower;
 				}
 				else
 				{
-					num3 = value;
+					newUpper = value;
 				}
-				num2 = num3;
-				if (this.SetAreaRange(num, num2))
+				upper = newUpper;
+				if (this.SetAreaRange(lower, upper))
 				{
 					base.OnPropertyChanged("AreaUpper");
 				}
@@ -161,34 +161,34 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetAreaRange(uint lower, uint upper)
 		{
-			return Module1.dmvtSubtleMatchParamSetAreaRange(this.mParam, lower, upper) == 1u;
+			return Module1.dmvtSubtleMatchParamSetAreaRange(this.mParam, lower, upper) == 1;
 		}
 
 		public uint AreaLower
 		{
 			get
 			{
-				uint num = 0u;
-				uint result = 999999u;
-				this.GetAreaRange(ref num, ref result);
-				return num;
+				uint lower = 0u;
+				uint upper = 999999u;
+				this.GetAreaRange(ref lower, ref upper);
+				return lower;
 			}
 			set
 			{
-				uint result = 0u;
-				uint num = 255u;
-				this.GetAreaRange(ref result, ref num);
-				uint num2;
-				if (value > num)
+				uint lower = 0u;
+				uint upper = 255u;
+				this.GetAreaRange(ref lower, ref upper);
+				uint newLower;
+				if (value > upper)
 				{
-					num2 = num;
+					newLower = upper;
 				}
 				else
 				{
-					num2 = value;
+					newLower = value;
 				}
-				result = num2;
-				if (this.SetAreaRange(result, num))
+				lower = newLower;
+				if (this.SetAreaRange(lower, upper))
 				{
 					base.OnPropertyChanged("AreaLower");
 				}
@@ -199,27 +199,27 @@ namespace Delta
 		{
 			get
 			{
-				byte b = 0;
-				byte result = 255;
-				this.GetThreshold(ref b, ref result);
-				return result;
+				byte lower = 0;
+				byte upper = 255;
+				this.GetThreshold(ref lower, ref upper);
+				return upper;
 			}
 			set
 			{
-				byte b = 0;
-				byte b2 = 255;
-				this.GetThreshold(ref b, ref b2);
-				byte b3;
-				if (value < b)
+				byte lower = 0;
+				byte upper = 255;
+				this.GetThreshold(ref lower, ref upper);
+				byte newUpper;
+				if (value < lower)
 				{
-					b3 = b;
+					newUpper = lower;
 				}
 				else
 				{
-					b3 = value;
+					newUpper = value;
 				}
-				b2 = b3;
-				if (this.SetThreshold(b, b2))
+				upper = newUpper;
+				if (this.SetThreshold(lower, upper))
 				{
 					base.OnPropertyChanged("GrayUpper");
 				}
@@ -229,34 +229,34 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetThreshold(byte lower, byte upper)
 		{
-			return Module1.dmvtSubtleMatchParamSetGrayRange(this.mParam, lower, upper) == 1u;
+			return Module1.dmvtSubtleMatchParamSetGrayRange(this.mParam, lower, upper) == 1;
 		}
 
 		public byte GrayLower
 		{
 			get
 			{
-				byte b = 0;
-				byte result = 255;
-				this.GetThreshold(ref b, ref result);
-				return b;
+				byte lower = 0;
+				byte upper = 255;
+				this.GetThreshold(ref lower, ref upper);
+				return lower;
 			}
 			set
 			{
-				byte b = 255;
-				byte b2 = 0;
-				this.GetThreshold(ref b2, ref b);
-				byte b3;
-				if (value > b)
+				byte upper = 255;
+				byte lower = 0;
+				this.GetThreshold(ref lower, ref upper);
+				byte newLower;
+				if (value > upper)
 				{
-					b3 = b;
+					newLower = upper;
 				}
 				else
 				{
-					b3 = value;
+					newLower = value;
 				}
-				b2 = b3;
-				if (this.SetThreshold(b2, b))
+				lower = newLower;
+				if (this.SetThreshold(lower, upper))
 				{
 					base.OnPropertyChanged("GrayLower");
 				}
@@ -267,17 +267,17 @@ namespace Delta
 		{
 			get
 			{
-				int num = 0;
-				int num2 = 0;
-				int num3 = 0;
-				int num4 = 0;
+				int x = 0;
+				int y = 0;
+				int w = 0;
+				int h = 0;
 				Rectangle result = default(Rectangle);
-				if (this.GetBoundaryBox(out num, out num2, out num3, out num4))
+				if (this.GetBoundaryBox(out x, out y, out w, out h))
 				{
-					result.X = num;
-					result.Y = num2;
-					result.Width = num3;
-					result.Height = num4;
+					result.X = x;
+					result.Y = y;
+					result.Width = w;
+					result.Height = h;
 				}
 				else
 				{
@@ -316,109 +316,108 @@ namespace Delta
 			{
 				return false;
 			}
-			CDmvtRigidTrans cDmvtRigidTrans = this.mTrans;
-			if (cDmvtRigidTrans == null)
+			CDmvtRigidTrans ownTrans = this.mTrans;
+			if (ownTrans == null)
 			{
 				return false;
 			}
-			CDmvtRigidTrans trans2;
+			CDmvtRigidTrans trans;
 			if (in_trans != null)
 			{
-				if (!this.SetRigidTrans(in_trans, cDmvtRigidTrans))
+				if (!this.SetRigidTrans(in_trans, ownTrans))
 				{
 					return false;
 				}
-				trans2 = this.mTrans;
+				trans = this.mTrans;
 			}
 			else
 			{
-				cDmvtRigidTrans.SetRefSource(DMVT_REF_MODE.SAME_SRC, 0f, 0f, 0f, 0f, 0f);
-				trans2 = this.mTrans;
+				ownTrans.SetRefSource(DMVT_REF_MODE.SAME_SRC, 0f, 0f, 0f, 0f, 0f);
+				trans = this.mTrans;
 			}
-			CDmvtImage maskHandle = this.GetMaskHandle(gray, trans2);
-			int num = 0;
-			int num2 = 0;
-			int bh = 0;
+			CDmvtImage maskHandle = this.GetMaskHandle(gray, trans);
+			int bx = 0;
+			int by = 0;
 			int bw = 0;
-			bool flag;
-			if (this.GetBBox(trans2, ref num, ref num2, ref bh, ref bw))
+			int bh = 0;
+			bool result;
+			if (this.GetBBox(trans, ref bx, ref by, ref bw, ref bh))
 			{
-				flag = this.SetBBox((short)num, (short)num2, (short)bh, (short)bw);
+				result = this.SetBBox((short)bx, (short)by, (short)bw, (short)bh);
 			}
 			else
 			{
-				flag = false;
+				result = false;
 			}
 			List<CDmvtRoi> list = null;
-			if (maskHandle != null && flag)
+			if (maskHandle != null && result)
 			{
 				list = this.GetSearchRoiHandle();
 			}
 			else
 			{
-				flag = false;
+				result = false;
 			}
-			if (list != null && flag)
+			if (list != null && result)
 			{
 				if (list.Count > 0)
 				{
-					flag = this.Execute(gray, maskHandle, trans2);
+					result = this.Execute(gray, maskHandle, trans);
 				}
 				else
 				{
-					flag = false;
+					result = false;
 				}
 			}
-			return flag;
+			return result;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool Train(CDmvtImage img, CDmvtImage mask, CDmvtImage edge_mask)
 		{
-			void* ptr = this.mModel;
-			if (ptr != null)
+			if (this.mModel != null)
 			{
-				Module1.dmvtSubtleMatchModelFree(ptr);
+				Module1.dmvtSubtleMatchModelFree(this.mModel);
 				this.mModel = null;
 			}
 			if (img != null && mask != null && edge_mask != null)
 			{
-				CDmvtRigidTrans cDmvtRigidTrans = new CDmvtRigidTrans();
-				cDmvtRigidTrans.SetRefSource(DMVT_REF_MODE.SAME_SRC, 0f, 0f, 0f, 0f, 0f);
-				int num = 0;
-				int num2 = 0;
-				int num3 = 0;
-				int num4 = 0;
-				bool flag;
-				int num5;
-				int num6;
-				if (this.GetModelBBox(cDmvtRigidTrans, ref num, ref num2, ref num3, ref num4))
+				CDmvtRigidTrans trans = new CDmvtRigidTrans();
+				trans.SetRefSource(DMVT_REF_MODE.SAME_SRC, 0f, 0f, 0f, 0f, 0f);
+				int x = 0;
+				int y = 0;
+				int w = 0;
+				int h = 0;
+				bool result;
+				int right;
+				int bottom;
+				if (this.GetModelBBox(trans, ref x, ref y, ref w, ref h))
 				{
-					flag = this.SetBBox((short)num, (short)num2, (short)num3, (short)num4);
-					num5 = num3 + num;
-					num6 = num4 + num2;
+					result = this.SetBBox((short)x, (short)y, (short)w, (short)h);
+					right = w + x;
+					bottom = h + y;
 				}
 				else
 				{
-					flag = false;
-					num5 = 0;
-					num6 = 0;
+					result = false;
+					right = 0;
+					bottom = 0;
 				}
-				CDmvtImage cDmvtImage = null;
-				if (flag && num5 > 0 && num6 > 0 && num5 <= img.Width && num6 <= img.Height)
+				CDmvtImage imgClone = null;
+				if (result && right > 0 && bottom > 0 && right <= img.Width && bottom <= img.Height)
 				{
-					cDmvtImage = img.Clone();
-					flag = this.TrainModel(cDmvtImage, mask, edge_mask);
+					imgClone = img.Clone();
+					result = this.TrainModel(imgClone, mask, edge_mask);
 				}
-				if (cDmvtImage != null)
+				if (imgClone != null)
 				{
-					cDmvtImage.Dispose();
+					imgClone.Dispose();
 				}
-				if (cDmvtRigidTrans != null)
+				if (trans != null)
 				{
-					cDmvtRigidTrans.Dispose();
+					trans.Dispose();
 				}
-				return flag;
+				return result;
 			}
 			return this.Train(img, mask);
 		}
@@ -426,50 +425,49 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool Train(CDmvtImage img, CDmvtImage mask)
 		{
-			void* ptr = this.mModel;
-			if (ptr != null)
+			if (this.mModel != null)
 			{
-				Module1.dmvtSubtleMatchModelFree(ptr);
+				Module1.dmvtSubtleMatchModelFree(this.mModel);
 				this.mModel = null;
 			}
 			if (img != null && mask != null)
 			{
-				CDmvtRigidTrans cDmvtRigidTrans = new CDmvtRigidTrans();
-				cDmvtRigidTrans.SetRefSource(DMVT_REF_MODE.SAME_SRC, 0f, 0f, 0f, 0f, 0f);
-				int num = 0;
-				int num2 = 0;
-				int num3 = 0;
-				int num4 = 0;
-				bool flag;
-				int num5;
-				int num6;
-				if (this.GetModelBBox(cDmvtRigidTrans, ref num, ref num2, ref num3, ref num4))
+				CDmvtRigidTrans trans = new CDmvtRigidTrans();
+				trans.SetRefSource(DMVT_REF_MODE.SAME_SRC, 0f, 0f, 0f, 0f, 0f);
+				int x = 0;
+				int y = 0;
+				int w = 0;
+				int h = 0;
+				bool result;
+				int right;
+				int bottom;
+				if (this.GetModelBBox(trans, ref x, ref y, ref w, ref h))
 				{
-					flag = this.SetBBox((short)num, (short)num2, (short)num3, (short)num4);
-					num5 = num3 + num;
-					num6 = num4 + num2;
+					result = this.SetBBox((short)x, (short)y, (short)w, (short)h);
+					right = w + x;
+					bottom = h + y;
 				}
 				else
 				{
-					flag = false;
-					num5 = 0;
-					num6 = 0;
+					result = false;
+					right = 0;
+					bottom = 0;
 				}
-				CDmvtImage cDmvtImage = null;
-				if (flag && num5 > 0 && num6 > 0 && num5 <= img.Width && num6 <= img.Height)
+				CDmvtImage imgClone = null;
+				if (result && right > 0 && bottom > 0 && right <= img.Width && bottom <= img.Height)
 				{
-					cDmvtImage = img.Clone();
-					flag = this.TrainModel(cDmvtImage, mask, mask);
+					imgClone = img.Clone();
+					result = this.TrainModel(imgClone, mask, mask);
 				}
-				if (cDmvtImage != null)
+				if (imgClone != null)
 				{
-					cDmvtImage.Dispose();
+					imgClone.Dispose();
 				}
-				if (cDmvtRigidTrans != null)
+				if (trans != null)
 				{
-					cDmvtRigidTrans.Dispose();
+					trans.Dispose();
 				}
-				return flag;
+				return result;
 			}
 			return this.Train(img);
 		}
@@ -477,90 +475,89 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool Train(CDmvtImage img)
 		{
-			CDmvtImage cDmvtImage = null;
-			void* ptr = this.mModel;
-			if (ptr != null)
+			CDmvtImage maskImg = null;
+			if (this.mModel != null)
 			{
-				Module1.dmvtSubtleMatchModelFree(ptr);
+				Module1.dmvtSubtleMatchModelFree(this.mModel);
 				this.mModel = null;
 			}
 			if (img == null)
 			{
 				return false;
 			}
-			CDmvtRigidTrans cDmvtRigidTrans = new CDmvtRigidTrans();
-			cDmvtRigidTrans.SetRefSource(DMVT_REF_MODE.SAME_SRC, 0f, 0f, 0f, 0f, 0f);
-			int num = 0;
-			int num2 = 0;
-			int num3 = 0;
-			int num4 = 0;
-			if (this.GetModelBBox(cDmvtRigidTrans, ref num, ref num2, ref num3, ref num4))
+			CDmvtRigidTrans trans = new CDmvtRigidTrans();
+			trans.SetRefSource(DMVT_REF_MODE.SAME_SRC, 0f, 0f, 0f, 0f, 0f);
+			int x = 0;
+			int y = 0;
+			int w = 0;
+			int h = 0;
+			if (this.GetModelBBox(trans, ref x, ref y, ref w, ref h))
 			{
-				this.SetBBox((short)num, (short)num2, (short)num3, (short)num4);
+				this.SetBBox((short)x, (short)y, (short)w, (short)h);
 			}
-			int num5 = num3 + num;
-			int num6 = num4 + num2;
-			bool flag;
-			if (num5 <= img.Width && num6 <= img.Height)
+			int right = w + x;
+			int bottom = h + y;
+			bool result;
+			if (right <= img.Width && bottom <= img.Height)
 			{
-				flag = this.PrepareModelMaskImage(img.Width, img.Height);
-				cDmvtImage = this.CloneModelMaskImage();
-			}
-			else
-			{
-				flag = false;
-			}
-			CDmvtImage cDmvtImage2;
-			if (cDmvtImage != null && flag)
-			{
-				cDmvtImage2 = img.Clone();
+				result = this.PrepareModelMaskImage(img.Width, img.Height);
+				maskImg = this.CloneModelMaskImage();
 			}
 			else
 			{
-				cDmvtImage2 = null;
-				if (cDmvtImage != null)
+				result = false;
+			}
+			CDmvtImage imgClone;
+			if (maskImg != null && result)
+			{
+				imgClone = img.Clone();
+			}
+			else
+			{
+				imgClone = null;
+				if (maskImg != null)
 				{
-					cDmvtImage.Dispose();
+					maskImg.Dispose();
 				}
-				cDmvtImage = null;
+				maskImg = null;
 			}
-			if (flag)
+			if (result)
 			{
-				flag = this.TrainModel(cDmvtImage2, cDmvtImage, cDmvtImage);
+				result = this.TrainModel(imgClone, maskImg, maskImg);
 			}
-			if (cDmvtImage2 != null)
+			if (imgClone != null)
 			{
-				cDmvtImage2.Dispose();
+				imgClone.Dispose();
 			}
-			if (cDmvtImage != null)
+			if (maskImg != null)
 			{
-				cDmvtImage.Dispose();
+				maskImg.Dispose();
 			}
-			if (cDmvtRigidTrans != null)
+			if (trans != null)
 			{
-				cDmvtRigidTrans.Dispose();
+				trans.Dispose();
 			}
-			return flag;
+			return result;
 		}
 
 		public CDmvtImage CloneFeatureImage()
 		{
-			int num = 0;
-			int num2 = 0;
-			int num3 = 0;
-			int num4 = 0;
-			CDmvtImage cDmvtImage = null;
-			this.GetBoundaryBox(out num, out num2, out num3, out num4);
-			if (num >= 0 && num2 >= 0 && num3 > 0 && num4 > 0)
+			int x = 0;
+			int y = 0;
+			int w = 0;
+			int h = 0;
+			CDmvtImage image = null;
+			this.GetBoundaryBox(out x, out y, out w, out h);
+			if (x >= 0 && y >= 0 && w > 0 && h > 0)
 			{
-				byte[] array = new byte[num4 * num3];
+				byte[] array = new byte[h * w];
 				if (this.CopyFeatureImage(array))
 				{
-					cDmvtImage = new CDmvtImage();
-					cDmvtImage.FromRawData(num3, num4, num3, array);
+					image = new CDmvtImage();
+					image.FromRawData(w, h, w, array);
 				}
 			}
-			return cDmvtImage;
+			return image;
 		}
 
 		public override void GetObjectData(SerializationInfo info, StreamingContext context)
@@ -571,12 +568,12 @@ namespace Delta
 				if (paramSerializingLen > 0)
 				{
 					info.AddValue("ParameterSize", paramSerializingLen);
-					byte[] array = new byte[paramSerializingLen];
-					if (array != null)
+					byte[] paramBytes = new byte[paramSerializingLen];
+					if (paramBytes != null)
 					{
-						if (!this.ParamSerializing(array))
+						if (!this.ParamSerializing(paramBytes))
 							throw new SerializationException("the parameters cannot be serialized");
-						info.AddValue("Parameter", array, array.GetType());
+						info.AddValue("Parameter", paramBytes, paramBytes.GetType());
 					}
 				}
 				else
@@ -587,12 +584,12 @@ namespace Delta
 				if (modelSerializingLen > 0)
 				{
 					info.AddValue("ModelSize", modelSerializingLen);
-					byte[] array2 = new byte[modelSerializingLen];
-					if (array2 != null)
+					byte[] modelBytes = new byte[modelSerializingLen];
+					if (modelBytes != null)
 					{
-						if (!this.ModelSerializing(array2))
+						if (!this.ModelSerializing(modelBytes))
 							throw new SerializationException("the model cannot be serialized");
-						info.AddValue("ShapeModel", array2, array2.GetType());
+						info.AddValue("ShapeModel", modelBytes, modelBytes.GetType());
 					}
 				}
 				else
@@ -606,15 +603,15 @@ namespace Delta
 
 		public CDmvtSubtleMatch()
 		{
-			bool flag = false;
+			bool success = false;
 			try
 			{
 				this.Initialize();
-				flag = true;
+				success = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!success)
 				{
 					base.Dispose(true);
 				}
@@ -665,80 +662,75 @@ namespace Delta
 			dtheta.GetOffset(out valueX, out valueY, out valueTheta);
 			this.mTrans.SetRefSource(DMVT_REF_MODE.DIFFERENCE_SRC, offsetX, offsetY, valueTheta, centerX, centerY);
 			CDmvtImage maskHandle = this.GetMaskHandle(gray, this.mTrans);
-			int num = default(int);
-			int num2 = default(int);
-			int bh = default(int);
+			int by = default(int);
+			int bx = default(int);
 			int bw = default(int);
-			bool flag;
-			if (this.GetBBox(this.mTrans, ref num2, ref num, ref bh, ref bw))
+			int bh = default(int);
+			bool result;
+			if (this.GetBBox(this.mTrans, ref bx, ref by, ref bw, ref bh))
 			{
-				flag = this.SetBBox((short)num2, (short)num, (short)bh, (short)bw);
+				result = this.SetBBox((short)bx, (short)by, (short)bw, (short)bh);
 			}
 			else
 			{
-				flag = false;
+				result = false;
 			}
 			List<CDmvtRoi> list = null;
-			if (maskHandle != null && flag)
+			if (maskHandle != null && result)
 			{
 				list = this.GetSearchRoiHandle();
 			}
 			else
 			{
-				flag = false;
+				result = false;
 			}
-			if (list != null && flag)
+			if (list != null && result)
 			{
 				if (list.Count > 0)
 				{
-					flag = this.Execute(gray, maskHandle, this.mTrans);
+					result = this.Execute(gray, maskHandle, this.mTrans);
 				}
 				else
 				{
-					flag = false;
+					result = false;
 				}
 			}
-			return flag;
+			return result;
 		}
 
 		private unsafe void ReleaseResources()
 		{
-			void* bbox = this.mBbox;
-			if (bbox != null)
+			if (this.mBbox != null)
 			{
-				Module1.dmvtBBoxFree(bbox);
+				Module1.dmvtBBoxFree(this.mBbox);
 				this.mBbox = null;
 			}
-			void* model = this.mModel;
-			if (model != null)
+			if (this.mModel != null)
 			{
-				Module1.dmvtSubtleMatchModelFree(model);
+				Module1.dmvtSubtleMatchModelFree(this.mModel);
 				this.mModel = null;
 			}
-			void* param = this.mParam;
-			if (param != null)
+			if (this.mParam != null)
 			{
-				Module1.dmvtSubtleMatchParamFree(param);
+				Module1.dmvtSubtleMatchParamFree(this.mParam);
 				this.mParam = null;
 			}
-			CDmvtRigidTrans trans = this.mTrans;
-			if (trans != null)
+			if (this.mTrans != null)
 			{
-				trans.Dispose();
+				this.mTrans.Dispose();
 				this.mTrans = null;
 			}
-			void* output = this.mOutput;
-			if (output != null)
+			if (this.mOutput != null)
 			{
-				Module1.dmvtSubtleMatchOutputFree(output);
+				Module1.dmvtSubtleMatchOutputFree(this.mOutput);
 				this.mOutput = null;
 			}
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (!A_0)
+			if (!disposing)
 			{
 				base.Dispose(false);
 				return;
