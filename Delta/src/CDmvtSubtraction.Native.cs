@@ -24,13 +24,13 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool GetXY(ref float x, ref float y)
 		{
-			return Module1.dmvtSubtractionParamGetXY(this.mParam, ref x, ref y) == 1u;
+			return Module1.dmvtSubtractionParamGetXY(this.mParam, ref x, ref y) == 1;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool GetOffset(ref float x, ref float y, ref float theta)
 		{
-			return Module1.dmvtSubtractionParamGetOffset(this.mParam, ref x, ref y, ref theta) == 1u;
+			return Module1.dmvtSubtractionParamGetOffset(this.mParam, ref x, ref y, ref theta) == 1;
 		}
 
 		private unsafe en_DMVT_SUBTRACTION_METHOD GetMethod()
@@ -46,7 +46,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetBBox(short x, short y, short w, short h)
 		{
-			return Module1.dmvtBBoxSet(this.mBbox, x, y, w, h) == 1u;
+			return Module1.dmvtBBoxSet(this.mBbox, x, y, w, h) == 1;
 		}
 
 		private unsafe int GetParamSerializingLen()

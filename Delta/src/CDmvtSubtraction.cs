@@ -31,17 +31,17 @@ namespace Delta
 		{
 			get
 			{
-				float result = 0f;
-				float num = 0f;
-				this.GetXY(ref result, ref num);
-				return result;
+				float x = 0f;
+				float y = 0f;
+				this.GetXY(ref x, ref y);
+				return x;
 			}
 			set
 			{
+				float y = 0f;
 				float x = 0f;
-				float num = 0f;
-				this.GetXY(ref num, ref x);
-				if (this.SetXY(value, x))
+				this.GetXY(ref x, ref y);
+				if (this.SetXY(value, y))
 				{
 					base.OnPropertyChanged("PosX");
 				}
@@ -52,17 +52,17 @@ namespace Delta
 		{
 			get
 			{
+				float y = 0f;
 				float x = 0f;
-				float num = 0f;
-				this.GetXY(ref num, ref x);
-				return x;
+				this.GetXY(ref x, ref y);
+				return y;
 			}
 			set
 			{
-				float result = 0f;
-				float num = 0f;
-				this.GetXY(ref result, ref num);
-				if (this.SetXY(result, value))
+				float x = 0f;
+				float y = 0f;
+				this.GetXY(ref x, ref y);
+				if (this.SetXY(x, value))
 				{
 					base.OnPropertyChanged("PosY");
 				}
@@ -72,32 +72,32 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetFilterCnt(int cnt)
 		{
-			return Module1.dmvtSubtractionParamSetOpeningCnt(this.mParam, cnt) == 1u;
+			return Module1.dmvtSubtractionParamSetOpeningCnt(this.mParam, cnt) == 1;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetXY(float x, float y)
 		{
-			return Module1.dmvtSubtractionParamSetXY(this.mParam, x, y) == 1u;
+			return Module1.dmvtSubtractionParamSetXY(this.mParam, x, y) == 1;
 		}
 
 		private float OffsetX
 		{
 			get
 			{
-				float result = 0f;
 				float x = 0f;
-				float num = 0f;
-				this.GetOffset(ref result, ref num, ref x);
-				return result;
+				float theta = 0f;
+				float y = 0f;
+				this.GetOffset(ref x, ref y, ref theta);
+				return x;
 			}
 			set
 			{
-				float y = 0f;
-				float num = 0f;
 				float x = 0f;
-				this.GetOffset(ref y, ref num, ref x);
-				if (this.SetOffset(value, num, x))
+				float y = 0f;
+				float theta = 0f;
+				this.GetOffset(ref x, ref y, ref theta);
+				if (this.SetOffset(value, y, theta))
 				{
 					base.OnPropertyChanged("OffsetX");
 				}
@@ -108,19 +108,19 @@ namespace Delta
 		{
 			get
 			{
-				float y = 0f;
 				float x = 0f;
-				float num = 0f;
-				this.GetOffset(ref y, ref x, ref num);
-				return x;
+				float y = 0f;
+				float theta = 0f;
+				this.GetOffset(ref x, ref y, ref theta);
+				return y;
 			}
 			set
 			{
-				float num = 0f;
-				float y = 0f;
 				float x = 0f;
-				this.GetOffset(ref num, ref y, ref x);
-				if (this.SetOffset(num, value, x))
+				float y = 0f;
+				float theta = 0f;
+				this.GetOffset(ref x, ref y, ref theta);
+				if (this.SetOffset(x, value, theta))
 				{
 					base.OnPropertyChanged("OffsetY");
 				}
@@ -131,19 +131,19 @@ namespace Delta
 		{
 			get
 			{
-				float result = 0f;
-				float num = 0f;
 				float x = 0f;
-				this.GetOffset(ref result, ref num, ref x);
-				return x;
+				float y = 0f;
+				float theta = 0f;
+				this.GetOffset(ref x, ref y, ref theta);
+				return theta;
 			}
 			set
 			{
-				float y = 0f;
 				float x = 0f;
-				float result = 0f;
-				this.GetOffset(ref y, ref x, ref result);
-				if (this.SetOffset(y, x, value))
+				float y = 0f;
+				float theta = 0f;
+				this.GetOffset(ref x, ref y, ref theta);
+				if (this.SetOffset(x, y, value))
 				{
 					base.OnPropertyChanged("OffsetTheta");
 				}
@@ -153,7 +153,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetOffset(float x, float y, float theta)
 		{
-			return Module1.dmvtSubtractionParamSetOffset(this.mParam, x, y, theta) == 1u;
+			return Module1.dmvtSubtractionParamSetOffset(this.mParam, x, y, theta) == 1;
 		}
 
 		public CDMVT_SUBTRACTION_METHOD Method
@@ -174,7 +174,7 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetMethod(CDMVT_SUBTRACTION_METHOD method)
 		{
-			return Module1.dmvtSubtractionParamSetMethod(this.mParam, (en_DMVT_SUBTRACTION_METHOD)method) == 1u;
+			return Module1.dmvtSubtractionParamSetMethod(this.mParam, (en_DMVT_SUBTRACTION_METHOD)method) == 1;
 		}
 
 		private byte[] ObjectToByteArray(object _Object)
@@ -213,7 +213,7 @@ namespace Delta
 				}
 				this.mOutputImageMask.Fill(255);
 				this.SetBBox(0, 0, (short)src2.Width, (short)src2.Height);
-				if (Module1.dmvtRunSubtraction(src1.GetHandle(), src2.GetHandle(), this.mOutputImageMask.GetHandle(), this.mBbox, this.mParam, this.mOutputImage.GetHandle()) == 1u)
+				if (Module1.dmvtRunSubtraction(src1.GetHandle(), src2.GetHandle(), this.mOutputImageMask.GetHandle(), this.mBbox, this.mParam, this.mOutputImage.GetHandle()) == 1)
 				{
 					return true;
 				}
@@ -224,61 +224,61 @@ namespace Delta
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool ParamSerializing(byte[] output)
 		{
-			IntPtr intPtr = IntPtr.Zero;
+			IntPtr buffer = IntPtr.Zero;
 			int paramSerializingLen = this.GetParamSerializingLen();
 			bool result = false;
 			if (output != null && paramSerializingLen > 0)
 			{
-				intPtr = Module1.AllocateBuffer((uint)paramSerializingLen);
-				if (intPtr != IntPtr.Zero)
+				buffer = Module1.AllocateBuffer((uint)paramSerializingLen);
+				if (buffer != IntPtr.Zero)
 				{
-					sbyte* ptr2;
-					if ((ptr2 = (sbyte*)intPtr.ToPointer()) != null && Module1.dmvtSubtractionParamSerializing(this.mParam, ptr2) == 1u)
+					sbyte* bufferAddr;
+					if ((bufferAddr = (sbyte*)buffer.ToPointer()) != null && Module1.dmvtSubtractionParamSerializing(this.mParam, bufferAddr) == 1)
 					{
 						result = true;
-						IntPtr source = new IntPtr((void*)ptr2);
+						IntPtr source = new IntPtr(bufferAddr);
 						Marshal.Copy(source, output, 0, paramSerializingLen);
 					}
 				}
 			}
-			if (intPtr != IntPtr.Zero)
+			if (buffer != IntPtr.Zero)
 			{
-				Marshal.FreeHGlobal(intPtr);
+				Marshal.FreeHGlobal(buffer);
 			}
 			return result;
 		}
 
 		private void SerializeRegisterImage(SerializationInfo info, StreamingContext context)
 		{
-			int num = 0;
-			int value = 0;
-			byte[] value2 = null;
+			int width = 0;
+			int height = 0;
+			byte[] data = null;
 			if (info != null)
 			{
 				if (this.mRegisterImage != null && this.mRegisterImage.Pitch > 0)
 				{
-					num = this.mRegisterImage.Width;
-					value = this.mRegisterImage.Height;
-					value2 = this.ObjectToByteArray(this.mRegisterImage);
-					if (value2 == null)
+					width = this.mRegisterImage.Width;
+					height = this.mRegisterImage.Height;
+					data = this.ObjectToByteArray(this.mRegisterImage);
+					if (data == null)
 					{
-						num = 0;
-						value = 0;
+						width = 0;
+						height = 0;
 					}
 				}
-				info.AddValue("ImageWidth", num);
-				info.AddValue("ImageHeight", value);
-				if (num > 0 && value > 0)
+				info.AddValue("ImageWidth", width);
+				info.AddValue("ImageHeight", height);
+				if (width > 0 && height > 0)
 				{
-					info.AddValue("Image", value2, value2.GetType());
+					info.AddValue("Image", data, data.GetType());
 				}
 			}
 		}
 
 		private void DeSerializeRegisterImage(SerializationInfo info, StreamingContext context)
 		{
-			int num = 0;
-			int num2 = 0;
+			int width = 0;
+			int height = 0;
 			byte[] array = new byte[0];
 			byte[] data = null;
 			List<string> list = base.CloneSerializeInfo(info);
@@ -286,15 +286,13 @@ namespace Delta
 			{
 				if (list.IndexOf("ImageWidth") > -1)
 				{
-					int num3 = 0;
-					num = (int)info.GetValue("ImageWidth", num3.GetType());
+					width = (int)info.GetValue("ImageWidth", typeof(int));
 				}
 				if (list.IndexOf("ImageHeight") > -1)
 				{
-					int num3 = 0;
-					num2 = (int)info.GetValue("ImageHeight", num3.GetType());
+					height = (int)info.GetValue("ImageHeight", typeof(int));
 				}
-				if (num > 0 && num2 > 0)
+				if (width > 0 && height > 0)
 				{
 					if (list.IndexOf("Image") > -1)
 					{
@@ -317,15 +315,15 @@ namespace Delta
 
 		public CDmvtSubtraction()
 		{
-			bool flag = false;
+			bool success = false;
 			try
 			{
 				this.Initialize();
-				flag = true;
+				success = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!success)
 				{
 					base.Dispose(true);
 				}
@@ -334,7 +332,7 @@ namespace Delta
 
 		protected CDmvtSubtraction(SerializationInfo info, StreamingContext context)
 		{
-			bool flag = false;
+			bool success = false;
 			try
 			{
 				byte[] array = new byte[0];
@@ -344,42 +342,41 @@ namespace Delta
 				{
 					if (list == null)
 					{
-						flag = true;
+						success = true;
 						return;
 					}
 					this.DeSerializeRegisterImage(info, context);
-					int num = 0;
-					int num2 = (int)info.GetValue("ParameterLen", num.GetType());
-					if (num2 > 0)
+					int paramLen = (int)info.GetValue("ParameterLen", typeof(int));
+					if (paramLen > 0)
 					{
-						byte[] array2 = info.GetValue("Parameters", array.GetType()) as byte[];
-						if (array2 != null)
+						byte[] paramBytes = info.GetValue("Parameters", array.GetType()) as byte[];
+						if (paramBytes != null)
 						{
-							this.ParamDeSerializing(num2, array2);
+							this.ParamDeSerializing(paramLen, paramBytes);
 						}
 					}
 				}
 				if (list == null)
 				{
-					flag = true;
+					success = true;
 				}
 				else
 				{
 					IDisposable disposable = list as IDisposable;
 					if (disposable == null)
 					{
-						flag = true;
+						success = true;
 					}
 					else
 					{
 						disposable.Dispose();
-						flag = true;
+						success = true;
 					}
 				}
 			}
 			finally
 			{
-				if (!flag)
+				if (!success)
 				{
 					Dispose(true);
 				}
@@ -410,12 +407,12 @@ namespace Delta
 				if (paramSerializingLen > 0)
 				{
 					info.AddValue("ParameterLen", paramSerializingLen);
-					byte[] array = new byte[paramSerializingLen];
-					if (array != null)
+					byte[] paramBytes = new byte[paramSerializingLen];
+					if (paramBytes != null)
 					{
-						if (!this.ParamSerializing(array))
+						if (!this.ParamSerializing(paramBytes))
 							throw new SerializationException("the parameters cannot be serialized");
-						info.AddValue("Parameters", array, array.GetType());
+						info.AddValue("Parameters", paramBytes, paramBytes.GetType());
 					}
 				}
 				else
@@ -429,19 +426,17 @@ namespace Delta
 		{
 			get
 			{
-				CDmvtImage cDmvtImage = this.mRegisterImage;
-				if (cDmvtImage != null)
+				if (this.mRegisterImage != null)
 				{
-					return cDmvtImage.Clone();
+					return this.mRegisterImage.Clone();
 				}
 				return null;
 			}
 			set
 			{
-				CDmvtImage cDmvtImage = this.mRegisterImage;
-				if (cDmvtImage != null)
+				if (this.mRegisterImage != null)
 				{
-					cDmvtImage.Dispose();
+					this.mRegisterImage.Dispose();
 				}
 				this.mRegisterImage = null;
 				if (value != null)
@@ -457,10 +452,9 @@ namespace Delta
 		{
 			if (img != null)
 			{
-				CDmvtImage cDmvtImage = this.mOutputImage;
-				if (cDmvtImage != null)
+				if (this.mOutputImage != null)
 				{
-					return img.CopyFrom(cDmvtImage.GetHandle());
+					return img.CopyFrom(this.mOutputImage.GetHandle());
 				}
 			}
 			return false;
@@ -473,42 +467,37 @@ namespace Delta
 
 		private unsafe void ReleaseResources()
 		{
-			void* bbox = this.mBbox;
-			if (bbox != null)
+			if (this.mBbox != null)
 			{
-				Module1.dmvtBBoxFree(bbox);
+				Module1.dmvtBBoxFree(this.mBbox);
 				this.mBbox = null;
 			}
-			void* param = this.mParam;
-			if (param != null)
+			if (this.mParam != null)
 			{
-				Module1.dmvtSubtractionParamFree(param);
+				Module1.dmvtSubtractionParamFree(this.mParam);
 				this.mParam = null;
 			}
-			CDmvtImage outputImage = this.mOutputImage;
-			if (outputImage != null)
+			if (this.mOutputImage != null)
 			{
-				outputImage.Dispose();
+				this.mOutputImage.Dispose();
 				this.mOutputImage = null;
 			}
-			CDmvtImage registerImage = this.mRegisterImage;
-			if (registerImage != null)
+			if (this.mRegisterImage != null)
 			{
-				registerImage.Dispose();
+				this.mRegisterImage.Dispose();
 				this.mRegisterImage = null;
 			}
-			CDmvtImage outputImageMask = this.mOutputImageMask;
-			if (outputImageMask != null)
+			if (this.mOutputImageMask != null)
 			{
-				outputImageMask.Dispose();
+				this.mOutputImageMask.Dispose();
 				this.mOutputImageMask = null;
 			}
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (!A_0)
+			if (!disposing)
 			{
 				base.Dispose(false);
 				return;
