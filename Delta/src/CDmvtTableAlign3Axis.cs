@@ -37,10 +37,9 @@ namespace Delta
 		{
 			// Clearing the field after freeing makes a repeated call, such as a second Dispose, do
 			// nothing.
-			void* handle = mMotionPulseParam;
-			if (null != handle)
+			if (null != mMotionPulseParam)
 			{
-				Module1.dmvtMotionPulseParamFree(handle);
+				Module1.dmvtMotionPulseParamFree(mMotionPulseParam);
 			}
 
 			mMotionPulseParam = null;
@@ -65,10 +64,9 @@ namespace Delta
 		{
 			// The field is cleared after freeing, so calling this again never frees the same
 			// handle twice.
-			void* handle = mParam;
-			if(null != handle)
+			if(null != mParam)
 			{
-				Module1.dmvtTableAlign3AxisParamFree(handle);
+				Module1.dmvtTableAlign3AxisParamFree(mParam);
 			}
 
 			mParam = null;
@@ -235,18 +233,18 @@ namespace Delta
         {
             get
             {
-                GetAnglePulse(out float large, out float small);
+                GetAnglePulse(out float _, out float small);
                 return small;
             }
             set
             {
                 // The native setter takes both angles at once, so the current large value is read
                 // first and passed back unchanged.
-                GetAnglePulse(out float large, out float small);
+                GetAnglePulse(out float large, out float _);
 
                 // PropertyChanged fires only when the native call returns 1, so a rejected value
                 // leaves bound views unchanged.
-                if (SetAnglePulse(large, value) == true)
+                if (SetAnglePulse(large, value))
                 {
                     OnPropertyChanged(nameof(SmallPulseAngle));
                 }
@@ -257,15 +255,15 @@ namespace Delta
         {
             get
             {
-                GetAnglePulse(out float large, out float small);
+                GetAnglePulse(out float large, out float _);
                 return large;
             }
             set
             {
                 // The small angle is read first so that writing the large one keeps it.
-                GetAnglePulse(out float large, out float small);
+                GetAnglePulse(out float _, out float small);
 
-                if (SetAnglePulse(value, small) == true)
+                if (SetAnglePulse(value, small))
                 {
                     OnPropertyChanged(nameof(LargePulseAngle));
                 }
@@ -276,16 +274,16 @@ namespace Delta
         {
             get
             {
-                GetXYPulse(out float x, out float y);
+                GetXYPulse(out float x, out float _);
                 return x;
             }
             set
             {
                 // X and Y are written as a pair, so the current Y is read first and passed back
                 // unchanged.
-                GetXYPulse(out float x, out float y);
+                GetXYPulse(out float _, out float y);
 
-                if (SetXYPulse(value, y) == true)
+                if (SetXYPulse(value, y))
                 {
                     OnPropertyChanged(nameof(PulseX));
                 }
@@ -296,15 +294,15 @@ namespace Delta
         {
             get
             {
-                GetXYPulse(out float x, out float y);
+                GetXYPulse(out float _, out float y);
                 return y;
             }
             set
             {
                 // The current X is read first so that writing Y keeps it.
-                GetXYPulse(out float x, out float y);
+                GetXYPulse(out float x, out float _);
 
-                if (SetXYPulse(x, value) == true)
+                if (SetXYPulse(x, value))
                 {
                     OnPropertyChanged(nameof(PulseY));
                 }
@@ -316,7 +314,7 @@ namespace Delta
             get => GetCamNumber();
             set
             {
-                if (SetCamNumber(value) == true)
+                if (SetCamNumber(value))
                 {
                     OnPropertyChanged(nameof(CamNumber));
                 }
@@ -328,7 +326,7 @@ namespace Delta
             get => GetTableType();
             set
             {
-                if (SetTableType(value) == true)
+                if (SetTableType(value))
                 {
                     OnPropertyChanged(nameof(TableType));
                 }
@@ -340,7 +338,7 @@ namespace Delta
             get => GetUmPerPulse();
             set
             {
-                if (SetUmPerPulse(value) == true)
+                if (SetUmPerPulse(value))
                 {
                     OnPropertyChanged(nameof(UmPerPulse));
                 }
