@@ -17,7 +17,7 @@ namespace Delta
 			mBbox = Module1.dmvtBBoxCreate();
 			mOutput = Module1.dmvtRSFOutputCreate();
 			mTrans = new CDmvtRigidTrans();
-			if ((mParam == (void*)0) || (mBbox == (void*)0) || (mOutput == (void*)0))
+			if ((mParam == null) || (mBbox == null) || (mOutput == null))
 			{
 				throw new OutOfMemoryException();
 			}
@@ -102,7 +102,7 @@ namespace Delta
 		/// </summary>
 		private unsafe Boolean ModelDeSerializing(int len, Byte[] input)
 		{
-			void* model = (void*)0;
+			void* model = null;
 			if ((input != null) && (len > 0) && (input.Length >= len))
 			{
 				fixed (byte* buf = input)
@@ -110,7 +110,7 @@ namespace Delta
 					model = Module1.dmvtRSFModelDeSerializing(len, (sbyte*)buf);
 				}
 			}
-			if (model == (void*)0)
+			if (model == null)
 			{
 				return false;
 			}
@@ -124,19 +124,19 @@ namespace Delta
 		/// </summary>
 		private unsafe Boolean TrainModel(CDmvtImage img, CDmvtImage img_mask, CDmvtImage pattern_img)
 		{
-			void* model = (void*)0;
+			void* model = null;
 			if (img != null)
 			{
-				model = Module1.dmvtRSFTrainModel(img.GetHandle(), (img_mask != null) ? img_mask.GetHandle() : (void*)0,
-					(pattern_img != null) ? pattern_img.GetHandle() : (void*)0, mParam);
+				model = Module1.dmvtRSFTrainModel(img.GetHandle(), (img_mask != null) ? img_mask.GetHandle() : null,
+					(pattern_img != null) ? pattern_img.GetHandle() : null, mParam);
 			}
-			if (model != (void*)0)
+			if (model != null)
 			{
 				Module1.dmvtRSFModelSetPos(model, mModelRect.mLeftTopX, mModelRect.mLeftTopY, mModelRect.mWidth, mModelRect.mHeight);
 			}
 			Module1.dmvtRSFModelFree(mModel);
 			mModel = model;
-			ModelIsValid = (model != (void*)0);
+			ModelIsValid = (model != null);
 			return ModelIsValid;
 		}
 		/// <summary>
@@ -145,7 +145,7 @@ namespace Delta
 		/// </summary>
 		private unsafe Boolean Execute(CDmvtImage gray, CDmvtImage mask)
 		{
-			return (Module1.dmvtRunRSF(gray.GetHandle(), mask.GetHandle(), mBbox, mParam, ModelIsValid ? mModel : (void*)0, mOutput) == 1);
+			return (Module1.dmvtRunRSF(gray.GetHandle(), mask.GetHandle(), mBbox, mParam, ModelIsValid ? mModel : null, mOutput) == 1);
 		}
 		public unsafe int GetElemNum()
 		{
@@ -204,7 +204,7 @@ namespace Delta
 			out_list.Clear();
 			Module1.dmvtRSFContourInspectionFreeOutput(mContourInspectionOutput);
 			mContourInspectionOutput = Module1.dmvtRSFContourInspection(gray.GetHandle(), mParam, mModel, mOutput, idx);
-			if (mContourInspectionOutput == (void*)0)
+			if (mContourInspectionOutput == null)
 			{
 				return false;
 			}

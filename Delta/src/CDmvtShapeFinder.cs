@@ -12,20 +12,20 @@ namespace Delta
 	{
 		private int mDefectThreshold;
 		[NonSerialized]
-		unsafe void* mBbox = (void*)0;
+		unsafe void* mBbox = null;
 		[NonSerialized]
-		unsafe void* mParam = (void*)0;
+		unsafe void* mParam = null;
 		[NonSerialized]
-		unsafe void* mOutput = (void*)0;
+		unsafe void* mOutput = null;
 		[NonSerialized]
-		unsafe void* mModel = (void*)0;
+		unsafe void* mModel = null;
 		DMVT_MODEL_RECT mModelRect = new DMVT_MODEL_RECT();
 		[NonSerialized]
 		CDmvtRigidTrans mTrans = null;
 		[NonSerialized]
 		List<CDmvtShapeFinderOutput> mRegOutput = null;
 		[NonSerialized]
-		unsafe void* mContourInspectionOutput = (void*)0;
+		unsafe void* mContourInspectionOutput = null;
 		internal unsafe void* GetModelPtr()
 		{
 			return mModel;
@@ -551,7 +551,7 @@ RET_LABEL:
 		{
 			// Returns false only when there is no parameter handle. The native call's own result
 			// is not checked.
-			if (mParam == (void*)0) return false;
+			if (mParam == null) return false;
 			int enable_val = enable ? 1 : 0;
 			Module1.dmvtRSFParamSetRotateCenter(mParam, enable_val, x, y);            
 			return true;
@@ -578,7 +578,7 @@ RET_LABEL:
 					goto RET_CLEAN;
 				}			
 				pointer = (sbyte*)handle.ToPointer();
-				if (pointer == (sbyte*)0)
+				if (pointer == null)
 				{
 					goto RET_CLEAN;
 				}
@@ -893,7 +893,7 @@ RET_CLEAN:
 				// Zero or negative counts are raised to 1, so at least one target is always
 				// searched for.
 				int target_cnt = ((value <= 0) ? 1 : value);
-				if (mParam != (void*)0)
+				if (mParam != null)
 				{
 					Module1.dmvtRSFParamSetTargetCnt(mParam, target_cnt);
 					this.OnPropertyChanged("TargetCnt");
@@ -927,7 +927,7 @@ RET_CLEAN:
 				int policy_val = (value ? 1 : 0);
 				// Nothing is set and no change is raised while the native parameter handle is
 				// absent.
-				if (mParam != (void*)0)
+				if (mParam != null)
 				{
 					Module1.dmvtRSFParamSetPolarity(mParam, policy_val);
                     OnPropertyChanged("IgnorePolarity");
@@ -1439,22 +1439,22 @@ RET_CLEAN:
 		private unsafe void FreeHandles()
 		{
 			//release bbox
-			if (this.mBbox != (void*)0)
+			if (this.mBbox != null)
 			{
 				Module1.dmvtBBoxFree(this.mBbox);
-				this.mBbox = (void*)0;
+				this.mBbox = null;
 			}
 			//release model parameter
-			if (this.mParam != (void*)0)
+			if (this.mParam != null)
 			{
 				Module1.dmvtRSFParamFree(this.mParam);
-				mParam = (void*)0;
+				mParam = null;
 			}
 			//release model
-			if (this.mModel != (void*)0)
+			if (this.mModel != null)
 			{
 				Module1.dmvtRSFModelFree(this.mModel);
-				this.mModel = (void*)0;
+				this.mModel = null;
 			}
 			//release tmp trans
 			if (this.mTrans != null)
@@ -1463,16 +1463,16 @@ RET_CLEAN:
 				this.mTrans = null;
 			}
 			//release output 
-			if (this.mOutput != (void*)0)
+			if (this.mOutput != null)
 			{
 				Module1.dmvtRSFOutputFree(this.mOutput);
-				this.mOutput = (void*)0;
+				this.mOutput = null;
 			}
 			//release contour inspection output 
-			if (this.mContourInspectionOutput != (void*)0)
+			if (this.mContourInspectionOutput != null)
 			{
 				Module1.dmvtRSFContourInspectionFreeOutput(this.mContourInspectionOutput);
-				this.mContourInspectionOutput = (void*)0;
+				this.mContourInspectionOutput = null;
 			}
             
             //设置模型无效

@@ -13,9 +13,9 @@ namespace Delta
         /// Native handles owned by this object; each is freed once in ReleaseResources and then set
         /// to null.
         /// </summary>
-        [NonSerialized] private unsafe void* mBbox = ((void*)0);
-        [NonSerialized] private unsafe void* mParam = ((void*)0);
-        [NonSerialized] private unsafe void* mOutput = ((void*)0);
+        [NonSerialized] private unsafe void* mBbox = null;
+        [NonSerialized] private unsafe void* mParam = null;
+        [NonSerialized] private unsafe void* mOutput = null;
         [NonSerialized] private CDmvtRigidTrans mTrans = null;
 
         private unsafe bool SetMinArea(int value)
