@@ -12,20 +12,20 @@ namespace Delta
 	{
 		private int mDefectThreshold;
 		[NonSerialized]
-		unsafe void* mBbox = (void*)0;
+		unsafe void* mBbox = null;
 		[NonSerialized]
-		unsafe void* mParam = (void*)0;
+		unsafe void* mParam = null;
 		[NonSerialized]
-		unsafe void* mOutput = (void*)0;
+		unsafe void* mOutput = null;
 		[NonSerialized]
-		unsafe void* mModel = (void*)0;
+		unsafe void* mModel = null;
 		DMVT_MODEL_RECT mModelRect = new DMVT_MODEL_RECT();
 		[NonSerialized]
 		CDmvtRigidTrans mTrans = null;
 		[NonSerialized]
 		List<CDmvtShapeFinderOutput> mRegOutput = null;
 		[NonSerialized]
-		unsafe void* mContourInspectionOutput = (void*)0;
+		unsafe void* mContourInspectionOutput = null;
 		internal unsafe void* GetModelPtr()
 		{
 			return mModel;
@@ -51,10 +51,10 @@ namespace Delta
 						disposable_obj.Dispose();
 					} 
 				}
-				IDisposable obj = mRegOutput as IDisposable;
-				if (obj != null)
+				IDisposable disposable_list = mRegOutput as IDisposable;
+				if (disposable_list != null)
 				{
-					obj.Dispose();
+					disposable_list.Dispose();
 				}               
 			}
 			mRegOutput = null;
@@ -551,7 +551,7 @@ RET_LABEL:
 		{
 			// Returns false only when there is no parameter handle. The native call's own result
 			// is not checked.
-			if (mParam == (void*)0) return false;
+			if (mParam == null) return false;
 			int enable_val = enable ? 1 : 0;
 			Module1.dmvtRSFParamSetRotateCenter(mParam, enable_val, x, y);            
 			return true;
@@ -578,15 +578,15 @@ RET_LABEL:
 					goto RET_CLEAN;
 				}			
 				pointer = (sbyte*)handle.ToPointer();
-				if (pointer == (sbyte*)0)
+				if (pointer == null)
 				{
 					goto RET_CLEAN;
 				}
 				if (Module1.dmvtRSFParamSerializing(mParam, pointer) == 1)
 				{
 					ft = true;
-					IntPtr len_bin = new IntPtr((void*)pointer);
-					System.Runtime.InteropServices.Marshal.Copy(len_bin, output, 0, len);
+					IntPtr source = new IntPtr(pointer);
+					System.Runtime.InteropServices.Marshal.Copy(source, output, 0, len);
 					goto RET_CLEAN;
 				}
 				else
@@ -893,10 +893,9 @@ RET_CLEAN:
 				// Zero or negative counts are raised to 1, so at least one target is always
 				// searched for.
 				int target_cnt = ((value <= 0) ? 1 : value);
-				void* handle = mParam;
-				if (handle != (void*)0)
+				if (mParam != null)
 				{
-					Module1.dmvtRSFParamSetTargetCnt(handle, target_cnt);
+					Module1.dmvtRSFParamSetTargetCnt(mParam, target_cnt);
 					this.OnPropertyChanged("TargetCnt");
 				}
 			}
@@ -926,12 +925,11 @@ RET_CLEAN:
 			set
 			{
 				int policy_val = (value ? 1 : 0);
-				void* handle = mParam;
 				// Nothing is set and no change is raised while the native parameter handle is
 				// absent.
-				if (handle != (void*)0)
+				if (mParam != null)
 				{
-					Module1.dmvtRSFParamSetPolarity(handle, policy_val);
+					Module1.dmvtRSFParamSetPolarity(mParam, policy_val);
                     OnPropertyChanged("IgnorePolarity");
 				}
 			}
@@ -1028,9 +1026,9 @@ RET_CLEAN:
 				Boolean enable = false;
 				float x = 0.0f;
 				float y = 0.0f;
-				if (this.GetRotateCenter(ref enable,ref y,ref x))
+				if (this.GetRotateCenter(ref enable,ref x,ref y))
 				{
-					if (this.SetRotateCenter(enable,value,x))
+					if (this.SetRotateCenter(enable,value,y))
 					{
 						this.OnPropertyChanged("RotateCx");
 					}
@@ -1065,8 +1063,8 @@ RET_CLEAN:
 				Boolean enable = false;
 				float x = 0.0f;
 				float y = 0.0f;
-				this.GetRotateCenter(ref enable, ref y, ref x);
-				return x;
+				this.GetRotateCenter(ref enable, ref x, ref y);
+				return y;
 			}
 		}
 		public Boolean RotateCen
@@ -1438,50 +1436,43 @@ RET_CLEAN:
 		/// Every handle is set to null after it is freed, so a second call frees nothing twice. The
 		/// model is also marked invalid.
 		/// </summary>
-		private unsafe void Dispose2()
+		private unsafe void FreeHandles()
 		{
-			void* my_handle;
 			//release bbox
-			my_handle = this.mBbox;
-			if (my_handle != (void*)0)
+			if (this.mBbox != null)
 			{
-				Module1.dmvtBBoxFree(my_handle);
-				this.mBbox = (void*)0;
+				Module1.dmvtBBoxFree(this.mBbox);
+				this.mBbox = null;
 			}
 			//release model parameter
-			my_handle = this.mParam;
-			if (my_handle != (void*)0)
+			if (this.mParam != null)
 			{
-				Module1.dmvtRSFParamFree(my_handle);
-				mParam = (void*)0;
+				Module1.dmvtRSFParamFree(this.mParam);
+				mParam = null;
 			}
 			//release model
-			my_handle = this.mModel;
-			if (my_handle != (void*)0)
+			if (this.mModel != null)
 			{
-				Module1.dmvtRSFModelFree(my_handle);
-				this.mModel = (void*)0;
+				Module1.dmvtRSFModelFree(this.mModel);
+				this.mModel = null;
 			}
 			//release tmp trans
-			CDmvtRigidTrans my_trans = this.mTrans;
-			if (my_trans != null)
+			if (this.mTrans != null)
 			{
-				my_trans.Dispose();
+				this.mTrans.Dispose();
 				this.mTrans = null;
 			}
 			//release output 
-			my_handle = this.mOutput;
-			if (my_handle != (void*)0)
+			if (this.mOutput != null)
 			{
-				Module1.dmvtRSFOutputFree(my_handle);
-				this.mOutput = (void*)0;
+				Module1.dmvtRSFOutputFree(this.mOutput);
+				this.mOutput = null;
 			}
 			//release contour inspection output 
-			my_handle = this.mContourInspectionOutput;
-			if (my_handle != (void*)0)
+			if (this.mContourInspectionOutput != null)
 			{
-				Module1.dmvtRSFContourInspectionFreeOutput(my_handle);
-				this.mContourInspectionOutput = (void*)0;
+				Module1.dmvtRSFContourInspectionFreeOutput(this.mContourInspectionOutput);
+				this.mContourInspectionOutput = null;
 			}
             
             //设置模型无效
@@ -1498,7 +1489,7 @@ RET_CLEAN:
 			{
 				try
 				{
-					Dispose2();
+					FreeHandles();
 				}
 				finally
 				{

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
-using MainDmvt = Delta.Module1;
 
 
 
@@ -25,22 +24,20 @@ namespace Delta
 			System.IntPtr buf;
 			int size = GetParamSerializingLen();
 
-			IntPtr pDataString;
 			bool ret = false;
 			buf = System.IntPtr.Zero;
 
 			if ((output != null) && (size > 0))
 			{ 
-				pDataString = (IntPtr)MainDmvt.wi((uint)size);
-				buf = (System.IntPtr)pDataString;
+				buf = Module1.wi((uint)size);
 
-				if (pDataString != System.IntPtr.Zero)
+				if (buf != System.IntPtr.Zero)
 				{ 
 					pDest = (sbyte*)buf.ToPointer();
 
 					if (pDest != null)
 					{
-						if (MainDmvt.dmvtSkeletonPathParamSerializing(mParam, pDest) == 1)
+						if (Module1.dmvtSkeletonPathParamSerializing(mParam, pDest) == 1)
 						{ 
 							ret = true;
 							System.IntPtr Source = new IntPtr(pDest);
@@ -86,8 +83,8 @@ namespace Delta
 			{ 
 				List<string>  SerializeMemberList;
 				Byte[] result;
-				System.IDisposable obj;
-				int paraMeterSize;
+				System.IDisposable disposable;
+				int parameterSize;
 				Byte[] d = new Byte[0];
 				result = null;
 
@@ -101,9 +98,9 @@ namespace Delta
 					{
 						if (SerializeMemberList.IndexOf("ParameterLen") > -1)
 						{
-							paraMeterSize = (int)info.GetValue("ParameterLen", 0.GetType());
+							parameterSize = (int)info.GetValue("ParameterLen", 0.GetType());
 
-							if (paraMeterSize > 0)
+							if (parameterSize > 0)
 							{
 								if (SerializeMemberList.IndexOf("Parameters") > -1)
 								{
@@ -112,7 +109,7 @@ namespace Delta
 
 								if (result != null)
 								{ 
-									ParamDeSerializing(paraMeterSize, result);
+									ParamDeSerializing(parameterSize, result);
 								}
 							}
 						}
@@ -123,11 +120,11 @@ namespace Delta
 
 				if (SerializeMemberList != null)
 				{ 
-					obj = SerializeMemberList as System.IDisposable;
+					disposable = SerializeMemberList as System.IDisposable;
 
-					if (obj != null)
+					if (disposable != null)
 					{ 
-						obj.Dispose();
+						disposable.Dispose();
 					}
 				}
 
@@ -176,7 +173,7 @@ namespace Delta
 		{
 			set
 			{
-				if (MainDmvt.dmvtSkeletonPathParamSetDistThresh(mParam, value) == 1)
+				if (Module1.dmvtSkeletonPathParamSetDistThresh(mParam, value) == 1)
 				{
 					OnPropertyChanged("DistanceThreshold");
 				}
@@ -187,7 +184,7 @@ namespace Delta
 		{
 			set
 			{
-				if (MainDmvt.dmvtSkeletonPathParamSetLinkThresh(mParam, value) == 1)
+				if (Module1.dmvtSkeletonPathParamSetLinkThresh(mParam, value) == 1)
 				{
 					OnPropertyChanged("LinkThreshold");
 				}
@@ -196,29 +193,25 @@ namespace Delta
 
 		unsafe private void ReleaseAllResource()
 		{
-			void* data;
-			data = mParam;
-
-			if (data != null)
+			if (mParam != null)
 			{ 
-				MainDmvt.dmvtSkeletonPathParamFree(data);
+				Module1.dmvtSkeletonPathParamFree(mParam);
 			}
 
 			mParam = null;
-			data = mOutput;
 
-			if (data != null)
+			if (mOutput != null)
 			{ 
-				MainDmvt.dmvtSkeletonPathOutputFree(data);
+				Module1.dmvtSkeletonPathOutputFree(mOutput);
 			}
 
 			mOutput = null;
 		}
 
 		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Runtime.ExceptionServices;
-using static Delta.Module1;
 
 namespace Delta
 {
@@ -14,39 +13,39 @@ namespace Delta
         /// Native handles owned by this object; each is freed once in ReleaseResources and then set
         /// to null.
         /// </summary>
-        [NonSerialized] private unsafe void* mBbox = ((void*)0);
-        [NonSerialized] private unsafe void* mParam = ((void*)0);
-        [NonSerialized] private unsafe void* mOutput = ((void*)0);
+        [NonSerialized] private unsafe void* mBbox = null;
+        [NonSerialized] private unsafe void* mParam = null;
+        [NonSerialized] private unsafe void* mOutput = null;
         [NonSerialized] private CDmvtRigidTrans mTrans = null;
 
         private unsafe bool SetMinArea(int value)
         {
-            return dmvtStainParamSetMinArea(mParam, value) == 1;
+            return Module1.dmvtStainParamSetMinArea(mParam, value) == 1;
         }
 
         private unsafe bool SetTargetCnt(int cnt)
         {
-            return dmvtStainParamSetTargetCnt(mParam, cnt) == 1;
+            return Module1.dmvtStainParamSetTargetCnt(mParam, cnt) == 1;
         }
 
         private unsafe bool SetBlockShift(int shift)
         {
-            return dmvtStainParamSetBlockShift(mParam, shift) == 1;
+            return Module1.dmvtStainParamSetBlockShift(mParam, shift) == 1;
         }
 
         private unsafe bool SetBlockSize(int width, int length)
         {
-            return dmvtStainParamSetBlockSize(mParam, width, length) == 1;
+            return Module1.dmvtStainParamSetBlockSize(mParam, width, length) == 1;
         }
 
         private unsafe bool SetThreshold(byte strength)
         {
-            return dmvtStainParamSetThreshold(mParam, strength) == 1;
+            return Module1.dmvtStainParamSetThreshold(mParam, strength) == 1;
         }
 
         private unsafe bool SetScanType(DMVT_ALGO_STAIN_SCAN_TYPE type)
         {
-            return dmvtStainParamSetScanType(mParam, (en_DMVT_ALGO_STAIN_SCAN_TYPE)(int)type) == 1;
+            return Module1.dmvtStainParamSetScanType(mParam, (en_DMVT_ALGO_STAIN_SCAN_TYPE)type) == 1;
         }
 
         /// <summary>
@@ -58,7 +57,7 @@ namespace Delta
         {
             unsafe
             {
-                sbyte* buf = (sbyte*)0;
+                sbyte* buf = null;
 
                 Int32 length = GetParamSerializingLen();
                 IntPtr mem = IntPtr.Zero;
@@ -67,17 +66,17 @@ namespace Delta
                 {
                     if (length > 0)
                     {
-                        mem = wi((UInt32)length);
+                        mem = Module1.wi((UInt32)length);
                         if (mem != IntPtr.Zero)
                         {
                             buf = (sbyte*)mem.ToPointer();
                             if (buf != null)
                             {
-                                if (dmvtStainParamSerializing(mParam, buf) == 1)
+                                if (Module1.dmvtStainParamSerializing(mParam, buf) == 1)
                                 {
                                     result = true;
-                                    IntPtr cp = new IntPtr(buf);
-                                    Marshal.Copy(cp, output, 0, length);
+                                    IntPtr source = new IntPtr(buf);
+                                    Marshal.Copy(source, output, 0, length);
                                 }
                             }
                         }
@@ -95,7 +94,7 @@ namespace Delta
 
         private unsafe bool SetSortCriteria(DMVT_ALGO_STAIN_SORTING_CRITERIA type)
         {
-            return dmvtStainParamSetSortCriteria(mParam, (en_DMVT_ALGO_STAIN_SORTING_CRITERIA)(int)type) == 1;
+            return Module1.dmvtStainParamSetSortCriteria(mParam, (en_DMVT_ALGO_STAIN_SORTING_CRITERIA)type) == 1;
         }
 
         /// <summary>
@@ -106,11 +105,11 @@ namespace Delta
             CDmvtRigidTrans dx, CDmvtRigidTrans dy, CDmvtRigidTrans dtheta)
         {
             bool result = false;
-            int bx = 0, bw = 0, bh = 0, bt = 0;
+            int bx = 0, by = 0, bw = 0, bh = 0;
             List<CDmvtRoi> roilist = null;
             CDmvtImage view_img = null;
-            Single cx1, cx2, cy1, tx, ty, center_x, center_y;
-            tx = ty = center_x = center_y = cx2 = cy1 = cx1 = 0;
+            Single cx1, angle, cy1, tx, ty, center_x, center_y;
+            tx = ty = center_x = center_y = angle = cy1 = cx1 = 0;
             if (dx != null && dy != null && gray != null && mTrans != null && dtheta != null)
             {
                 GetSearchROICenter(ref center_x, ref center_y);
@@ -140,18 +139,18 @@ namespace Delta
                 }
                 // Only one output of each offset call is used: x from dx, y from dy and the third
                 // value, used as the angle, from dtheta.
-                dx.GetOffset(out cx1, out cy1, out cx2);
+                dx.GetOffset(out cx1, out cy1, out angle);
                 tx = cx1;
-                dy.GetOffset(out cx1, out cy1, out cx2);
+                dy.GetOffset(out cx1, out cy1, out angle);
                 ty = cy1;
-                dtheta.GetOffset(out cx1, out cy1, out cx2);
-                mTrans.SetRefSource(DMVT_REF_MODE.DIFFERENCE_SRC, tx, ty, cx2, center_x, center_y);
+                dtheta.GetOffset(out cx1, out cy1, out angle);
+                mTrans.SetRefSource(DMVT_REF_MODE.DIFFERENCE_SRC, tx, ty, angle, center_x, center_y);
                 view_img = GetMaskHandle(gray, mTrans);
                 // The bounding box is narrowed to Int16, so each of its values must fit in
                 // -32768..32767.
-                if (GetBBox(mTrans, ref bx, ref bw, ref bh, ref bt))
+                if (GetBBox(mTrans, ref bx, ref by, ref bw, ref bh))
                 {
-                    result = SetBBox((Int16)bx, (Int16)bw, (Int16)bh, (Int16)bt);
+                    result = SetBBox((Int16)bx, (Int16)by, (Int16)bw, (Int16)bh);
                 }
                 else
                 {
@@ -188,9 +187,9 @@ namespace Delta
         public bool Execute(CDmvtImage gray, CDmvtRigidTrans in_trans)
         {
             bool result = false;
-            int bx = 0, bw = 0, bh = 0, bt = 0;
+            int bx = 0, by = 0, bw = 0, bh = 0;
             List<CDmvtRoi> roilist = null;
-            CDmvtRigidTrans o = null, tmp = null;
+            CDmvtRigidTrans trans = null, tmp = null;
             CDmvtImage view_img = null;
             if (gray != null)
             {
@@ -203,17 +202,17 @@ namespace Delta
                         {
                             return false;
                         }
-                        o = mTrans;
+                        trans = mTrans;
                     }
                     else
                     {
                         tmp.SetRefSource(DMVT_REF_MODE.SAME_SRC, 0, 0, 0, 0, 0);
-                        o = mTrans;
+                        trans = mTrans;
                     }
-                    view_img = GetMaskHandle(gray, o);
-                    if (GetBBox(o, ref bx, ref bw, ref bh, ref bt))
+                    view_img = GetMaskHandle(gray, trans);
+                    if (GetBBox(trans, ref bx, ref by, ref bw, ref bh))
                     {
-                        result = SetBBox((Int16)bx, (Int16)bw, (Int16)bh, (Int16)bt);
+                        result = SetBBox((Int16)bx, (Int16)by, (Int16)bw, (Int16)bh);
                     }
                     else
                     {
@@ -231,7 +230,7 @@ namespace Delta
                     {
                         if (roilist.Count > 0)
                         {
-                            result = Execute(gray, view_img, roilist[0], o);
+                            result = Execute(gray, view_img, roilist[0], trans);
                         }
                         else
                         {
@@ -436,7 +435,7 @@ namespace Delta
                 unsafe
                 {
                     Int32 flag = (value) ? (1) : (0);
-                    if (dmvtStainParamSetProcessBoundaryFlag(mParam, flag) == 1) OnPropertyChanged("ProcessBoundary");
+                    if (Module1.dmvtStainParamSetProcessBoundaryFlag(mParam, flag) == 1) OnPropertyChanged("ProcessBoundary");
                 }
             }
         }
@@ -469,20 +468,17 @@ namespace Delta
         /// </summary>
         unsafe private void ReleaseResources()
         {
-            void* item;
             IDisposable drt;
 
-            item = mBbox;
-            if (item != null)
+            if (mBbox != null)
             {
-                dmvtBBoxFree(item);
+                Module1.dmvtBBoxFree(mBbox);
                 mBbox = null;
             }
 
-            item = mParam;
-            if (item != null)
+            if (mParam != null)
             {
-                dmvtStainParamFree(item);
+                Module1.dmvtStainParamFree(mParam);
                 mParam = null;
             }
 
@@ -493,10 +489,9 @@ namespace Delta
                 mTrans = null;
             }
 
-            item = mOutput;
-            if (item != null)
+            if (mOutput != null)
             {
-                dmvtStainOutputFree(item);
+                Module1.dmvtStainOutputFree(mOutput);
                 mOutput = null;
             }
         }
@@ -506,9 +501,9 @@ namespace Delta
         /// makes sure base disposal still runs.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool io_free)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (io_free)
+            if (disposing)
             {
                 try
                 {
