@@ -1,6 +1,5 @@
 // Stand-in for the native vision library beneath Delta (namespace Delta). The one native API,
-// called there as Module1, NativeMethods, DmvtNative, MainDmvt or bare, is this class; each area
-// of it lives in its own Module1.<Area>.cs. Handles are GCHandles (Toolkit.cs) of the stand-in
+// called there as Module1, is this class; each area of it lives in its own Module1.<Area>.cs. Handles are GCHandles (Toolkit.cs) of the stand-in
 // objects: NativeImage, NativeBox and the ParamBlock classes. Results are 1 for success, 0 for failure.
 using System;
 using System.Runtime.InteropServices;
