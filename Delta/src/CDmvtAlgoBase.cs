@@ -165,7 +165,7 @@ namespace Delta
             if (mMaskImage == null)
                 mMaskImage = new CDmvtImage();
             if (mMaskImage.Width != img.Width || mMaskImage.Height != img.Height)
-                mMaskImage.GenerateImage(img.Width, img.Height, 8);
+                mMaskImage.GenerateImage(img.Width, img.Height, CDmvtPixel.PIXEL_FORMAT.PIXEL_FORMAT_GRAY);
             return DrawMask(mMaskImage, trans, mSearchRoiList) ? mMaskImage : null;
         }
 
@@ -229,7 +229,7 @@ namespace Delta
             if (w <= 0 || h <= 0)
                 return false;
             CDmvtImage mask = new CDmvtImage();
-            if (mask.GenerateImage(w, h, 8) && DrawMask(mask, null, mSearchRoiList))
+            if (mask.GenerateImage(w, h, CDmvtPixel.PIXEL_FORMAT.PIXEL_FORMAT_GRAY) && DrawMask(mask, null, mSearchRoiList))
             {
                 mRegImageMask = mask;
                 return true;

@@ -61,13 +61,13 @@ namespace Delta
         public unsafe bool Train()
         {
             ReleaseCalibratorModel();
-            mCalibratorModel = Module1.dmvtCoorCaliTrain(mCalibatorParam);
+            mCalibratorModel = Module1.dmvtCoorCaliTrain(mCalibratorParam);
             return mCalibratorModel != null;
         }
 
         private unsafe void CreateCalibratorParam()
         {
-            mCalibatorParam = Module1.dmvtCoorCaliParamCreate();
+            mCalibratorParam = Module1.dmvtCoorCaliParamCreate();
         }
 
         /// <summary>
@@ -80,67 +80,67 @@ namespace Delta
 
         private unsafe int GetImagePositionNum()
         {
-            return Module1.dmvtCoorCaliImagePosGetNum(mCalibatorParam);
+            return Module1.dmvtCoorCaliImagePosGetNum(mCalibratorParam);
         }
 
         private unsafe bool GetImagePosition(int idx, out float x, out float y)
         {
-            return Module1.dmvtCoorCaliImagePosGet(mCalibatorParam, idx, out x, out y) == 1;
+            return Module1.dmvtCoorCaliImagePosGet(mCalibratorParam, idx, out x, out y) == 1;
         }
 
         private unsafe int GetRobotPositionNum()
         {
-            return Module1.dmvtCoorCaliRobotPosGetNum(mCalibatorParam);
+            return Module1.dmvtCoorCaliRobotPosGetNum(mCalibratorParam);
         }
 
         private unsafe bool GetRobotPosition(int idx, out float x, out float y)
         {
-            return Module1.dmvtCoorCaliRobotPosGet(mCalibatorParam, idx, out x, out y) == 1;
+            return Module1.dmvtCoorCaliRobotPosGet(mCalibratorParam, idx, out x, out y) == 1;
         }
 
         private unsafe int GetImageAnglePositionNum()
         {
-            return Module1.dmvtCoorCaliImageAnglePosGetNum(mCalibatorParam);
+            return Module1.dmvtCoorCaliImageAnglePosGetNum(mCalibratorParam);
         }
 
         private unsafe bool GetImageAnglePosition(int idx, out float x, out float y)
         {
-            return Module1.dmvtCoorCaliImageAnglePosGet(mCalibatorParam, idx, out x, out y) == 1;
+            return Module1.dmvtCoorCaliImageAnglePosGet(mCalibratorParam, idx, out x, out y) == 1;
         }
 
         private unsafe int GetRobotRotateAngleNum()
         {
-            return Module1.dmvtCoorCaliRobotRotateAngleGetNum(mCalibatorParam);
+            return Module1.dmvtCoorCaliRobotRotateAngleGetNum(mCalibratorParam);
         }
 
         private unsafe float GetRobotRotateAngle(int idx)
         {
-            return Module1.dmvtCoorCaliRobotRotateAngleGet(mCalibatorParam, idx);
+            return Module1.dmvtCoorCaliRobotRotateAngleGet(mCalibratorParam, idx);
         }
 
         private unsafe bool GetImageSize(out int w, out int h)
         {
-            return Module1.dmvtCoorCaliImageSizeGet(mCalibatorParam, out w, out h) == 1;
+            return Module1.dmvtCoorCaliImageSizeGet(mCalibratorParam, out w, out h) == 1;
         }
 
         private unsafe float GetRefMotionAngle()
         {
-            return Module1.dmvtCoorCaliRefMotionAngleGet(mCalibatorParam);
+            return Module1.dmvtCoorCaliRefMotionAngleGet(mCalibratorParam);
         }
 
         private unsafe DMVT_ALGO_CC_CAMERA_MOUNT_TYPE GetCamMountType()
         {
-            return (DMVT_ALGO_CC_CAMERA_MOUNT_TYPE)Module1.dmvtCoorCaliCamMountTypeGet(mCalibatorParam);
+            return (DMVT_ALGO_CC_CAMERA_MOUNT_TYPE)Module1.dmvtCoorCaliCamMountTypeGet(mCalibratorParam);
         }
 
         private unsafe DMVT_ALGO_CC_LEARNING_MODE GetLearningMode()
         {
-            return (DMVT_ALGO_CC_LEARNING_MODE)Module1.dmvtCoorCaliLearningModeGet(mCalibatorParam);
+            return (DMVT_ALGO_CC_LEARNING_MODE)Module1.dmvtCoorCaliLearningModeGet(mCalibratorParam);
         }
 
         private unsafe DMVT_ALGO_CC_RC_ESTIMATION_METHOD GetEstimationMethod()
         {
-            return (DMVT_ALGO_CC_RC_ESTIMATION_METHOD)Module1.dmvtCoorCaliEstimationMethodGet(mCalibatorParam);
+            return (DMVT_ALGO_CC_RC_ESTIMATION_METHOD)Module1.dmvtCoorCaliEstimationMethodGet(mCalibratorParam);
         }
     }
 }

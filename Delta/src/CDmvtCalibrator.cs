@@ -13,7 +13,7 @@ namespace Delta
         /// ReleaseCalibratorParam. Raw pointers cannot be serialized, so its contents are written
         /// out field by field in GetObjectData.
         /// </summary>
-        [NonSerialized] unsafe void* mCalibatorParam;
+        [NonSerialized] unsafe void* mCalibratorParam;
         /// <summary>
         /// Native calibration model handle, owned by this object and freed in
         /// ReleaseCalibratorModel. It is NonSerialized for the same reason as the parameter handle.
@@ -26,14 +26,14 @@ namespace Delta
         //---------------------------------------------------------------
         private unsafe void ReleaseCalibratorParam()
         {
-            var  handle=mCalibatorParam;
+            var  handle=mCalibratorParam;
             if (handle != null)
             {
                 Module1.dmvtCoorCaliParamFree(handle);
             }
             // Nulling after the free means a second release call, such as a repeated Dispose,
             // skips the native free.
-            mCalibatorParam = null;
+            mCalibratorParam = null;
         }
         //---------------------------------------------------------------
         private unsafe void ReleaseCalibratorModel()
@@ -167,7 +167,7 @@ namespace Delta
         /// </summary>
         public unsafe CDmvtCalibrator()
         {
-            mCalibatorParam = null;
+            mCalibratorParam = null;
             mCalibratorModel = null;
             CreateCalibratorParam();
         }
@@ -187,7 +187,7 @@ namespace Delta
                 GetImageSize(out w, out h);
                 info.AddValue("Width", w);
                 info.AddValue("Height", h);
-                if(mCalibatorParam!= null)
+                if(mCalibratorParam!= null)
                 {
                     info.AddValue("ParamIsReady", 1);
                     SerializeRobotPos(info, context);
@@ -211,11 +211,11 @@ namespace Delta
         public unsafe bool SetNumPlace(int num)
         {
             // The native call reports success as 1; any other return value maps to false.
-            return Module1.dmvtCoorCaliNumPlaceSet(mCalibatorParam, num) == 1;
+            return Module1.dmvtCoorCaliNumPlaceSet(mCalibratorParam, num) == 1;
         }
         public unsafe bool SetImageSize(int w, int h)
         {
-            return Module1.dmvtCoorCaliImageSizeSet(mCalibatorParam, w, h) == 1;
+            return Module1.dmvtCoorCaliImageSizeSet(mCalibratorParam, w, h) == 1;
         }
         public unsafe bool DeleteRobotPosition(int idx)
         {
@@ -224,7 +224,7 @@ namespace Delta
             // false without calling into native code.
             if (idx >= 0 && idx < count && count > 0)
             {
-                if (Module1.dmvtCoorCaliRobotPosDelete(mCalibatorParam, idx) == 1)
+                if (Module1.dmvtCoorCaliRobotPosDelete(mCalibratorParam, idx) == 1)
                 {
                     return true;
                 }
@@ -236,7 +236,7 @@ namespace Delta
             var count = GetImagePositionNum();
             if (idx >= 0 && idx < count && count > 0)
             {
-                if (Module1.dmvtCoorCaliImagePosDelete(mCalibatorParam, idx) == 1)
+                if (Module1.dmvtCoorCaliImagePosDelete(mCalibratorParam, idx) == 1)
                 {
                     return true;
                 }
@@ -245,14 +245,14 @@ namespace Delta
         }
         public unsafe bool SetRefMotionAngle(float angle)
         {
-            return Module1.dmvtCoorCaliRefMotionAngleSet(mCalibatorParam, angle) == 1;
+            return Module1.dmvtCoorCaliRefMotionAngleSet(mCalibratorParam, angle) == 1;
         }
         public unsafe bool DeleteRobotRotateAngle(int idx)
         {
             var count = GetRobotRotateAngleNum();
             if (idx >= 0 && idx < count && count > 0)
             {
-                if (Module1.dmvtCoorCaliRobotRotateAngleDelete(mCalibatorParam, idx) == 1)
+                if (Module1.dmvtCoorCaliRobotRotateAngleDelete(mCalibratorParam, idx) == 1)
                 {
                     return true;
                 }
@@ -261,14 +261,14 @@ namespace Delta
         }
         public unsafe bool AddRobotRotateAngle(float angle)
         {
-            return Module1.dmvtCoorCaliRobotRotateAngleAdd(mCalibatorParam, angle) == 1;
+            return Module1.dmvtCoorCaliRobotRotateAngleAdd(mCalibratorParam, angle) == 1;
         }
         public unsafe bool DeleteImageAnglePosition(int idx)
         {
             var count = GetImageAnglePositionNum();
             if (idx >= 0 && idx < count && count > 0)
             {
-                if (Module1.dmvtCoorCaliImageAnglePosDelete(mCalibatorParam, idx) == 1)
+                if (Module1.dmvtCoorCaliImageAnglePosDelete(mCalibratorParam, idx) == 1)
                 {
                     return true;
                 }
@@ -277,11 +277,11 @@ namespace Delta
         }
         public unsafe bool AddRobotPosition(float x, float y)
         {
-            return Module1.dmvtCoorCaliRobotPosAdd(mCalibatorParam, x, y) == 1;
+            return Module1.dmvtCoorCaliRobotPosAdd(mCalibratorParam, x, y) == 1;
         }
         public unsafe bool AddImagePosition(float x, float y)
         {
-            return Module1.dmvtCoorCaliImagePosAdd(mCalibatorParam, x, y) == 1;
+            return Module1.dmvtCoorCaliImagePosAdd(mCalibratorParam, x, y) == 1;
         }
         /// <summary>
         /// This returns the raw handle without transferring ownership. The pointer must not be
@@ -293,7 +293,7 @@ namespace Delta
         }
         public unsafe bool AddImageAnglePosition(float x, float y)
         {
-            return Module1.dmvtCoorCaliImageAnglePosAdd(mCalibatorParam, x, y) == 1;
+            return Module1.dmvtCoorCaliImageAnglePosAdd(mCalibratorParam, x, y) == 1;
         }
         #region INotifyPropertyChanged Members
         public virtual event PropertyChangedEventHandler PropertyChanged;
@@ -314,15 +314,15 @@ namespace Delta
         {
             // The cast keeps the numeric value, so the managed and native enum members must have
             // the same underlying values.
-            return Module1.dmvtCoorCaliLearningModeSet(mCalibatorParam, (en_DMVT_CC_LEARNING_MODE)type) == 1;
+            return Module1.dmvtCoorCaliLearningModeSet(mCalibratorParam, (en_DMVT_CC_LEARNING_MODE)type) == 1;
         }
         public unsafe bool SetCamMountType(DMVT_ALGO_CC_CAMERA_MOUNT_TYPE type)
         {
-            return Module1.dmvtCoorCaliCamMountTypeSet(mCalibatorParam, (en_DMVT_CC_CAMERA_MOUNT_TYPE)type) == 1;
+            return Module1.dmvtCoorCaliCamMountTypeSet(mCalibratorParam, (en_DMVT_CC_CAMERA_MOUNT_TYPE)type) == 1;
         }
         public unsafe bool SetEstimationMethod(DMVT_ALGO_CC_RC_ESTIMATION_METHOD type)
         {
-            return Module1.dmvtCoorCaliEstimationMethodSet(mCalibatorParam, (en_DMVT_CC_RC_ESTIMATION_METHOD)type) == 1;
+            return Module1.dmvtCoorCaliEstimationMethodSet(mCalibratorParam, (en_DMVT_CC_RC_ESTIMATION_METHOD)type) == 1;
         }
         #endregion
         #region IDisposable 成員

@@ -55,7 +55,7 @@ namespace Delta
 			}
 			finally
 			{
-				if (init_ft == false)
+				if (!init_ft)
 				{
 					Dispose(true);
 				}

@@ -106,7 +106,7 @@ namespace Delta
 							ft = SetBBox((Int16)LTx,(Int16)LTy,(Int16)Width,(Int16)Height);
 						}
 
-						if(ft == false)
+						if(!ft)
 						{
 							goto RET_LABEL;
 						}
@@ -295,7 +295,7 @@ RET_LABEL:
 					is_ok = SetBBox((Int16)LTx,(Int16)LTy,(Int16)Width,(Int16)Height);					
 				}
 
-				if(is_ok == false)
+				if(!is_ok)
 				{
 					ft = false;
 					goto RET_LABEL;
@@ -506,7 +506,7 @@ RET_LABEL:
 				{                    
 					// If no search image has been prepared yet, it is prepared at the size of this
 					// image before the mask is fetched.
-					if (RegisterImageIsReady()==false)
+					if (!RegisterImageIsReady())
 					{
 						PrepareExecute(gray.Width, gray.Height);
 					}
@@ -815,7 +815,7 @@ RET_CLEAN:
 			}
 			finally
 			{
-				if (init_ft == false)
+				if (!init_ft)
 				{
 					Dispose(true);
 				}

@@ -379,7 +379,7 @@ namespace Delta
 				{ 
 					if (in_trans != null)
 					{ 
-						if (SetRigidTrans(in_trans, _inst) == false)
+						if (!SetRigidTrans(in_trans, _inst))
 						{ 
 							return false;
 						}
@@ -680,7 +680,7 @@ namespace Delta
 								return false;
 							}
 
-							if (objShapeFinder.ModelIsValid == false)
+							if (!objShapeFinder.ModelIsValid)
 							{ 
 								return false;
 							}

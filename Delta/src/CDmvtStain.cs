@@ -198,7 +198,7 @@ namespace Delta
                 {
                     if (in_trans != null)
                     {
-                        if (SetRigidTrans(in_trans, tmp) == false)
+                        if (!SetRigidTrans(in_trans, tmp))
                         {
                             return false;
                         }

@@ -70,9 +70,9 @@ namespace Delta
 			Module1.dmvtTableAlign3AxisParamGetXYPulse(mParam, out x, out y);
 		}
 
-		private unsafe void GetAnglePulse(out float large_pluse, out float small_pluse)
+		private unsafe void GetAnglePulse(out float large_pulse, out float small_pulse)
 		{
-			Module1.dmvtTableAlign3AxisParamGetAnglePulse(mParam, out large_pluse, out small_pluse);
+			Module1.dmvtTableAlign3AxisParamGetAnglePulse(mParam, out large_pulse, out small_pulse);
 		}
 
 		private unsafe int GetParamSerializingLen()

@@ -119,9 +119,9 @@ namespace Delta
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
-		private unsafe bool SetAnglePulse(float large_pluse, float small_pluse)
+		private unsafe bool SetAnglePulse(float large_pulse, float small_pulse)
 		{
-			return (Module1.dmvtTableAlign3AxisParamSetAnglePulse(mParam, large_pluse, small_pluse) == 1);
+			return (Module1.dmvtTableAlign3AxisParamSetAnglePulse(mParam, large_pulse, small_pulse) == 1);
 		}
 
         protected virtual void OnPropertyChanged(string propertyName)
