@@ -156,7 +156,7 @@ namespace Delta
 
 					if (hSerializeNames.IndexOf("ParameterLen") > -1) {
 						
-						int paramLen = (int) 0;
+						int paramLen = 0;
 						paramLen = (int)info.GetValue("ParameterLen", paramLen.GetType());
 						
 						// A length of 0 marks an empty parameter record, so Parameters is not
